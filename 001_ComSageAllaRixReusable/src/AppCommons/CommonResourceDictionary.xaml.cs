@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Com.Sage.AllaRix.Reusable.LogicLayer;
+
+
+namespace Com.Sage.AllaRix.Reusable.AppCommons
+{
+    public partial class CommonResourceDictionary : ResourceDictionary
+    {
+        /// <summary>
+        /// Generated XAML initialisation loads this dictionary's entries.
+        /// </summary>
+        public CommonResourceDictionary()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Com.Sage.AllaRix.Reusable.LogicLayer;
+
+
+namespace Com.Sage.AllaRix.Reusable.AppCommons
+{
+    public partial class DarkThemeResourceDictionary : ResourceDictionary
+    {
+        /// <summary>
+        /// Must define every key that App.Change reads, with the same types as the light
+        /// dictionary.
+        /// </summary>
+        public DarkThemeResourceDictionary()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Com.Sage.AllaRix.Reusable.AppCommons;
+using Com.Sage.AllaRix.Reusable.HttpServiceClient.Communication;
+using Com.Sage.AllaRix.Reusable.InterfacingExtensions.Other;
+using Xamarin.Forms;
+
+namespace StaffApp.UIElements
+{
+    /// <summary>
+    /// Entry type the numeric behavior attaches to, carrying the app colors.
+    /// </summary>
+    public class NumericEntry : Entry
+    {
+        public NumericEntry()
+        {
+            TextColor = App.AccentedText;
+            PlaceholderColor = App.SecondaryText;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Android.App;
+using Android.Widget;
+using StaffApp.UIElements;
+
+namespace StaffApp.Droid
+{
+    /// <summary>
+    /// Uses the application context, so toasts can be shown without an activity reference.
+    /// </summary>
+    public class AndroidToast : IToast
+    {
+        public void LongAlert(string message)
+        {
+            Toast.MakeText(Application.Context, message, ToastLength.Long).Show();
+        }
+
+        public void ShortAlert(string message)
+        {
+            Toast.MakeText(Application.Context, message, ToastLength.Short).Show();
+        }
+    }
+}

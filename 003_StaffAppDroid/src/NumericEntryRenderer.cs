@@ -1,0 +1,25 @@
+using Android.Content;
+using Android.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace StaffApp.Droid
+{
+    public class NumericEntryRenderer : EntryRenderer
+    {
+        public NumericEntryRenderer(Context context) : base(context)            
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            // Control may be null when the element is detached.
+            if (Control != null)
+            {
+                ((TextView)Control).InputType = Android.Text.InputTypes.ClassNumber |
+                                    Android.Text.InputTypes.NumberFlagSigned;
+            }
+        }
+    }
+}

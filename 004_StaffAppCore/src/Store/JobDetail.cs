@@ -1,0 +1,57 @@
+using StaffApp.Core.Services;
+using System;
+
+namespace StaffApp.Core.Store
+{
+    public class JobDetail : ICloneable
+    {
+        public Guid Id { get; set; }
+        public JobState State { get; set; }
+        public DateTime? ScheduledAfter { get; set; }
+        public DateTime LastUpdate { get; set; }
+        public Exception Exception { get; set; }
+        public string Name { get; set; }
+        public string Topic { get; set; }
+        public string Arguments { get; set; }
+        public bool IsManagedByScheduler { get; set; }
+
+        /// <summary>
+        /// Shallow copy: Exception is shared by reference with the source; every other member is a
+        /// value or a string.
+        /// </summary>
+        public object Clone()
+        {
+            return new JobDetail()
+            {
+                Exception = this.Exception,
+                Id = this.Id,
+                State = this.State,
+                LastUpdate = this.LastUpdate,
+                Name = this.Name,
+                Arguments = this.Arguments,
+                IsManagedByScheduler = this.IsManagedByScheduler,
+                Topic = this.Topic,
+                ScheduledAfter = this.ScheduledAfter
+            };
+        }
+
+        /// <summary>
+        /// Only Pending and Running count as unfinished; any other JobState value counts as
+        /// finished.
+        /// </summary>
+        public bool IsFinished()
+        {
+            switch (State)
+            {
+                case JobState.Pending:
+                case JobState.Running:
+                    return false;
+                case JobState.Completed:
+                case JobState.CompletedWithErrors:
+                    return true;
+                default:
+                    return true;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace StaffApp.Core.Store
+{
+    /// <summary>
+    /// How many columns the layout uses.
+    /// </summary>
+    public enum LayoutEnum
+    {
+        OneColumn,
+        TwoColumn
+    }
+}

@@ -1,0 +1,104 @@
+using System.Threading.Tasks;
+using Serilog;
+using StaffApp.Core.Helpers;
+using StaffApp.Core.Messaging;
+using Unity;
+using Xamarin.Forms;
+using System.Collections.Generic;
+
+namespace StaffApp.Core.Store
+{
+    /// <summary>
+    /// Resolves stores from the Unity container and clears stored data.
+    /// </summary>
+    public class StorageFactory : IStorageFactory
+    {
+        private IUnityContainer _container;
+        public StorageFactory(IUnityContainer container)
+        {
+            _container = container;
+        }
+
+        public void DeleteItemStore<TEntity>()
+        {
+            GetItemStore<TEntity>(false).Delete();
+        }
+
+        public void DeleteListStore<TEntity>()
+        {
+            GetListStore<TEntity>(false).Delete();
+        }
+
+        /// <summary>
+        /// The returned task is already completed while the app state reset still runs in the load
+        /// callback, so awaiting it does not wait for that reset.
+        /// </summary>
+        public Task ResetAllStores()
+        {
+            var appLog = _container.Resolve<IAppLog>();
+            appLog.SendAppState("ResetAllStores");
+
+            // Local files are removed before the app state is loaded, so the load reads whatever
+            // the cached store still holds or gets an empty result.
+            StoreFileHandler.RemoveAllLocalFiles();
+
+            appLog.SendAppState("AfterResetAllStores");
+
+            //reset app state
+            var appStateStore = GetItemStore<AppState>(true);
+            // The cached store is used so that the reset login state is what the rest of the app
+            // reads.
+            appStateStore.Load((appState) =>
+            {
+                // This callback dereferences appState directly, so a null state from a failed load
+                // throws here.
+                appState.LastKnownLoginState.AuthenticationToken = "";
+                appState.LastKnownLoginState.HasInitialConfig = false;
+                appState.LastKnownLoginState.HasInitialGlobalConfig = false;
+                appState.LastKnownLoginState.HasInitialFeedbackItems = false;
+                appState.LastKnownLoginState.HasProfilePicture = false;
+				appState.LastKnownLoginState.Token = new TokenInfo();
+                appState.LastKnownLoginState.MustRefreshLocalizations = true;
+
+                appStateStore.SaveChangesAsync(appState);
+                // Subscribers on "AppState" receive the reset state at the same time as the save
+                // begins.
+                MessagingCenter.Send(new AppStateMessage { State = appState }, "AppState");
+            });
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Returns a fresh store from the container when cached is false, and the cached one
+        /// otherwise.
+        /// </summary>
+        public IStore<TEntity> GetItemStore<TEntity>(bool cached = false)
+        {
+            if (!cached)
+            {
+                var store = _container.Resolve<IStore<TEntity>>();
+                return store;
+            }
+            else
+            {
+                var cache = _container.Resolve<ICachedStore<TEntity>>();
+                return cache;
+            }
+        }
+
+        public IStore<List<TEntity>> GetListStore<TEntity>(bool cached = false)
+        {
+            if (!cached)
+            {
+                var store = _container.Resolve<IStore<List<TEntity>>>();
+                return store;
+            }
+            else
+            {
+                var cache = _container.Resolve<ICachedStore<List<TEntity>>>();
+                return cache;
+            }
+        }
+    }
+}

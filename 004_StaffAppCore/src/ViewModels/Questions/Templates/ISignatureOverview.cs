@@ -1,0 +1,10 @@
+namespace StaffApp.Core.ViewModels.Questions.Templates
+{
+    public interface ISignatureOverview
+    {
+        /// <summary>
+        /// Takes the signature in string form.
+        /// </summary>
+        void SetValue(string signature);
+    }
+}

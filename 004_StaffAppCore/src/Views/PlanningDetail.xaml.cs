@@ -1,0 +1,19 @@
+using StaffApp.Core.Constants;
+using StaffApp.Core.Enums;
+using StaffApp.Core.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace StaffApp.Core.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PlanningDetail :  ContentView
+    {
+        public PlanningDetail()
+        {
+            // Builds the three buttons; their bindings read state from bottomButtonBar's
+            // BindingContext, not this view's.
+            InitializeComponent();
+        }
+    }
+}

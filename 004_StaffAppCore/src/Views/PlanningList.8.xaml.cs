@@ -1,0 +1,91 @@
+using Xamarin.Forms;
+
+namespace StaffApp.Core.Views
+{
+	public partial class PlanningList : ContentView
+	{
+		private sealed partial class bk
+		{
+			/// <summary>
+			/// Builds one row: caption, separator, elapsed time and the resume button, laid out
+			/// horizontally at a fixed 60 height.
+			/// </summary>
+			internal object LoadDataTemplate()
+			{
+				var dayRegistrationBar = FindDayRegistrationBar();
+
+				var stackLayout = new StackLayout
+				{
+					Orientation = StackOrientation.Horizontal,
+					Padding = new Thickness(0.0),
+					Spacing = 0.0,
+					HeightRequest = 60.0
+				};
+
+				var label = new Label();
+				label.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				// Empty fixed-width label acts as an 18-unit left indent.
+				label.WidthRequest = 18.0;
+				stackLayout.Children.Add(label);
+
+				var label2 = new Label();
+				label2.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				// Bindings use the found bar as source, so texts and commands come from the bar's
+				// context, not the row's item. A null source leaves them to the row's context.
+				label2.SetBinding(Label.TextProperty, new Binding("BindingContext.Localizations[Planning_Elapsed_Time]", source: dayRegistrationBar));
+				label2.FontAttributes = FontAttributes.Bold;
+				stackLayout.Children.Add(label2);
+
+				var label3 = new Label();
+				label3.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				label3.Text = ": ";
+				label3.FontAttributes = FontAttributes.Bold;
+				stackLayout.Children.Add(label3);
+
+				var label4 = new Label();
+				label4.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				label4.SetBinding(Label.TextProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.TimeManager.FormattedElapsedTime", source: dayRegistrationBar));
+				// Elapsed time takes the remaining width, pushing the 85-wide button to the right
+				// edge.
+				label4.HorizontalOptions = LayoutOptions.FillAndExpand;
+				stackLayout.Children.Add(label4);
+
+				var button = new Button();
+				button.SetDynamicResource(VisualElement.StyleProperty, "ActionButtonStyle");
+				button.SetBinding(Button.TextProperty, new Binding("BindingContext.Localizations[Planning_Restart_Button]", source: dayRegistrationBar));
+				button.BackgroundColor = new Color(0.0, 0.5882353186607361, 0.5333333611488342, 1.0);
+				button.SetBinding(Button.CommandProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.ResumeRegistrationCommand", source: dayRegistrationBar));
+				button.WidthRequest = 85.0;
+				stackLayout.Children.Add(button);
+
+				return stackLayout;
+			}
+
+			/// <summary>
+			/// Searches the ancestor elements in order and returns the first "dayRegistrationBar"
+			/// name match; null when no ancestors are known or none resolves the name.
+			/// </summary>
+			private object FindDayRegistrationBar()
+			{
+				if (parentValues == null)
+				{
+					return null;
+				}
+
+				foreach (var parent in parentValues)
+				{
+					if (parent is Element element)
+					{
+						var found = element.FindByName<object>("dayRegistrationBar");
+						if (found != null)
+						{
+							return found;
+						}
+					}
+				}
+
+				return null;
+			}
+		}
+	}
+}
