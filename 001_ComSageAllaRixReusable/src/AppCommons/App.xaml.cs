@@ -2,19 +2,13 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
-using Com.Sage.AllaRix.Reusable.NORTAFENRestModels;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.Logging;
-using Com.Sage.AllaRix.Reusable.LogicLayer;
-using Com.Sage.AllaRix.Reusable.ProgressRestModels.ErrorHandling;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Com.Sage.AllaRix.Reusable.SessionManagement.Sessionhandler;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
-using AllaRix.Logic.LogicLayer;
-using AllaRix.Reusable.Logic.LogicLayer;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AllaRix.NORTAFENRestModels;
 using Timer = System.Timers.Timer;
 
 namespace Com.Sage.AllaRix.Reusable.AppCommons

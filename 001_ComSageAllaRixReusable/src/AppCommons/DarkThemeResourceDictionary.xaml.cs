@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Com.Sage.AllaRix.Reusable.LogicLayer;
 
 
 namespace Com.Sage.AllaRix.Reusable.AppCommons

@@ -19,7 +19,7 @@ namespace Com.Sage.AllaRix.Reusable.Converter
             if (!Enum.TryParse((string)reader.Value, out parsedValue))
             {
                 // default:
-                return WebContentType.typeUnknown;
+                return WebContentType.unknown;
             }
             return parsedValue;
         }

@@ -10,7 +10,7 @@ namespace Com.Sage.AllaRix.Reusable.ExtensionMethods
         /// (Needed especially for unit and component tests)
         /// </summary>
         /// <param name="asyncFunctionToExecute">An  Async function like AsyncFunction().</param>
-        public static void ExecuteSync(Action asyncFunctionToExecute)
+        public static void ExecuteSync(this Action asyncFunctionToExecute)
         {
             var task = new Task(asyncFunctionToExecute);
             task.Start();

@@ -14,7 +14,6 @@ using Com.Sage.AllaRix.Reusable.SessionManagement.Models;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Flurl.Http;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
