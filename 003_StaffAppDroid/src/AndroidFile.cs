@@ -6,6 +6,9 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Com.Sage.AllaRix.Reusable.FileHandling;
+using StaffApp.Droid;
+using Xamarin.Forms;
+[assembly: Dependency(typeof(AndroidFile))]
 
 namespace StaffApp.Droid
 {

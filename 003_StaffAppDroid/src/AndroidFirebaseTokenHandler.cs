@@ -1,4 +1,7 @@
 using Com.Sage.AllaRix.Reusable.SessionManagement.Sessionhandler;
+using StaffApp.Droid;
+using Xamarin.Forms;
+[assembly: Dependency(typeof(AndroidFirebaseTokenHandler))]
 
 namespace StaffApp.Droid
 {

@@ -1,6 +1,9 @@
 using Android.App;
 using Android.Widget;
 using StaffApp.UIElements;
+using StaffApp.Droid;
+using Xamarin.Forms;
+[assembly: Dependency(typeof(AndroidToast))]
 
 namespace StaffApp.Droid
 {

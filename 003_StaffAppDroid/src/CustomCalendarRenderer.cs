@@ -3,6 +3,9 @@ using Java.Util;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.InputRenderer.Android;
 using Xamarin.Forms.Platform.Android;
+using StaffApp.Droid;
+using Xamarin.Forms;
+[assembly: ExportRenderer(typeof(RadCalendar), typeof(CustomCalendarRenderer))]
 
 namespace StaffApp.Droid
 {

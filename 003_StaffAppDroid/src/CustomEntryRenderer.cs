@@ -6,6 +6,8 @@ using Android.Views;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using StaffApp.Droid;
+[assembly: ExportRenderer(typeof(AutoTranslationEntry), typeof(CustomEntryRenderer))]
 
 namespace StaffApp.Droid
 {

@@ -1,6 +1,8 @@
 using Android.OS;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Xamarin.Forms;
+using StaffApp.Droid;
+[assembly: Dependency(typeof(FirebaseLogger))]
 
 namespace StaffApp.Droid
 {

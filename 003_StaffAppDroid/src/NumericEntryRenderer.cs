@@ -2,6 +2,9 @@ using Android.Content;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using StaffApp.Droid;
+using StaffApp.UIElements;
+[assembly: ExportRenderer(typeof(NumericEntry), typeof(NumericEntryRenderer))]
 
 namespace StaffApp.Droid
 {
