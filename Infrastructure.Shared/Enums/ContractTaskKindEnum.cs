@@ -1,0 +1,9 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum ContractTaskKindEnum
+    {
+        Normal,
+        Planned,
+        Meeting
+    }
+}

@@ -1,0 +1,8 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum HrDocumentType
+    {
+        My,
+        Company
+    }
+}

@@ -1,0 +1,9 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum HrRequestApprovalState
+    {
+        RequestedByPerson,
+        Approved,
+        Refused
+    }
+}

@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum LanguageEnum
+    {
+        English,
+        Dutch,
+        French,
+        German
+    }
+}

@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum ListLayoutEnum
+    {
+        GroupByDate,
+        Detailed,
+        Medium,
+        Compact
+    }
+}

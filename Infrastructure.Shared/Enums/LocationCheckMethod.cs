@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum LocationCheckMethod
+    {
+        None,
+        NfcCheckRequired,
+        GpsCheckRequired,
+        NfcCheckRequiredThenGpsCheckRequiredIfNoNfcAvailable
+    }
+}

@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum LocationCheckRegistrationProblem
+    {
+        CantReachTag,
+        TagNotWorking,
+        ForgotToStop,
+        ProblemOccured
+    }
+}

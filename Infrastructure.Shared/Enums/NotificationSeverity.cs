@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum NotificationSeverity
+    {
+        Info,
+        Success,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum PaymentMethod
+    {
+        None,
+        Cash,
+        Card,
+        AfterwardsInCash
+    }
+}

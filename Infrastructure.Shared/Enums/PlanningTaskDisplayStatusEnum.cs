@@ -1,0 +1,6 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum PlanningTaskDisplayStatusEnum
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum ProductTypeEnum
+    {
+        FieldBee,
+        Optimate,
+        Beehive,
+        Employee
+    }
+}

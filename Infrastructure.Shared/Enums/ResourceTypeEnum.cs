@@ -1,0 +1,13 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum ResourceTypeEnum
+    {
+        Unspecified,
+        Person,
+        Employee,
+        Human,
+        Vehicle,
+        Material,
+        Planning
+    }
+}

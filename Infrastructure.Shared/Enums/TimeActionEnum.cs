@@ -1,0 +1,8 @@
+namespace Infrastructure.Shared.Enums
+{
+    public enum TimeActionEnum
+    {
+        Pause,
+        Resume
+    }
+}
