@@ -1,0 +1,96 @@
+// Part of the stand-in for the middleware: what the dashboard loads when it appears, and the
+// balances list.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace Middleware
+{
+    public static class BoardRoutes
+    {
+        public static void Map(WebApplication app, MiddlewareState state)
+        {
+            // The two header lines; a user the server has none for gets an error status, and the
+            // app then shows balances instead.
+            app.MapGet("data/additionalInfo", (HttpRequest r) => Wire.ForUser(state, r, null, user => user["headerLines"] is JsonObject lines
+                ? Wire.Json(Wire.Copy(lines))
+                : Wire.Text(StatusCodes.Status404NotFound, "Für den Benutzer sind keine Kopfzeilen definiert.")));
+
+            app.MapGet("data/balances", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(new JsonObject
+            {
+                ["Schema"] = (string)user["balanceSchema"] ?? "",
+                ["Salden"] = Wire.Copy(user["balances"]) ?? new JsonArray()
+            })));
+
+            app.MapGet("documents/lastPayslipMonthAndYear", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var last = List(user, "payslips").OrderBy(p => (int)p["year"] * 100 + (int)p["month"]).LastOrDefault();
+                return Wire.Json(new JsonObject
+                {
+                    ["month"] = (int?)last?["month"] ?? 0,
+                    ["year"] = (int?)last?["year"] ?? 0,
+                    ["isPwdRequired"] = (string)last?["pwd"] ?? "no"
+                });
+            }));
+
+            app.MapGet("time/TimeAttestPeriodInformation", (HttpRequest r) => Wire.ForUser(state, r, null,
+                user => Wire.Json(Wire.Copy(user["timeAttestPeriod"]) ?? new JsonObject { ["zng"] = false })));
+
+            // The arrive/leave info line from the user's last punch.
+            app.MapGet("time/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var last = List(user, "timeBookings").LastOrDefault();
+                var from = (string)last?["von"] ?? "";
+                var until = (string)last?["bis"] ?? "";
+                var day = last == null ? "" : DateTime.ParseExact((string)last["datum"], "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd.MM.yyyy");
+                var text = last == null ? "Noch keine Buchung vorhanden"
+                    : until.Length == 0 ? $"Gekommen am {day} um {from} Uhr" : $"Gegangen am {day} um {until} Uhr";
+                return Wire.Json(new JsonObject { ["Text"] = text, ["Von"] = from, ["Bis"] = until });
+            }));
+
+            app.MapGet("time/reasonsArrive", (HttpRequest r) => Wire.ForUser(state, r, null,
+                user => Wire.Json(new JsonObject { ["data"] = Wire.Copy(state.Seed["reasonsArrive"]) ?? new JsonArray() })));
+            app.MapGet("time/reasonsLeave", (HttpRequest r) => Wire.ForUser(state, r, null,
+                user => Wire.Json(new JsonObject { ["data"] = Wire.Copy(state.Seed["reasonsLeave"]) ?? new JsonArray() })));
+
+            // The last activity recording; one without an end can be stopped.
+            app.MapGet("activityRecording/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var answer = Wire.Copy(List(user, "activityBookings").LastOrDefault()) as JsonObject
+                    ?? new JsonObject { ["datum"] = "", ["von"] = "", ["bis"] = "" };
+                answer["status"] = "ok";
+                answer["abschluss_moeglich"] = (string)answer["von"] != "" && (string)answer["bis"] == "" ? "yes" : "no";
+                return Wire.Json(answer);
+            }));
+
+            // Back-office receipts (typ Spesen or Reise), open ones only when asked with status.
+            app.MapGet("expense/ExpenseList", (HttpRequest r) => Wire.ForUser(state, r, null, user => Receipts(user, "Spesen", Wire.Query(r, "status"))));
+            app.MapGet("travel/TravelList", (HttpRequest r) => Wire.ForUser(state, r, null, user => Receipts(user, "Reise", Wire.Query(r, "status"))));
+
+            // The user's drafts, a JSON array.
+            app.MapGet("expense/Expenses", (HttpRequest r) => Wire.ForUser(state, r, null, user => Drafts(user, "expense")));
+            app.MapGet("travel/Travels", (HttpRequest r) => Wire.ForUser(state, r, null, user => Drafts(user, "travel")));
+        }
+
+        public static JsonObject[] List(JsonObject user, string name)
+        {
+            return (user[name] as JsonArray ?? new JsonArray()).Select(n => n.AsObject()).ToArray();
+        }
+
+        private static IResult Receipts(JsonObject user, string type, string status)
+        {
+            var receipts = List(user, "receipts").Where(b => (string)b["typ"] == type && (string.IsNullOrEmpty(status) || (string)b["rstatus"] == status));
+            return Wire.Json(new JsonObject { ["Belege"] = new JsonArray(receipts.Select(Wire.Copy).ToArray()) });
+        }
+
+        private static IResult Drafts(JsonObject user, string type)
+        {
+            var drafts = List(user, "drafts").Where(d => (string)d["type"] == type)
+                .Select(d => (JsonNode)new JsonObject { ["user"] = (string)user["email"], ["id"] = (string)d["id"], ["item"] = Wire.Copy(d["item"]) });
+            return Wire.Json(new JsonArray(drafts.ToArray()));
+        }
+    }
+}
