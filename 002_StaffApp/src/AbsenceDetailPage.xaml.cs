@@ -5,6 +5,7 @@ using Com.Sage.AllaRix.Reusable.BusinessObjects;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
+using AppCommons = Com.Sage.AllaRix.Reusable.AppCommons;
 
 namespace StaffApp
 {

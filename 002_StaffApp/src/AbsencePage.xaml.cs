@@ -36,9 +36,32 @@ namespace StaffApp
         private Com.Sage.AllaRix.Reusable.XamarinExtentions.AutoTranslationLabel toRequiredTimeLabel;
         private Com.Sage.AllaRix.Reusable.XamarinExtentions.AutoTranslationLabel timeInfoLabel;
         private SingleCheckboxElement noSubstitutionCheckBox;
-        private readonly Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker fromDatePicker;
-        private readonly Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker toDatePicker;
+        private readonly Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker fromDatePicker = new Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker { Date = DateTime.Today };
+        private readonly Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker toDatePicker = new Com.Sage.AllaRix.Reusable.XamarinExtentions.MDDatePicker { Date = DateTime.Today };
         private Employee chosenSubstitution;
+
+        /// <summary>
+        /// The date pickers go above the absence type; changing a date or the type updates the
+        /// time inputs. The absence types and the substitutes are loaded at once.
+        /// </summary>
+        public AbsencePage()
+        {
+            InitializeComponent();
+            Title = Language.GetTextById(51, "Abwesenheitsantrag");
+            fromDatePicker.Label.Text = "Beginn";
+            fromDatePicker.Label.TextId = 77;
+            toDatePicker.Label.Text = "Ende";
+            toDatePicker.Label.TextId = 78;
+            UpperDataContainer.Children.Add(fromDatePicker);
+            UpperDataContainer.Children.Add(toDatePicker);
+            fromDatePicker.InternalDatePicker.DateSelected += OnFromDateChangedSetToDateMinDate;
+            fromDatePicker.InternalDatePicker.DateSelected += UpdateTimeVisibility;
+            toDatePicker.InternalDatePicker.DateSelected += UpdateTimeVisibility;
+            AbsenceTypePicker.SelectedIndexChanged += SelectedIndexChanged;
+            Remark.TextChanged += OnTextChanged;
+            SessionStart();
+            GetSubstitutions();
+        }
 
         void SelectedIndexChanged(object sender, EventArgs e)
         {

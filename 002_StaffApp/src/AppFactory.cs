@@ -14,12 +14,11 @@ namespace StaffApp
         /// <returns>The application.</returns>
         public static App GetApp()
             => new App(
-                AppType.App,
+                AppType.EMPLOYEE,
                 () => new Board(),
                 new Version(2,11,4),
                 new Version(2018, 12, 2),
-                new Version(10, 2, 0),
-                Languages.GERMAN
+                new Version(10, 2, 0)
                 );
     }
 }

@@ -30,7 +30,7 @@ namespace StaffApp
 
             // Logged once per construction of the board, not each time the menu is opened or an
             // item is picked.
-            Logger.LogToFirebase(FirebaseEvent.Pageview, new Dictionary<string, string>() { { "pagename", "board" } });
+            Logger.LogToFirebase(FirebaseEvent.Page_Opened, new Dictionary<string, string>() { { "pagename", "board" } });
         }
 
         private void ListViewItemSelected(object sender, SelectedItemChangedEventArgs e)

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Com.Sage.AllaRix.Reusable.BiometricAuthentication;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -10,7 +9,7 @@ using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
-using Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
+using static Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Plugin.Media.Abstractions;
 using StaffApp.ActivityRecording;
@@ -22,7 +21,6 @@ using StaffApp.Models.PaySlip;
 using StaffApp.Models.Refund;
 using StaffApp.Payslip;
 using StaffApp.TimeBooking.Controller;
-using StaffApp.TimeBooking.Handler;
 using StaffApp.TimeBooking.Model;
 using StaffApp.UIElements;
 using Xamarin.Forms;
@@ -33,7 +31,6 @@ using System.Collections.Generic;
 using ZXing.Net.Mobile.Forms;
 using StaffApp.Models.Travel;
 using Plugin.Permissions.Abstractions;
-using StaffApp.Media;
 using StaffApp.Models.Time;
 
 namespace StaffApp
@@ -275,10 +272,10 @@ namespace StaffApp
 			// Only users with the activity-recording right and a recording in progress are told
 			// about it; the stop request is sent straight away and does not wait for the message
 			// to be confirmed.
-			if (SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.ActivityRecording) && activityRecording.State is ActivityRecordingStarted)
+			if (SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.activity_recording) && activityRecording.State is ActivityRecordingStarted)
 			{
 				MessageDisplay.DisplayMessageIfNoOtherMessageIsShowing(this, new Message() { Text = "Ihre Leistungserfassung wird beendet.", TextId = 350, Title = "Hinweis", TitleId = 349, ConfirmText = "OK", ConfirmTextId = 24 }, () => { });
-				activityRecording.SendStop();
+				activityRecording.SendStop(null);
 			}
 		}
 
@@ -499,7 +496,7 @@ namespace StaffApp
 		protected override void OnAppearing()
 		{
 			Logger.Info("OnAppearing");
-			if (SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.PaySlip))
+			if (SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.pay))
 			{
 				// The providers are built again on every appearance, so a change in rights or
 				// settings since the last visit is picked up.

@@ -13,7 +13,6 @@ using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Com.Sage.AllaRix.Reusable.SessionManagement.Models;
-using Com.Sage.AllaRix.Reusable.SessionManagement.Models.SettingsModels;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using StaffApp.DataObjects;
 using StaffApp.Models;
@@ -502,9 +501,9 @@ namespace StaffApp
         {
             // Add status bar to cart only if Refund module is allowed, and certain dependencies are set
             if (SessionHandling.Instance?.LoggedOnUser != null &&
-                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.Refund) &&
+                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.travel) &&
                 (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.RefundHistory) ||
-                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.Expense)))
+                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.show_expense)))
             {
                 await AddRefundItems();
             }

@@ -5,8 +5,7 @@ using Com.Sage.AllaRix.Reusable.HttpServiceClient;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
-using Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
-using Com.Sage.AllaRix.Reusable.SystemHandler;
+using static Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using StaffApp.ActivityRecording;
 using StaffApp.Constants;
@@ -51,7 +50,7 @@ namespace StaffApp
         public BoardDetail()
         {
             // Keeps iOS content out of the notch and home-indicator areas.
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             // The lambda reads activityRecording only when executed, so it can be created before
             // the readonly field is assigned further down.
             ActivityRecordingStartStopCommand = new Command(
@@ -102,7 +101,7 @@ namespace StaffApp
         /// </summary>
         private void UpdateTexts()
         {
-            NavigationPage.SetBackButtonTitle(this, Language.GetTextById(71, "Zurück"));
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, Language.GetTextById(71, "Zurück"));
             // The fallback is empty, so the page title changes only when a translation exists and
             // otherwise keeps its current value.
             var title = Language.GetTextById(7, "");
@@ -126,7 +125,7 @@ namespace StaffApp
 
                 // Expense entries need both the Expense and the Refund right, and so do travel
                 // entries below.
-                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Expense) && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Refund))
+                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.show_expense) && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.travel))
                 {
                     AddToInternalActionSheetConfig(Language.GetTextById(50, "Spesenbeleg"), () =>
                     {
@@ -147,7 +146,7 @@ namespace StaffApp
                     CreateButton.IsVisible = true;
                 }
 
-                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Travel) && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Refund))
+                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.travel) && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.travel))
                 {
                     AddToInternalActionSheetConfig(Language.GetTextById(54, "Reise"), () =>
                     {
@@ -163,7 +162,7 @@ namespace StaffApp
                     CreateButton.IsVisible = true;
                 }
 
-                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Absence))
+                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.absence))
                 {
                     AddToInternalActionSheetConfig(Language.GetTextById(51, "Abwesenheitsantrag"), () =>
                     {
@@ -174,7 +173,7 @@ namespace StaffApp
                     CreateButton.IsVisible = true;
                 }
 
-                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Sick))
+                if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.illness))
                 {
                     AddToInternalActionSheetConfig(Language.GetTextById(52, "Krankbuchung"), () =>
                     {
@@ -350,10 +349,10 @@ namespace StaffApp
                 // Travel rights are read up front, but travels load only after expenses have
                 // finished.
                 var shouldLoadTravels = SessionHandling.Instance?.LoggedOnUser != null &&
-                                        SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Travel);
+                                        SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.travel);
 
                 if (SessionHandling.Instance?.LoggedOnUser != null &&
-                    SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.Expense))
+                    SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.show_expense))
                 {
 
                     // LoadOpenRefunds adds unlocked entries straight into refundItems. Locked

@@ -9,7 +9,6 @@ using Com.Sage.AllaRix.Reusable.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Com.Sage.AllaRix.Reusable.Interfaces;
-using Com.Sage.AllaRix.Reusable.GenericPages;
 
 namespace StaffApp
 {
@@ -50,14 +49,14 @@ namespace StaffApp
 
                 if (SessionHandling.Instance?.LoggedOnUser != null)
                 {
-                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.Absences))
+                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.absence))
                     {
                         // Title is the German fallback text; TitleId is the key the
                         // AutoTranslationLabel uses to show the localized text.
                         MenuItems.Add(new BoardMenuItem { Id = MENU_ID_ABSENCES, PictureFile = App.AbsenceImage, Title = "Geplante Abwesenheiten", TitleId = 60 });
                     }
 
-                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.Payslips))
+                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.pay))
                     {
                         MenuItems.Add(new BoardMenuItem { Id = MENU_ID_PAYSLIPS, PictureFile = App.MoneyBagImage, Title = "Meine Nettozettel", TitleId = 72 });
                     }
@@ -65,11 +64,11 @@ namespace StaffApp
                     // Shown only when the user holds travel-expense rights and at least one of the
                     // sick-note, voluntary, marginal or conflict-of-interest rights;
                     // travel-expense rights alone are not enough.
-                    if ((SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.SickNotes) ||
+                    if ((SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.illness) ||
                         SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.VoluntaryEmployee) ||
                         SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.MarginalEmployee) ||
                         SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.ConflictOfInterest)) &&
-                        SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.TravelExpenses))
+                        SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.travel))
                     {
                         MenuItems.Add(new BoardMenuItem { Id = MENU_ID_TRAVEL_EXPENSES, PictureFile = App.RefundImage, Title = "Meine Reisen/Spesenbelege", TitleId = 229 });
                     }
@@ -79,7 +78,7 @@ namespace StaffApp
                         MenuItems.Add(new BoardMenuItem { Id = MENU_ID_BALANCES, PictureFile = App.BalancesImage, Title = "Meine Salden", TitleId = 332 });
                     }
 
-                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.Calendar))
+                    if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.my_times))
                     {
                         MenuItems.Add(new BoardMenuItem { Id = MENU_ID_CALENDAR, PictureFile = App.CalendarImage, Title = "Kalender", TitleId = 306 });
                     }

@@ -32,7 +32,7 @@ namespace StaffApp
 	public partial class CertificateArchivePage : RefreshingPage
 	{
 		private CertificateProvider certificateProvider;
-		public NavigationPage NavigationPage;
+		public Xamarin.Forms.NavigationPage NavigationPage;
 		public StandardListView StandardListView {get; set;}
 
 		private readonly LoadingOverlay loadingOverlay = new LoadingOverlay("");
@@ -70,7 +70,7 @@ namespace StaffApp
             // raises this event again with a null item, which the check skips.
             if (item != null)
             {
-                ((ListView)sender).SelectedItem = null;
+                ((Xamarin.Forms.ListView)sender).SelectedItem = null;
 				// only the mandatory parameters need to be set in this dto
 	            var certificateParam = new CertificateParameterModel()
 	            {
@@ -102,7 +102,7 @@ namespace StaffApp
             {
 	            // Below the required middleware version the page removes itself, but only when its
 	            // parent is a NavigationPage; otherwise it stays open with no data loaded.
-	            var navPage = Parent as NavigationPage;
+	            var navPage = Parent as Xamarin.Forms.NavigationPage;
 	            if (navPage != null)
 	            {
 		            this.NavigationPage = navPage;

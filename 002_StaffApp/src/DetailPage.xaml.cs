@@ -7,6 +7,7 @@ using Com.Sage.AllaRix.Reusable.BusinessObjects;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Xamarin.Forms;
+using AppCommons = Com.Sage.AllaRix.Reusable.AppCommons;
 
 // ReSharper disable HeuristicUnreachableCode
 #pragma warning disable 162
@@ -33,7 +34,7 @@ namespace StaffApp
         public StandardListView StandardListView { get; set; }
         public ListItemSelectedDelegate ListItemSelected;
         private List<Tuple<string, string>> redValueTexts;
-        private readonly BoxView separatorLine = new BoxView { BackgroundColor = AppCommons.App.SeparatorLine };
+        private readonly BoxView separatorLine = new BoxView { BackgroundColor = AppCommons.App.Divider };
 
         #region Page lifecycle
 

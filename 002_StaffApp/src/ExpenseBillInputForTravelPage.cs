@@ -8,7 +8,6 @@ using System.Net;
 using StaffApp.Models;
 using StaffApp.Models.Expense;
 using StaffApp.UIElements;
-using StaffApp.ViewModel;
 using StaffApp.Exceptions;
 
 using Com.Sage.AllaRix.Reusable;
@@ -19,7 +18,6 @@ using Com.Sage.AllaRix.Reusable.HttpServiceClient;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
-using Com.Sage.AllaRix.Reusable.ViewModelFramework;
 
 using Flurl;
 using StaffApp.DataObjects;

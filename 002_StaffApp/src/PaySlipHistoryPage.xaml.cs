@@ -31,7 +31,7 @@ namespace StaffApp
         /// parent page; the one built in the constructor carries only the URL.
         /// </summary>
         private PaySlipProvider paySlipProvider;
-        public NavigationPage NavigationPage;
+        public Xamarin.Forms.NavigationPage NavigationPage;
         public StandardListView StandardListView { get; set; }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace StaffApp
             // fires on a change.
             if (e.SelectedItem is PaySlip item)
             {
-                ((ListView)sender).SelectedItem = null;
+                ((Xamarin.Forms.ListView)sender).SelectedItem = null;
                 PaySlipHistoryParameterModel parameter = FillItemParameter(item);
 
                 // The server flag is compared as the exact string "yes", so any other value,
@@ -145,7 +145,7 @@ namespace StaffApp
             {
                 // When incompatible, the page only leaves if it sits directly in a NavigationPage;
                 // otherwise it stays open without data.
-                if (Parent is NavigationPage navPage)
+                if (Parent is Xamarin.Forms.NavigationPage navPage)
                 {
                     NavigationPage = navPage;
                     navPage.PopAsync();

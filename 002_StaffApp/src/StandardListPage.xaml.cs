@@ -12,6 +12,7 @@ using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Flurl.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using AppCommons = Com.Sage.AllaRix.Reusable.AppCommons;
 
 namespace StaffApp
 {
@@ -19,7 +20,7 @@ namespace StaffApp
     public partial class StandardListPage : RefreshingPage
 	{
         private List<AutoTranslationButton> buttons;
-        private readonly BoxView separatorLine;
+        private readonly BoxView separatorLine = new BoxView { BackgroundColor = AppCommons.App.Divider };
 
         public StandardListView StandardListView { get; set; }
 

@@ -89,7 +89,7 @@ namespace StaffApp
                         // is added only when the middleware is at least 2.4.0 and the user also
                         // has a travel right. Users without any expense right load only the travel
                         // list.
-                        if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.Expense) ||
+                        if (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.show_expense) ||
                             SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.SabreExpense))
                         {
                             var (responseModel, responseStatus) = await MiddlewareRequest.GetFromMiddleware<ExpenseListResponseModel>("expense/ExpenseList", pars);
@@ -99,7 +99,7 @@ namespace StaffApp
                                 receivedLists.AddRange(responseModel.Receipts);
 
                                 if (MiddlewareRequest.CheckIfMiddlewareVersionIsAtLeast(new Version(2, 4, 0)) &&
-                                    (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.Travel) ||
+                                    (SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.travel) ||
                                      SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Com.Sage.AllaRix.Reusable.SessionManagement.Models.User.Rights.SabreTravel)))
                                 {
                                     // The expense receipts already in receivedLists are kept, and

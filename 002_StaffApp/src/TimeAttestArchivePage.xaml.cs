@@ -131,7 +131,7 @@ namespace StaffApp
                         Title = Language.GetTextById(384, "Periode") + ": " + i.Periode,
                         InfoToTheRight = Language.GetTextById(385, "Version") + ": " + i.Version,
                         DocumentNumber = i.DocumentNr,
-                        DocumentType = "pdf" == i.DocumentType ? WebContentType.pdf : WebContentType.inlineimage
+                        DocumentType = "pdf" == i.DocumentType ? WebContentType.pdf : WebContentType.png
                     };
                     archiveEntries.Add(archiveElement);
                 }

@@ -1,7 +1,5 @@
 using System;
 using Com.Sage.AllaRix.Reusable.AppCommons;
-using Com.Sage.AllaRix.Reusable.APIModels;
-using Com.Sage.AllaRix.Reusable.CommonAppModels;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.Logging;

@@ -4,6 +4,11 @@ namespace Com.Sage.AllaRix.Reusable.Exceptions
 
     public class XHRErrorException : Exception
     {
+        public enum ErrorCodes
+        {
+            PasswortExpired
+        }
+
         public string XHRError;
         public int ErrorCode;
         public string Error;

@@ -11,7 +11,23 @@ namespace Com.Sage.AllaRix.Reusable.Localization
 {
     public static class Language
     {
+        /// <summary>
+        /// Text ids by name; each name ends in the German text it stands for.
+        /// </summary>
+        public enum CodeID
+        {
+            p21_24_OK = 24,
+            p21_51_Verbindungsfehler = 31,
+            p21_d07_ServerkannminMinutenerreichba = 32,
+            p6_d06_ZeitbuchungvomX = 443,
+            p6_d06_ZeitbuchungvomX_Parameter_Datum = 1
+        }
+
         public static EventHandler Loaded;
+
+        public static string p21_24_OK => GetTextById((int)CodeID.p21_24_OK, "OK");
+
+        public static string p21_51_Verbindungsfehler => GetTextById((int)CodeID.p21_51_Verbindungsfehler, "Verbindungsfehler");
 
         public static bool IsGerman
         {

@@ -27,5 +27,10 @@ namespace Com.Sage.AllaRix.Reusable.XamarinExtentions
             get => (DateTime?)GetValue(NullableDateProperty);
             set => SetValue(NullableDateProperty, value);
         }
+
+        /// <summary>
+        /// The text shown while NullableDate is null.
+        /// </summary>
+        public string NullDateString { get; set; }
     }
 }

@@ -8,7 +8,6 @@ using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Com.Sage.AllaRix.Reusable.SessionManagement.Models;
 using Com.Sage.AllaRix.Reusable.Communication;
-using Com.Sage.AllaRix.Reusable.Navigation;
 using Com.Sage.AllaRix.Reusable.Exceptions;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using StaffApp.Models;
@@ -87,7 +86,7 @@ namespace StaffApp.ActivityRecording
         public async Task FetchLastBooking()
         {
             if (SessionHandling.Instance?.LoggedOnUser != null &&
-                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.ACTIVITY_RECORDING))
+                SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(User.Rights.activity_recording))
             {
                 try
                 {
@@ -345,7 +344,7 @@ namespace StaffApp.ActivityRecording
                             ConfirmTextId = 24,
                         })
                     );
-                    SessionHandling.Instance.LogOutAndReturnToLogin(info: true);
+                    SessionHandling.Instance.LogOutAndReturnToLogin(true);
                     return;
                 }
 
@@ -460,7 +459,7 @@ namespace StaffApp.ActivityRecording
 
             if (ex is XHRErrorException e && e.ErrorCode != 999)
             {
-                callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(info: true);
+                callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }
 
             // Own "Failed Middleware" exceptions and Flurl HTTP errors get the generic

@@ -5,7 +5,6 @@ using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
-using Com.Sage.AllaRix.Reusable.View;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using StaffApp.Models;
 using StaffApp.Models.ActivityRecording;
@@ -98,7 +97,7 @@ namespace StaffApp.ActivityRecording
 
 			    foreach (var field in model.Fields)
 			    {
-				    var element = DisplayElementFactory.GetDisplayElement(field, toggle: true, disabled: readOnly);
+				    var element = DisplayElementFactory.GetDisplayElement(field, true, readOnly);
 
 				    // Values held in DataArray are applied first and are then overwritten by the
 				    // last booking when one is given.

@@ -38,7 +38,7 @@ namespace StaffApp.Certificate
 
                 if (responseStatus == HttpStatusCode.OK)
                 {
-                    ProcessDocumentResponse(responseModel, WebContentType.PDF);
+                    ProcessDocumentResponse(responseModel, WebContentType.pdf);
                 }
                 else
                 {

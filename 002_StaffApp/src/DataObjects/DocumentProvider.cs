@@ -59,7 +59,7 @@ namespace StaffApp.DataObjects
                 // Any status other than OK ends silently: no page is pushed and ErrorAction is not
                 // called.
                 if (responseStatus == HttpStatusCode.OK)
-                    ProcessDocumentResponse(responseModel, WebContentType.Pdf);
+                    ProcessDocumentResponse(responseModel, WebContentType.pdf);
             }
             catch (Exception ex)
             {
@@ -132,7 +132,7 @@ namespace StaffApp.DataObjects
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     ContentPage webPage;
-                    if (contentType == WebContentType.Pdf)
+                    if (contentType == WebContentType.pdf)
                     {
                         webPage = new InternalViewerPage(filePath);
                     }
@@ -226,7 +226,7 @@ namespace StaffApp.DataObjects
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                var webview = new WebPage(url, WebContentType.Html);
+                var webview = new WebPage(url, WebContentType.html);
 
                 webview.ToolbarItems.Add(new ToolbarItem("Share", "share_white.png", () =>
                 {

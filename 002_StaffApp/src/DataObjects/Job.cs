@@ -31,7 +31,7 @@ namespace StaffApp.DataObjects
             get
             {
                 // The creation date is converted first because text 431 takes it as parameter 1.
-                string dateString = JsonDateToDisplayDate(DateCreated);
+                string dateString = DateCreated.JsonDateToDisplayDate();
                 Language.UpdateParameterForTranslation(431, 1, dateString);
                 return Language.GetTextById(431, $"Erstellt am {dateString}");
             }

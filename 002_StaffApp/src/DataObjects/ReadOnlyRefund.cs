@@ -10,8 +10,6 @@ using Flurl.Http;
 using Newtonsoft.Json;
 using StaffApp.Models;
 using StaffApp.Models.Refund;
-using StaffApp.Navigation;
-using StaffApp.Rest;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using static Com.Sage.AllaRix.Reusable.ExtensionMethods.Extensions;

@@ -1,4 +1,3 @@
-using Com.Sage.AllaRix.Reusable.BusinessLogic;
 using Com.Sage.AllaRix.Reusable.BusinessObjects;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;

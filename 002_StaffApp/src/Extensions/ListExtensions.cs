@@ -6,13 +6,13 @@ using System.Linq;
 
 namespace StaffApp.Extensions
 {
-    public class ListExtensions
+    public static class ListExtensions
     {
         /// <summary>
         /// Two lists match when both are null or empty, or when they have equal length and each
         /// inner list matches the one at the same index.
         /// </summary>
-        public static bool Matches(List<List<DisplayfieldModel>> firstList, List<List<DisplayfieldModel>> secondList)
+        public static bool Matches(this List<List<DisplayfieldModel>> firstList, List<List<DisplayfieldModel>> secondList)
         {
             if (IsExactlyOneNotNullOrEmpty(firstList, secondList)) return false;
             else if (firstList == null || firstList.Count == 0) return true; //Other list is also empty because cant be null according to IsExactlyOneNotNullOrEmpty
@@ -31,7 +31,7 @@ namespace StaffApp.Extensions
         /// are ignored on both sides. For example, {A=1,B=2} matches {B=2,A=1}, but {A=1,B=2} does
         /// not match {A=1}.
         /// </summary>
-        public static bool Matches(List<DisplayfieldModel> firstList, List<DisplayfieldModel> secondList)
+        public static bool Matches(this List<DisplayfieldModel> firstList, List<DisplayfieldModel> secondList)
         {
             if (IsExactlyOneNotNullOrEmpty(firstList, secondList)) return false;
             else if (firstList == null || firstList.Count == 0) return true; //Other list is also empty because cant be null according to IsExactlyOneNotNullOrEmpty
@@ -71,7 +71,7 @@ namespace StaffApp.Extensions
         /// Same index-wise rule as Matches, but each inner pair is compared with the subset
         /// comparison.
         /// </summary>
-        public static bool MatchesBiggestSubSet(List<List<DisplayfieldModel>> firstList, List<List<DisplayfieldModel>> secondList)
+        public static bool MatchesBiggestSubSet(this List<List<DisplayfieldModel>> firstList, List<List<DisplayfieldModel>> secondList)
         {
             if (IsExactlyOneNotNullOrEmpty(firstList, secondList)) return false;
             else if (firstList == null || firstList.Count == 0) return true; //Other list is also empty because cant be null according to IsExactlyOneNotNullOrEmpty
@@ -89,7 +89,7 @@ namespace StaffApp.Extensions
         /// Compares only names present in both lists; extra names on either side are ignored. A
         /// null value and an empty value count as equal.
         /// </summary>
-        public static bool MatchesBiggestSubSet(List<DisplayfieldModel> firstList, List<DisplayfieldModel> secondList)
+        public static bool MatchesBiggestSubSet(this List<DisplayfieldModel> firstList, List<DisplayfieldModel> secondList)
         {
             if (IsExactlyOneNotNullOrEmpty(firstList, secondList)) return false;
             else if (firstList == null || firstList.Count == 0) return true; //Other list is also empty because cant be null according to IsExactlyOneNotNullOrEmpty

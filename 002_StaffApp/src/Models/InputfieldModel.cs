@@ -1,7 +1,6 @@
 using System;
 
 using Newtonsoft.Json;
-using StaffApp.Converter;
 
 namespace StaffApp.Models
 {

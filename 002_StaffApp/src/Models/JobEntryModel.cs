@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using StaffApp.Converter;
 
 namespace StaffApp.Models
 {

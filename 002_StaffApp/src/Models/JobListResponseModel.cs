@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using Newtonsoft.Json.Linq;
-using StaffApp.Converter;
 
 namespace StaffApp.Models
 {

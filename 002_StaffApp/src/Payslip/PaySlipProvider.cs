@@ -48,7 +48,7 @@ namespace StaffApp.Payslip
 					await MiddlewareRequest.GetBytesFromMiddleware(Url, parameter);
 				if (responseStatus == System.Net.HttpStatusCode.OK)
 				{
-					ProcessDocumentResponse(responseModel, WebContentType.Pdf);
+					ProcessDocumentResponse(responseModel, WebContentType.pdf);
 				}
 				else
 				{

@@ -10,7 +10,7 @@ namespace StaffApp.TimeBooking
 		public event Action<T> OnSuccess;
 		public event Action<Exception> OnException;
 		protected string endpoint;
-		private IHttpParameter UriParameters { get; set; }
+		private IHttpParameter UriParameters { get; set; } = new Com.Sage.AllaRix.Reusable.HttpServiceClient.Models.UriParameter();
 
 		public void SetParameter<TModel>(string key, string value) =>
 			((TModel) UriParameters).GetType().GetProperty(key).SetValue((TModel) UriParameters, value);

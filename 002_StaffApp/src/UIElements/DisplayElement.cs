@@ -9,7 +9,12 @@ namespace StaffApp.UIElements
 	/// </summary>
 	public abstract class DisplayElement : ContentView
 	{
-        protected readonly StackLayout bsy;
+        protected readonly StackLayout bsy = new StackLayout();
+        protected DisplayElement()
+        {
+            Content = bsy;
+        }
+
 		public bool HasTax;
         public double Tax;
 

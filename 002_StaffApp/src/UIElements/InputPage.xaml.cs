@@ -8,7 +8,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 using Com.Sage.AllaRix.Reusable.AppCommons;
-using Com.Sage.AllaRix.Reusable.Util;
 using Com.Sage.AllaRix.Reusable.Display;
 using StaffApp.Models.Expense;
 
@@ -192,7 +191,7 @@ namespace StaffApp.UIElements
 		public string DocNr { get; set; } = null;
 		public Action<InputPage> AuxAction1 { get; set; } = (page) =>
 		{
-			NavigationPage previousPage = page.Parent as NavigationPage;
+			Xamarin.Forms.NavigationPage previousPage = page.Parent as Xamarin.Forms.NavigationPage;
 			if (previousPage != null)
 			{
 				// The page is popped only when every shown list passes; otherwise the recorded

@@ -1,8 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using Com.Sage.AllaRix.Reusable.AppCommons;
-using Com.Sage.AllaRix.Reusable.HttpServiceClient.Communication;
-using Com.Sage.AllaRix.Reusable.InterfacingExtensions.Other;
 using Xamarin.Forms;
 
 namespace StaffApp.UIElements
@@ -131,9 +129,9 @@ namespace StaffApp.UIElements
             }
 
             // Order sets the visual stack: label, editor, then the required marker.
-            innerLayout.Children.Add(label);
-            innerLayout.Children.Add(editor);
-            innerLayout.Children.Add(requiredMarker);
+            bsy.Children.Add(label);
+            bsy.Children.Add(editor);
+            bsy.Children.Add(requiredMarker);
         }
     }
 }

@@ -1,6 +1,4 @@
 using Com.Sage.AllaRix.Reusable.AppCommons;
-using Com.Sage.AllaRix.Reusable.HttpServiceClient.Communication;
-using Com.Sage.AllaRix.Reusable.InterfacingExtensions.Other;
 using Xamarin.Forms;
 
 namespace StaffApp.UIElements

@@ -7,7 +7,6 @@ using Com.Sage.AllaRix.Reusable.Caching;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Exceptions;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
-using Com.Sage.AllaRix.Reusable.HttpServiceClient.Communication;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
@@ -25,6 +24,17 @@ namespace StaffApp.UIElements
         private string loadingValue;
         private bool isItemSourceFromCache;
         private readonly Picker picker;
+
+        /// <summary>
+        /// The label stands above the picker, which lists the pick list entries by their label.
+        /// </summary>
+        public PickerInputElement()
+        {
+            picker = new Picker { ItemDisplayBinding = new Binding(nameof(PickListEntry.Label)) };
+            picker.SelectedIndexChanged += OnIndexChanged;
+            bsy.Children.Add(label);
+            bsy.Children.Add(picker);
+        }
 
         private void SetLoading(bool value)
         {
@@ -340,14 +350,14 @@ namespace StaffApp.UIElements
                 {
                     // Guarded against adding the marker twice, since a layout child may appear
                     // only once.
-                    if (!innerLayout.Children.Contains(requiredMarker))
+                    if (!bsy.Children.Contains(requiredMarker))
                     {
-                        innerLayout.Children.Add(requiredMarker);
+                        bsy.Children.Add(requiredMarker);
                     }
                 }
                 else
                 {
-                    innerLayout.Children.Remove(requiredMarker);
+                    bsy.Children.Remove(requiredMarker);
                 }
             }
         }

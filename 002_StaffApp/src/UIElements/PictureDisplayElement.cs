@@ -61,6 +61,15 @@ namespace StaffApp.UIElements
 
         protected readonly Xamarin.Forms.Image image;
 
+        /// <summary>
+        /// The image shows the picture; it takes no room until one is set.
+        /// </summary>
+        public PictureDisplayElement()
+        {
+            image = new Xamarin.Forms.Image { HeightRequest = 0 };
+            bsy.Children.Add(image);
+        }
+
         public override string LabelText {
             get;
             set;

@@ -65,6 +65,21 @@ namespace StaffApp.UIElements
         protected readonly Xamarin.Forms.Image image;
         protected readonly Xamarin.Forms.Label requiredMarker;
 
+        /// <summary>
+        /// The button chooses or removes the photo, the image shows it, and the required marker
+        /// stands below.
+        /// </summary>
+        public PictureInputElement()
+        {
+            button = new Xamarin.Forms.Button { Text = Language.GetTextById(125, "Foto/Datei auswählen") };
+            button.Clicked += OpenChoosePhotoDialog;
+            image = new Xamarin.Forms.Image { HeightRequest = 0 };
+            requiredMarker = new Xamarin.Forms.Label { Text = Language.GetTextById(11, "Pflichtfeld"), IsVisible = false };
+            bsy.Children.Add(button);
+            bsy.Children.Add(image);
+            bsy.Children.Add(requiredMarker);
+        }
+
         public override string LabelText
         {
             get;

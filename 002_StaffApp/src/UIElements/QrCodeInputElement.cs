@@ -83,13 +83,13 @@ namespace StaffApp.UIElements
             };
             LabelText = Language.GetTextById(155, "QR Code scannen");
             button.Clicked += OpenQRScanner;
-            layout.Children.Add(button);
+            bsy.Children.Add(button);
             // The note is shown only while the current local date is before showUntil.
             if (DateTime.Now < showUntil)
             {
-                layout.Children.Add(note);
+                bsy.Children.Add(note);
             }
-            layout.Children.Add(requiredMarker);
+            bsy.Children.Add(requiredMarker);
             if (Device.RuntimePlatform == Device.Android)
             {
                 // The negative top margin is applied on Android only, pulling the marker up toward

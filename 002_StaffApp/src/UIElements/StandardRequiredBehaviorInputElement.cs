@@ -70,16 +70,16 @@ namespace StaffApp.UIElements
 				errorMarker.Text = ErrorText;
 				// Only one marker is in the layout at a time; the swap happens only when the other
 				// marker was actually present, so repeated calls add nothing twice.
-				if (contentLayout.Children.Remove(requiredMarker))
+				if (bsy.Children.Remove(requiredMarker))
 				{
-					contentLayout.Children.Add(errorMarker);
+					bsy.Children.Add(errorMarker);
 				}
 			}
 			else
 			{
-				if (contentLayout.Children.Remove(errorMarker))
+				if (bsy.Children.Remove(errorMarker))
 				{
-					contentLayout.Children.Add(requiredMarker);
+					bsy.Children.Add(requiredMarker);
 				}
 			}
 		}

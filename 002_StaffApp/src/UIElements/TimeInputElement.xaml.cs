@@ -137,7 +137,7 @@ namespace StaffApp.UIElements
                 }
             };
 
-            this.Children.Add(timePicker);
+            bsy.Children.Add(timePicker);
 
             // On Android the error marker is pulled up by 10, matching the offset the other
             // elements use.
@@ -190,14 +190,14 @@ namespace StaffApp.UIElements
                 // The error takes the helper's place: the helper is hidden while the marker is
                 // added below the picker.
                 errorMarker.Text = ErrorText;
-                this.Children.Add(this.errorMarker);
+                bsy.Children.Add(this.errorMarker);
                 timePicker.HelperText.IsVisible = false;
             }
             else
             {
                 // Clearing the error brings the helper text back as visible. If Required was
                 // switched off, this shows it again.
-                this.Children.Remove(this.errorMarker);
+                bsy.Children.Remove(this.errorMarker);
                 timePicker.HelperText.IsVisible = true;
             }
         }

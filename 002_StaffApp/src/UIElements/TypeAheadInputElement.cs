@@ -7,7 +7,6 @@ using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
-using Com.Sage.AllaRix.Reusable.Services;
 using dotMorten.Xamarin.Forms;
 using StaffApp.Models;
 using Xamarin.Forms;
@@ -366,6 +365,23 @@ namespace StaffApp.UIElements
 		}
 
 		private readonly AutoSuggestBox box;
+
+		/// <summary>
+		/// The label, the suggest box and the required marker stand one below the other; the box
+		/// reports typing, choosing, submitting and focus to this element.
+		/// </summary>
+		public TypeAheadInputElement()
+		{
+			box = new AutoSuggestBox();
+			box.TextChanged += OnTextChanged;
+			box.SuggestionChosen += OnSuggestionChosen;
+			box.QuerySubmitted += OnQuerySubmitted;
+			box.Focused += SetItemSource;
+			box.Unfocused += OnUnfocus;
+			bsy.Children.Add(label);
+			bsy.Children.Add(box);
+			bsy.Children.Add(requiredMarker);
+		}
 
 		private void OnUnfocus(object sender, FocusEventArgs args)
 		{

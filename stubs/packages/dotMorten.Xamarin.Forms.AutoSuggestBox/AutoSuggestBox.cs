@@ -2,6 +2,7 @@
 // suggestions under it. Typing raises TextChanged (UserInput) and opens the list, tapping a suggestion
 // raises SuggestionChosen and then QuerySubmitted with it, and completing the entry raises
 // QuerySubmitted with the typed text. Setting Text in code raises TextChanged (ProgrammaticChange).
+// The entry's focus is the box's focus.
 using System.Collections;
 using Xamarin.Forms;
 
@@ -36,6 +37,8 @@ namespace dotMorten.Xamarin.Forms
                 Text = args.NewTextValue ?? "";
                 typing = false;
             };
+            entry.Focused += (sender, args) => ((IElementController)this).SetValueFromRenderer(IsFocusedPropertyKey, true);
+            entry.Unfocused += (sender, args) => ((IElementController)this).SetValueFromRenderer(IsFocusedPropertyKey, false);
             entry.Completed += (sender, args) => QuerySubmitted?.Invoke(this, new AutoSuggestBoxQuerySubmittedEventArgs(Text, null));
             suggestions.ItemTapped += (sender, args) =>
             {

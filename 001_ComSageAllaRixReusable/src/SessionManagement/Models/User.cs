@@ -30,7 +30,15 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement.Models
             show_expense,
             show_application,
             my_times,
-            activity_recording
+            activity_recording,
+            // Rights the staff app checks that no login flag grants; they are held only when enabled.
+            BOARD,
+            RefundHistory,
+            SabreExpense,
+            SabreTravel,
+            VoluntaryEmployee,
+            MarginalEmployee,
+            ConflictOfInterest
         }
         /// <summary>
         /// -1 marks the rate as not yet derived from ImageTypeAndCompressionCombined.

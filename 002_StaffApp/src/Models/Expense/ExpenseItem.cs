@@ -51,7 +51,7 @@ namespace StaffApp.Models.Expense
 
             // ExpenseBills is not null-checked here, so the two items being compared must carry
             // bill lists.
-            return !ExpenseBills.MatchesBiggestSubSet<List<DisplayfieldModel>>(toCompare.ExpenseBills);
+            return !ExpenseBills.MatchesBiggestSubSet(toCompare.ExpenseBills);
         }
     }
 }

@@ -129,6 +129,14 @@ namespace StaffApp.Models.Expense
         public string LastChangedTime { get; set; }
 
         /// <summary>
+        /// Not mapped from JSON: BeginDate written year, month, day ("31.01.2024" gives
+        /// "2024-01-31"); a BeginDate in another form is returned as it is.
+        /// </summary>
+        public string ByYearMonthDay => DateTime.TryParseExact(BeginDate, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime beginDate)
+            ? beginDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
+            : BeginDate;
+
+        /// <summary>
         /// Not mapped from JSON; it is derived from LastChangedDate and LastChangedTime on every
         /// read.
         /// </summary>

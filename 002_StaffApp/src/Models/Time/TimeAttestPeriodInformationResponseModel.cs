@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using StaffApp.Converter;
 using Com.Sage.AllaRix.Reusable.Converter;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using StaffApp.Converter;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 
 namespace StaffApp.Models.Time

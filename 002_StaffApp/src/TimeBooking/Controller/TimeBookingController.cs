@@ -4,7 +4,7 @@ using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Logging;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
-using Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
+using static Com.Sage.AllaRix.Reusable.SessionManagement.Models.User;
 using Com.Sage.AllaRix.Reusable.Exceptions;
 using StaffApp.DataObjects;
 using StaffApp.TimeBooking.Model;
@@ -19,8 +19,6 @@ using Flurl.Http;
 
 namespace StaffApp.TimeBooking.Controller
 {
-    public delegate void LastBookingReceivedHandler(LastBooking lastBooking);
-    public delegate void AbsenceTypesReceivedHandler(List<AbsenceType> absenceTypes, bool forArrive);
 
     /// <summary>
     /// Loads absence reasons and the last booking, and posts arrive and leave bookings. Results go
@@ -37,7 +35,7 @@ namespace StaffApp.TimeBooking.Controller
         public bool HasTimeRights
         { // has the current user rights for recording times
           // check that user has logged in
-            get => SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.urlaomobilezeit);
+            get => SessionHandling.Instance?.LoggedOnUser != null && SessionHandling.Instance.LoggedOnUser.ModuleRights.Contains(Rights.time);
         }
 
         public LastBooking LastBooking { get; private set; }

@@ -26,7 +26,7 @@ namespace StaffApp.TimeBooking.Request
         private GetBookingReasons(String endpoint)
         {
             this.endpoint = endpoint;
-            SetParameter("session", SessionHandling.Instance?.LoggedOnUser?.UserSession);
+            SetParameter<Com.Sage.AllaRix.Reusable.HttpServiceClient.Models.UriParameter>("Session", SessionHandling.Instance?.LoggedOnUser?.UserSession);
         }
 
         protected override List<AbsenceType> ProcessResponseJson(JObject json)

@@ -11,7 +11,7 @@ namespace StaffApp.TimeBooking.Request
         public GetLastBooking()
         {
             endpoint = "time/lastBooking";
-            SetParameter("session", SessionHandling.Instance?.LoggedOnUser?.UserSession);
+            SetParameter<Com.Sage.AllaRix.Reusable.HttpServiceClient.Models.UriParameter>("Session", SessionHandling.Instance?.LoggedOnUser?.UserSession);
         }
 
         protected override LastBooking ProcessResponseJson(JObject json)

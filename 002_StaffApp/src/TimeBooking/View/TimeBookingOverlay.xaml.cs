@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 namespace StaffApp.TimeBooking.View
 {
