@@ -1,0 +1,182 @@
+// Stand-in for the phone's main (UI) thread and its message loop: one thread runs every posted callback,
+// every await continuation of the app, Device.BeginInvokeOnMainThread and the timers, in the order posted.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+
+namespace Headless
+{
+    /// <summary>
+    /// The main thread of the headless platform. It counts the app's running async void methods (event
+    /// handlers), so <see cref="WaitIdle"/> knows when a tap has been handled completely.
+    /// </summary>
+    public sealed class UiThread : SynchronizationContext, IDisposable
+    {
+        private readonly BlockingCollection<(SendOrPostCallback Callback, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+        private readonly List<Exception> errors = new List<Exception>();
+        private readonly Thread thread;
+        private int asyncVoidInFlight;
+        private int running;
+
+        public UiThread()
+        {
+            thread = new Thread(Loop) { IsBackground = true, Name = "UI" };
+            thread.Start();
+        }
+
+        /// <summary>How many async void methods may wait for the user (open dialogs) with the UI still idle.</summary>
+        public Func<int> WaitingForUser { get; set; } = () => 0;
+
+        /// <summary>Called on the UI thread with each exception a callback threw.</summary>
+        public Action<Exception> Error { get; set; }
+
+        /// <summary>When true (the default) <see cref="WaitIdle"/> rethrows the exceptions the app threw.</summary>
+        public bool RethrowErrors { get; set; } = true;
+
+        public bool IsCurrentThread => Thread.CurrentThread == thread;
+
+        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            if (!queue.IsAddingCompleted)
+            {
+                try
+                {
+                    queue.Add((d, state));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The session ended meanwhile: like a closed app, it runs nothing more.
+                }
+            }
+        }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (IsCurrentThread)
+            {
+                d(state);
+                return;
+            }
+            ExceptionDispatchInfo error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(_ =>
+                {
+                    try
+                    {
+                        d(state);
+                    }
+                    catch (Exception e)
+                    {
+                        error = ExceptionDispatchInfo.Capture(e);
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                }, null);
+                done.Wait();
+            }
+            error?.Throw();
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+
+        public override void OperationStarted() => Interlocked.Increment(ref asyncVoidInFlight);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref asyncVoidInFlight);
+
+        /// <summary>Runs <paramref name="action"/> on the UI thread and waits for it.</summary>
+        public void Invoke(Action action) => Send(_ => action(), null);
+
+        /// <summary>Runs <paramref name="func"/> on the UI thread and returns its result.</summary>
+        public T Invoke<T>(Func<T> func)
+        {
+            T result = default;
+            Send(_ => result = func(), null);
+            return result;
+        }
+
+        /// <summary>
+        /// Waits until nothing is queued and no async void method runs, except those waiting for the user.
+        /// Returns false on timeout. Throws what the app threw meanwhile if <see cref="RethrowErrors"/>.
+        /// </summary>
+        public bool WaitIdle(TimeSpan timeout) => WaitUntil(() => true, timeout);
+
+        /// <summary>Waits until the UI is idle and <paramref name="condition"/> (checked on the UI thread) holds.</summary>
+        public bool WaitUntil(Func<bool> condition, TimeSpan timeout)
+        {
+            var clock = Stopwatch.StartNew();
+            var idleSince = TimeSpan.MinValue;
+            while (clock.Elapsed < timeout)
+            {
+                if (IsIdle)
+                {
+                    // Idle twice 20 ms apart, so a continuation that is just being handed over counts as work.
+                    if (idleSince == TimeSpan.MinValue)
+                    {
+                        idleSince = clock.Elapsed;
+                    }
+                    else if (clock.Elapsed - idleSince >= TimeSpan.FromMilliseconds(20) && Invoke(condition))
+                    {
+                        ThrowErrors();
+                        return true;
+                    }
+                }
+                else
+                {
+                    idleSince = TimeSpan.MinValue;
+                }
+                Thread.Sleep(5);
+            }
+            ThrowErrors();
+            return false;
+        }
+
+        public void Dispose() => queue.CompleteAdding();
+
+        private void Loop()
+        {
+            SetSynchronizationContext(this);
+            foreach (var (callback, state) in queue.GetConsumingEnumerable())
+            {
+                Interlocked.Increment(ref running);
+                try
+                {
+                    callback(state);
+                }
+                catch (Exception e)
+                {
+                    lock (errors)
+                    {
+                        errors.Add(e);
+                    }
+                    Error?.Invoke(e);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref running);
+                }
+            }
+        }
+
+        private void ThrowErrors()
+        {
+            Exception[] thrown;
+            lock (errors)
+            {
+                thrown = errors.ToArray();
+                errors.Clear();
+            }
+            if (RethrowErrors && thrown.Length > 0)
+            {
+                throw new AggregateException("The app threw on the UI thread", thrown);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.Essentials GeolocationAccuracy (the package's values).
+namespace Xamarin.Essentials
+{
+    public enum GeolocationAccuracy
+    {
+        Default = 0,
+        Lowest = 1,
+        Low = 2,
+        Medium = 3,
+        High = 4,
+        Best = 5
+    }
+}
