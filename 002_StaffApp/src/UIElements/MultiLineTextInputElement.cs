@@ -59,7 +59,7 @@ namespace StaffApp.UIElements
             {
                 // The text is applied on the main thread later, so right after a set the editor
                 // can still be empty; the stored value bridges that gap.
-                return string.IsNullOrEmpty(editor.Text) ? 
+                return string.IsNullOrEmpty(editor?.Text) ? 
                     valueAfterCompletion
                     : 
                     editor.Text;

@@ -10,13 +10,23 @@ namespace StaffApp.UIElements
     /// </summary>
     public class NumericInputBehavior : Behavior<NumericEntry>
     {
+        private int decimalDigits = 2;
+
         /// <summary>
-        /// Number of digits after the decimal point
+        /// Number of digits after the decimal point; -1 sets no limit and leaves the culture's
+        /// number format as it is.
         /// </summary>
         public int DecimalDigits
         {
-            get => this.CultureInfo.NumberFormat.NumberDecimalDigits;
-            set => this.CultureInfo.NumberFormat.NumberDecimalDigits = value;
+            get => decimalDigits;
+            set
+            {
+                decimalDigits = value;
+                if (value >= 0)
+                {
+                    this.CultureInfo.NumberFormat.NumberDecimalDigits = value;
+                }
+            }
         }
 
         /// <summary>
