@@ -10,6 +10,19 @@ using Plugin.Connectivity;
 using Refit;
 using StaffApp.Core.Store.FileSystem;
 using StaffApp.Core.Helpers.Managers;
+using Localization = StaffApp.Core.Store.Localization;
+using GlobalConfiguration = StaffApp.Core.Store.GlobalConfiguration;
+using FeedbackItem = StaffApp.Core.Store.FeedbackItem;
+using Planning = StaffApp.Core.Store.Planning;
+using DayRegistration = StaffApp.Core.Store.DayRegistration;
+using HrDocument = StaffApp.Core.Store.HrDocument;
+using HrRequest = StaffApp.Core.Store.HrRequest;
+using Resource = StaffApp.Core.Store.Resource;
+using VatCategory = StaffApp.Core.Store.VatCategory;
+using Product = StaffApp.Core.Store.Product;
+using ProductLabel = StaffApp.Core.Store.ProductLabel;
+using IBackendService = StaffApp.Core.Services.IBackendService;
+using IActionService = StaffApp.Core.Services.IActionService;
 
 namespace StaffApp.Core
 {

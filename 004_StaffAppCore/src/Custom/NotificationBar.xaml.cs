@@ -231,7 +231,7 @@ namespace StaffApp.Core.Custom
             // opacity if an earlier fade left the bar partly transparent.
             if (IsVisible && Opacity < 1)
             {
-                FadeTo(1, 250);
+                this.FadeTo(1, 250);
             }
 
             if (message.AutoHideDelay.HasValue)
@@ -323,7 +323,7 @@ namespace StaffApp.Core.Custom
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                FadeTo(0, 250);
+                this.FadeTo(0, 250);
                 IsVisible = false;
             });
         }

@@ -1,4 +1,3 @@
-using Infrastructure.Shared.Abstractions;
 
 namespace StaffApp.Core.Helpers
 {

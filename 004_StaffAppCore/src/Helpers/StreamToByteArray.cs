@@ -22,7 +22,7 @@ namespace StaffApp.Core.Helpers
 			}
 		}
 
-		public static byte[] FileToByteArray(string fileName)
+		public static byte[] FileToByteArray(this string fileName)
 		{
 			using (FileStream fs = File.Open(fileName, FileMode.Open))
 			{
@@ -34,7 +34,7 @@ namespace StaffApp.Core.Helpers
 		/// <summary>
 		/// Base64 turns every 3 bytes into 4 chars, so a 16384-byte file becomes 21848 chars.
 		/// </summary>
-		public static string FileToBase64Stream(string fileName)
+		public static string FileToBase64Stream(this string fileName)
 		{
 			using (FileStream fs = File.Open(fileName, FileMode.Open))
 			{

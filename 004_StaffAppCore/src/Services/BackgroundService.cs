@@ -49,7 +49,7 @@ namespace StaffApp.Core.Services
                 // Only untouched scheduler jobs whose ScheduledAfter has passed, or is unset, are
                 // due; the oldest LastUpdate goes first.
                 if (jobs != null)
-                    job = jobs.Where(j => j.IsManagedByScheduler && j.State == JobDetailStateEnum.Untouched && (j.ScheduledAfter ?? DateTime.MinValue) <= DateTime.Now).OrderBy(j => j.LastUpdate).FirstOrDefault();
+                    job = jobs.Where(j => j.IsManagedByScheduler && j.State == JobState.Created && (j.ScheduledAfter ?? DateTime.MinValue) <= DateTime.Now).OrderBy(j => j.LastUpdate).FirstOrDefault();
 
                 if (job == null)
                     Serilog.Log.Verbose($"{nameof(JobSchedulerService)}: {nameof(Execute)}: No jobs found to execute");
@@ -89,7 +89,7 @@ namespace StaffApp.Core.Services
 
                     job = null;
                     if (jobs != null)
-                        job = jobs.Where(j => j.IsManagedByScheduler && j.State == JobDetailStateEnum.Untouched && (j.ScheduledAfter ?? DateTime.MinValue) <= DateTime.Now).OrderBy(j => j.LastUpdate).FirstOrDefault();
+                        job = jobs.Where(j => j.IsManagedByScheduler && j.State == JobState.Created && (j.ScheduledAfter ?? DateTime.MinValue) <= DateTime.Now).OrderBy(j => j.LastUpdate).FirstOrDefault();
                 }
 
                 if (_token.IsCancellationRequested) return Cancelled;

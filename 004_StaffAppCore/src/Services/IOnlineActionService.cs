@@ -1,5 +1,12 @@
 using StaffApp.Core.Services.Contract;
 using StaffApp.Core.Store;
+using HrRequest = StaffApp.Core.Store.HrRequest;
+using OptionList = StaffApp.Core.Store.OptionList;
+using CommercialQuestion = StaffApp.Core.Store.CommercialQuestion;
+using Customer = StaffApp.Core.Store.Customer;
+using ExtraTask = StaffApp.Core.Store.ExtraTask;
+using InternalTask = StaffApp.Core.Store.InternalTask;
+using HrDocument = StaffApp.Core.Store.HrDocument;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

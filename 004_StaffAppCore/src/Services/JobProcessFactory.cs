@@ -4,6 +4,14 @@ using StaffApp.Core.Helpers;
 using StaffApp.Core.Services.Contract;
 using StaffApp.Core.Services.Jobs;
 using StaffApp.Core.Store;
+using GlobalConfiguration = StaffApp.Core.Store.GlobalConfiguration;
+using FeedbackItem = StaffApp.Core.Store.FeedbackItem;
+using Planning = StaffApp.Core.Store.Planning;
+using Product = StaffApp.Core.Store.Product;
+using ProductLabel = StaffApp.Core.Store.ProductLabel;
+using Resource = StaffApp.Core.Store.Resource;
+using VatCategory = StaffApp.Core.Store.VatCategory;
+using DayRegistration = StaffApp.Core.Store.DayRegistration;
 
 namespace StaffApp.Core.Services
 {

@@ -10,6 +10,9 @@ using StaffApp.Core.Messaging;
 using StaffApp.Core.Services.Contract;
 using StaffApp.Core.Services.Jobs;
 using StaffApp.Core.Store;
+using Localization = StaffApp.Core.Store.Localization;
+using GlobalConfiguration = StaffApp.Core.Store.GlobalConfiguration;
+using FeedbackItem = StaffApp.Core.Store.FeedbackItem;
 using Unity;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using StaffApp.Core.Utils;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

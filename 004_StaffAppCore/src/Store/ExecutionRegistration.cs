@@ -1,4 +1,3 @@
-using StaffApp.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -36,18 +36,18 @@ namespace StaffApp.Core.Store
         }
 
         /// <summary>
-        /// Only Pending and Running count as unfinished; any other JobState value counts as
+        /// Only Created and InProgress count as unfinished; any other JobState value counts as
         /// finished.
         /// </summary>
         public bool IsFinished()
         {
             switch (State)
             {
-                case JobState.Pending:
-                case JobState.Running:
+                case JobState.Created:
+                case JobState.InProgress:
                     return false;
-                case JobState.Completed:
-                case JobState.CompletedWithErrors:
+                case JobState.Finished:
+                case JobState.Failed:
                     return true;
                 default:
                     return true;

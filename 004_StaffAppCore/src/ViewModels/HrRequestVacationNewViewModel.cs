@@ -2,23 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
-using Infrastructure.Shared.DataContracts;
-using Infrastructure.Shared.DataContracts.Activity.Phase;
-using StaffApp.Core.Extensions;
 using StaffApp.Core.Helpers;
 using StaffApp.Core.Services;
 using StaffApp.Core.Store;
 using Xamarin.Forms;
+using Unity;
 using Microsoft.AppCenter.Analytics;
 using System.ComponentModel;
 using System.Windows.Input;
-using static StaffApp.Core.Messaging.MessagingCenterConstants;
+using static StaffApp.Core.Messaging.Topics;
 using StaffApp.Core.Messaging;
 using Infrastructure.Shared;
-using Infrastructure.Shared.Applications.Staff;
-using Infrastructure.Shared.SearchAPI;
-using Infrastructure.Shared.LanguageData;
 using StaffApp.Core.Services.Contract;
+using HrRequest = StaffApp.Core.Store.HrRequest;
+using OptionList = StaffApp.Core.Store.OptionList;
 
 namespace StaffApp.Core.ViewModels
 {
@@ -40,7 +37,7 @@ namespace StaffApp.Core.ViewModels
             ConfirmCommand = new Command(Confirm);
             OnFinished = async () =>
             {
-                await PopAsync();
+                await PopAsync<Page>();
             };
             EndDateErrors = new List<string>();
             PartOfDayErrors = new List<string>();
@@ -162,7 +159,7 @@ namespace StaffApp.Core.ViewModels
                 fullDayOption,
                 partOfDayOption
             };
-            UnavailableReasons = await _onlineAction.GetList("PersonUnavailableReason");
+            UnavailableReasons = await _onlineAction.GetList("PersonUnavailableReason", "");
             // Error lists are replaced with fresh instances after reasons load; the setters notify
             // the bindings.
             EndDateErrors = new List<string>();

@@ -5,8 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-using StaffApp.Core.Extensions;
-using StaffApp.Core.Logging;
 using StaffApp.Core.Messaging;
 using StaffApp.Core.Services;
 using StaffApp.Core.Store;
@@ -16,6 +14,7 @@ using Infrastructure.Shared.Extensions;
 using Microsoft.AppCenter.Crashes;
 
 using Xamarin.Forms;
+using Unity;
 
 namespace StaffApp.Core.ViewModels
 {
@@ -38,7 +37,7 @@ namespace StaffApp.Core.ViewModels
 
             // Listens for blocking-sync progress; the matching Unsubscribe is in OnDestroy so the
             // page is not kept alive by the subscription.
-            MessagingCenter.Subscribe<SynchronizationMessage>(this, MessagingCenterConstants.BlockingSynchronization, Update);
+            MessagingCenter.Subscribe<SynchronizationMessage>(this, Topics.BlockingSynchronization, Update);
         }
 
         public ICommand RetryInitializeCommand { get; }
@@ -123,7 +122,7 @@ namespace StaffApp.Core.ViewModels
             {
                 // Newest job for the blocking-sync topic wins; no job leaves the screen in its
                 // loading state.
-                var syncJob = jobs.Where(j => j.Topic == MessagingCenterConstants.BlockingSynchronization).OrderByDescending(j => j.LastUpdate).FirstOrDefault();
+                var syncJob = jobs.Where(j => j.Topic == Topics.BlockingSynchronization).OrderByDescending(j => j.LastUpdate).FirstOrDefault();
                 if (syncJob == null)
                 {
                     return;
@@ -157,7 +156,7 @@ namespace StaffApp.Core.ViewModels
             {
                 // Asks the app to restart the blocking setup sync; the loaded state itself is not
                 // used.
-                MessagingCenter.Send(new AppSetupSynchronizationMessage(), MessagingCenterConstants.BlockingSynchronization);
+                MessagingCenter.Send(new AppSetupSynchronizationMessage(), Topics.BlockingSynchronization);
             });
         }
 
@@ -207,7 +206,7 @@ namespace StaffApp.Core.ViewModels
 
         protected override void OnDestroy()
         {
-            MessagingCenter.Unsubscribe<SynchronizationMessage>(this, MessagingCenterConstants.BlockingSynchronization);
+            MessagingCenter.Unsubscribe<SynchronizationMessage>(this, Topics.BlockingSynchronization);
         }
     }
 }

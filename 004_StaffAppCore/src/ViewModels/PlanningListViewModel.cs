@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Infrastructure.Shared.Enums;
 using Infrastructure.Shared.Extensions;
 using Infrastructure.Shared.Helpers;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 using StaffApp.Core.Helpers;
 using StaffApp.Core.Helpers.Managers;

@@ -1,6 +1,5 @@
 using Infrastructure.Shared.Enums;
 using Infrastructure.Shared.Nfc;
-using StaffApp.Core.Delegates;
 using StaffApp.Core.Helpers;
 using StaffApp.Core.Messaging;
 using StaffApp.Core.Store;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Infrastructure.Shared.Nfc;
 using Microsoft.AppCenter.Crashes;
 using StaffApp.Core.Store;
-using StaffApp.Core.Validation;
 using Unity;
 using Xamarin.Forms;
 using Infrastructure.Shared.Enums;

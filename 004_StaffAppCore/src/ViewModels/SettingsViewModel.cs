@@ -4,7 +4,6 @@ using StaffApp.Core.Helpers;
 using StaffApp.Core.Messaging;
 using StaffApp.Core.Models;
 using StaffApp.Core.Store;
-using StaffApp.Core.Validation;
 using StaffApp.Core.Views;
 using Unity;
 using Xamarin.Forms;

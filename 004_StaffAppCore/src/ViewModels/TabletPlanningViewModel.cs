@@ -18,7 +18,6 @@ namespace StaffApp.Core.ViewModels
 
   using Unity;
 
-  using Extensions;
 
   /// <summary>
   /// View model of the tablet planning screen. Dependencies come from the container at

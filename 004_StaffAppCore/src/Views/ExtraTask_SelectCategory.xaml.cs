@@ -2,7 +2,6 @@ using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 
 using Rg.Plugins.Popup;
-using Rg.Plugins.Popup.Extensions;
 
 using StaffApp.Core.Models;
 using StaffApp.Core.Helpers;

@@ -1,4 +1,3 @@
-using StaffApp.Core.Services.Main;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -4,8 +4,22 @@ namespace StaffApp.Core.Views
 {
     public partial class HrRequestsVacationTablet : ContentPage
     {
-        private sealed partial class RequestItemTemplate
+        private CollectionView HRMenuView;
+        private Custom.NotificationBar NotificationBar;
+        private StackLayout NoDataPane;
+        private Grid absenceGrid;
+        private Grid newAbsenceGrid;
+
+        public HrRequestsVacationTablet()
         {
+            InitializeComponent();
+        }
+
+        private sealed partial class HrRequestItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal HrRequestsVacationTablet root;
+
             /// <summary>
             /// Builds one request row: a 6-unit state bar, the details column, then the indicator
             /// icons, with a 1-unit separator spanning all three columns in a second row. The fixed

@@ -5,7 +5,6 @@ namespace StaffApp.Core.Views
 	using Xamarin.Forms.Xaml;
 	
 	
-	[XamlFilePathAttribute("Views/HrRequestsVaria.xaml")]
 	[XamlCompilationAttribute(XamlCompilationOptions.Compile)]
 	public partial class HrRequestsVaria : ContentPage
 	{

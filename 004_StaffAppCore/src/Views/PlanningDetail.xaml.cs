@@ -1,5 +1,3 @@
-using StaffApp.Core.Constants;
-using StaffApp.Core.Enums;
 using StaffApp.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

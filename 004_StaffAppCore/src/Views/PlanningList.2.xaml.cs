@@ -1,12 +1,9 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using Infrastructure.Shared.Enums;
-using StaffApp.Core.AppStart;
 using StaffApp.Core.Custom;
 using StaffApp.Core.Helpers;
 using StaffApp.Core.Services;
-using StaffApp.Core.Services.Dialog;
-using StaffApp.Core.Services.Navigation;
 using StaffApp.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -14,14 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace StaffApp.Core.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PlanningList : ContentView
 {
-	public PlanningList()
-	{
-		InitializeComponent();
-	}
-
 	/// <summary>
 	/// Builds one row of the planning list in code. Bindings use property-name strings with no
 	/// Source set, so they resolve against the row's BindingContext; a renamed view-model property

@@ -9,7 +9,7 @@ namespace StaffApp.Core.Views
         /// Builds one row of the planning list in code. Every row binds FinishedStatusColor,
         /// LocationName, LocationCity, IsInProgress and IsNotSynced on its binding context.
         /// </summary>
-        internal object LoadDataTemplate()
+        internal object CreateCollapsedRow()
         {
             var planningGridCell = new Grid { ColumnSpacing = 0, Margin = new Thickness(0,0,0,0), Padding = new Thickness(0), StyleId = "PlanningGridCell" };
 

@@ -1,17 +1,10 @@
 using StaffApp.Core.Helpers;
-using StaffApp.Core.Servicies;
 using StaffApp.Core.ViewModels;
-using StaffApp.Core.Servicies.Interfaces;
 using Xamarin.Forms;
 using Infrastructure.Shared.Enums;
 using Syncfusion.Licensing;
 using Syncfusion.ListView.XForms;
-using Infrastructure.Shared.DataTransferObjects.Models;
 using StaffApp.Core.Custom;
-using static StaffApp.Core.ViewModels.PlanningViewModel;
-using Infrastructure.Shared.DataTransferObjects.Responses.Planning;
-using Infrastructure.Shared.DataTransferObjects.Requests.Planning;
-using StaffApp.Core.Configuration;
 
 namespace StaffApp.Core.Views
 {

@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 
 namespace StaffApp.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanningList : ContentView
     {
 

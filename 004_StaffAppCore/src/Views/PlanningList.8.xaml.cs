@@ -4,8 +4,11 @@ namespace StaffApp.Core.Views
 {
 	public partial class PlanningList : ContentView
 	{
-		private sealed partial class bk
+		private sealed partial class DayPausedTemplateLoader
 		{
+			internal object[] parentValues;
+			internal PlanningList root;
+
 			/// <summary>
 			/// Builds one row: caption, separator, elapsed time and the resume button, laid out
 			/// horizontally at a fixed 60 height.

@@ -11,20 +11,13 @@ namespace StaffApp.Core.Views
 {
 	public partial class PlanningList : ContentView
 	{
+		private PlanningList @this;
+		private SfListView PlanningListView;
+		private StackLayout dayRegistrationBar;
+
 		[System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private void InitializeComponent()
 		{
-			if (ResourceLoader.IsEnabled && ResourceLoader.CanProvideContentFor(new ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(PlanningList).GetTypeInfo().Assembly.GetName(), ResourcePath = "Views/PlanningList.xaml", Instance = this }))
-			{
-				__InitComponentRuntime();
-				return;
-			}
-			if (Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(GetType()) != null)
-			{
-				__InitComponentRuntime();
-				return;
-			}
-
 			var listView = new SfListView();
 			var refreshView = new RefreshView();
 			var registrationView = new TemplatedView();

@@ -62,7 +62,7 @@ namespace StaffApp.Core.Helpers.Managers
             if (button == InternalTask)
             {
                 var internalTask = new InternalTaskViewModel();
-                var internalTaskView = ViewFactory.CreateView<InternalTask>(internalTask);
+                var internalTaskView = ViewFactory.CreateView<Views.InternalTask>(internalTask);
                 await _parentPage.Navigation.PushAsync(internalTaskView);
                 await _parentPage.Navigation.WaitForClose(internalTaskView);
                 MessagingCenter.Instance.Send(new JobMessage("PlanningDownload"), "BackgroundSynchronization");
@@ -71,7 +71,7 @@ namespace StaffApp.Core.Helpers.Managers
             if (button == CommercialQuestion)
             {
                 var cq = new CommercialQuestionViewModel();
-                var cqv = ViewFactory.CreateView<CommercialQuestion>(cq);
+                var cqv = ViewFactory.CreateView<Views.CommercialQuestion>(cq);
                 await _parentPage.Navigation.PushAsync(cqv);
                 await _parentPage.Navigation.WaitForClose(cqv);
                 // Confirms only a question that was actually sent; no planning refresh follows.

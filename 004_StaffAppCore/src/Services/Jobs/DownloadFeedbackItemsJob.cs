@@ -13,7 +13,7 @@ namespace StaffApp.Core.Services.Jobs
     {
         public override string Subject => "Downloading_Feedback_Items";
 
-        public DownloadFeedbackItemsJob(Services.Contract.IBackendService backendService, IStorageFactory storageFactory, string topic) : base(backendService, storageFactory, topic)
+        public DownloadFeedbackItemsJob(IBackendService backendService, IStorageFactory storageFactory, string topic) : base(backendService, storageFactory, topic)
         {
         }
         

@@ -136,7 +136,7 @@ namespace StaffApp.Core.Services.Jobs
             try
             {
                 _appLog.LogEvent("ConfirmPlanningSynchronizedSyncBegin", string.Join(",", planningGuids));
-                var response = await _backendService.UploadConfirmPlanningSynchronized(_authenticationToken, new ConfirmPlanningSynchronizedRegistration()
+                var response = await _backendService.UploadConfirmPlanningSynchronized(_authenticationToken, new Contract.ConfirmPlanningSynchronizedRegistration()
                 {
                     PlanningGuids = planningGuids
                 });
@@ -459,7 +459,7 @@ namespace StaffApp.Core.Services.Jobs
                     appState.LastKnownLoginState.HasProfilePicture = false;
                     appState.LastKnownLoginState.Token = new TokenInfo();
                     appState.LastKnownLoginState.MustRefreshLocalizations = true;
-                    _ = appStateStore.SaveChangesAsync(appState);
+                    appStateStore.SaveChangesAsync(appState);
 
                     MessagingCenter.Instance.Send<AppStateMessage>(new AppStateMessage() { State = appState }, "AppState");
                 });

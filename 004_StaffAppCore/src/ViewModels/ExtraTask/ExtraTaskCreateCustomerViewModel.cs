@@ -3,7 +3,6 @@ using Refit;
 using Serilog;
 using StaffApp.Core.Helpers.Validations;
 using StaffApp.Core.Models;
-using StaffApp.Core.Resources;
 using StaffApp.Core.Services;
 using StaffApp.Core.Store;
 using System;

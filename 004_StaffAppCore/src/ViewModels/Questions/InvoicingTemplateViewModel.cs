@@ -17,6 +17,7 @@ using System.Windows.Input;
 using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Log = Serilog.Log;
 using Unity.Resolution;
 using StaffApp.Core.ViewModels.Questions.Helpers;
 

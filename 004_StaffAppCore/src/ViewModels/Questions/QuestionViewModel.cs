@@ -53,7 +53,7 @@ namespace StaffApp.Core.ViewModels.Questions
             var result = FeedbackItem.FieldType switch
             {
                 FeedbackItemFieldType.TimeRegistration => SaveTimeRegistration(registration),
-                FeedbackItemFieldType.Products or FeedbackItemFieldType.Invoice => SaveInvoiceOrProductRegistration(registration, showPrices),
+                FeedbackItemFieldType.Products or FeedbackItemFieldType.InvoicingProposal => SaveInvoiceOrProductRegistration(registration, showPrices),
                 _ => SaveRegistration(registration)
             };
 
@@ -89,7 +89,7 @@ namespace StaffApp.Core.ViewModels.Questions
             };
 
             // Any location other than Start is written to the stop execution.
-            var executionItems = FeedbackItem.Location == ExecutionDetailsType.Start
+            var executionItems = FeedbackItem.Location == FeedbackItemLocation.Start
                 ? registration.StartExecution.FeedbackItems
                 : registration.StopExecution.FeedbackItems;
 

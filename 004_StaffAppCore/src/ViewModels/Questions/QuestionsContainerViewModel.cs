@@ -101,7 +101,7 @@ namespace StaffApp.Core.ViewModels.Questions
         _feedbackItems = feedBackitems;
       }
 
-      Title = firstModel.Location == FeedbackItemLocation.Start_of_planning
+      Title = firstModel.Location == FeedbackItemLocation.Start
         ? Localizations["AddPlanInfo_StartRegistration_Text"]
         : Localizations["AddPlanInfo_StopRegistration_Text"];
 
@@ -285,7 +285,7 @@ namespace StaffApp.Core.ViewModels.Questions
     {
       // Looks up an existing answer for this item in the start or stop registration, matching on
       // ReferenceGuid. The result is null when there is no answer yet.
-      var feedbackItemRegistration = (feedbackItem.Location == FeedbackItemLocation.Start_of_planning
+      var feedbackItemRegistration = (feedbackItem.Location == FeedbackItemLocation.Start
         ? _registration.StartExecution.FeedbackItems
         : _registration.StopExecution.FeedbackItems)
         .FirstOrDefault(x => x.FeedbackItemGuid == feedbackItem.ReferenceGuid);

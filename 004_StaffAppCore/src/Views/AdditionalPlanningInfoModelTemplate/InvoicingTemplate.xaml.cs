@@ -2,15 +2,12 @@ using StaffApp.Core.Views.AdditionalPlanningInfoModelTemplate;
 using StaffApp.Core.ViewModels;
 using Xamarin.Forms;
 using StaffApp.Core.Custom;
-using StaffApp.Domain.Dtos.Enums;
 using Infrastructure.Shared;
 using StaffApp.Core.Helpers;
-using StaffApp.Core.Helpers.Services;
 
 using Xamarin.Forms.Xaml;
 using Unity;
 using FFImageLoading.Forms;
-using StaffApp.Core.Interfaces;
 using Xamarin.Essentials;
 using Plugin.Media.Abstractions;
 using Plugin.Media;

@@ -1,9 +1,6 @@
-using MvvmCore;
-using StaffApp.Core.Infrastructure;
 using StaffApp.Core.ViewModels.Nfc;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using StaffApp.Core.Generics;
 
 namespace StaffApp.Core.Views.Nfc
 {

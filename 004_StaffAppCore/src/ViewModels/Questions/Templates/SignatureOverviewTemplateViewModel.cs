@@ -1,12 +1,9 @@
 using Serilog;
 using StaffApp.Core.Helpers;
 using StaffApp.Core.Models;
-using StaffApp.Core.Resources;
 using StaffApp.Core.Store;
 using StaffApp.Core.ViewModels.Questions.Helpers;
-using StaffApp.Core.ViewModels.Questions.Questions;
 using StaffApp.Core.Views.Questions.Base;
-using StaffApp.Core.Views.Questions.Questions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
