@@ -25,9 +25,14 @@ namespace Headless
             Options = options;
             ownsDataFolder = options.DataFolder == null;
             DataFolder = Path.GetFullPath(options.DataFolder ?? Path.Combine(Path.GetTempPath(), "headless-" + Guid.NewGuid().ToString("N")));
+            // The phone's app folders: SpecialFolder.Personal (the files of 001, 003 and 004) is HOME/Documents
+            // on Linux, and the XDG folders would otherwise follow the user's own settings.
             Directory.CreateDirectory(Path.Combine(DataFolder, "tmp"));
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
             SetVariable("HOME", DataFolder);
             SetVariable("TMPDIR", Path.Combine(DataFolder, "tmp"));
+            SetVariable("XDG_CONFIG_HOME", Path.Combine(DataFolder, ".config"));
+            SetVariable("XDG_DATA_HOME", Path.Combine(DataFolder, ".local", "share"));
             SetVariable(Geolocation.LocationVariable, options.Location);
             Ui = new UiThread { RethrowErrors = options.RethrowErrors };
         }
@@ -42,7 +47,7 @@ namespace Headless
 
         public Application App { get; private set; }
 
-        /// <summary>The app's data folder: the home folder while the session runs.</summary>
+        /// <summary>The app's data folder: the home folder while the session runs (the app's files in its Documents).</summary>
         public string DataFolder { get; }
 
         /// <summary>The open dialog on top, or null.</summary>
@@ -65,7 +70,7 @@ namespace Headless
                 {
                     session.Platform = HeadlessPlatform.Init(session.Ui, session.Options.RuntimePlatform, session.Options.AppAssemblies);
                     session.Platform.Log = session.Options.Log;
-                    session.Ui.Error = e => session.Options.Log?.Invoke("Error on the UI thread: " + e);
+                    session.Ui.Error = session.Options.Error ?? (e => session.Options.Log?.Invoke("Error on the UI thread: " + e));
                     session.Screen = new Screen(session.Platform);
                     session.Options.Register?.Invoke(session);
                     session.App = createApp();
@@ -93,6 +98,44 @@ namespace Headless
             var problem = Ui.Invoke(() => Screen.Command(line));
             WaitIdle();
             return problem;
+        }
+
+        /// <summary>
+        /// The console of the Host: prints the screen, then reads commands (one a line) until "quit" or the
+        /// end of the input, printing the screen after each. "show" prints it again.
+        /// </summary>
+        public void Run(TextReader input, TextWriter output, bool echo)
+        {
+            output.Write(Render());
+            output.WriteLine(Screen.Help);
+            string line;
+            while ((line = input.ReadLine()) != null && line.Trim() != "quit")
+            {
+                if (echo)
+                {
+                    output.WriteLine("> " + line);
+                }
+                if (line.Trim().Length == 0)
+                {
+                    continue;
+                }
+                if (line.Trim() != "show")
+                {
+                    try
+                    {
+                        var problem = Command(line);
+                        if (problem != null)
+                        {
+                            output.WriteLine(problem);
+                        }
+                    }
+                    catch (TimeoutException e)
+                    {
+                        output.WriteLine(e.Message);
+                    }
+                }
+                output.Write(Render());
+            }
         }
 
         /// <summary>The shown element with this x:Name, or null.</summary>

@@ -46,8 +46,8 @@ namespace Headless
                 return text.AppendLine("(no page)").ToString();
             }
             var pages = platform.ShownPages().ToList();
-            var title = pages.LastOrDefault(p => !(p is NavigationPage) && !string.IsNullOrEmpty(p.Title))?.Title;
-            text.AppendLine($"== {title ?? root.GetType().Name} ==");
+            var page = pages.Last();
+            text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
             foreach (var toolbarItem in pages.SelectMany(p => p.ToolbarItems))
             {
                 Add(toolbarItem, "toolbar", toolbarItem.Text);
@@ -343,7 +343,10 @@ namespace Headless
             switch (element)
             {
                 case Label label:
-                    Add(label, Gestures(label).Any() ? "link" : "label", TextOf(label));
+                    if (!string.IsNullOrEmpty(TextOf(label)))
+                    {
+                        Add(label, Gestures(label).Any() ? "link" : "label", TextOf(label));
+                    }
                     return;
                 case Entry _:
                     Add(element, "entry", TextOf(element));
@@ -353,7 +356,7 @@ namespace Headless
                     Add(element, element is Editor ? "editor" : "search", TextOf(element));
                     return;
                 case Button button:
-                    Add(button, "button", button.Text + (button.IsEnabled ? "" : " (disabled)"));
+                    Add(button, "button", (string.IsNullOrEmpty(button.Text) ? $"({(button.ImageSource as FileImageSource)?.File ?? "no text"})" : button.Text) + (button.IsEnabled ? "" : " (disabled)"));
                     return;
                 case ImageButton imageButton:
                     Add(imageButton, "button", (imageButton.Source as FileImageSource)?.File ?? "(image)");

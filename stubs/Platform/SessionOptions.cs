@@ -7,7 +7,7 @@ namespace Headless
 {
     public sealed class SessionOptions
     {
-        /// <summary>The app's data folder (HOME; TMPDIR below it). Null: a fresh folder, deleted at the end.</summary>
+        /// <summary>The app's data folder (HOME; TMPDIR and Documents below it). Null: a fresh folder, deleted at the end.</summary>
         public string DataFolder { get; set; }
 
         /// <summary>The phone's position as "LAT,LON", or null for location services switched off.</summary>
@@ -26,6 +26,9 @@ namespace Headless
 
         /// <summary>Receives the platform's log (Forms' warnings, opened dialogs, toasts, errors of the app).</summary>
         public Action<string> Log { get; set; }
+
+        /// <summary>Receives what the app throws on the UI thread (default: to <see cref="Log"/>).</summary>
+        public Action<Exception> Error { get; set; }
 
         /// <summary>How long a command may take before the waits give up.</summary>
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(30);

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials SecureStorage (the phone's key store): the values are kept in the file
-// SecureStorage.json in the user's Personal folder, which the Host and the tests point at a scratch folder.
+// SecureStorage.json in the Personal folder (HOME/Documents), which the Host and the tests point at a scratch folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ namespace Xamarin.Essentials
     {
         private static readonly object Gate = new object();
 
-        private static string StoreFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SecureStorage.json");
+        private static string StoreFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), "SecureStorage.json");
 
         public static Task<string> GetAsync(string key)
         {
