@@ -10,6 +10,9 @@ namespace StaffApp.UIElements
 	public abstract class DisplayElement : ContentView
 	{
         protected readonly StackLayout bsy = new StackLayout();
+        /// <summary>
+        /// The element's controls stand in bsy, which is its content.
+        /// </summary>
         protected DisplayElement()
         {
             Content = bsy;
