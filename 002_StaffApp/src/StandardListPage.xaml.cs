@@ -24,6 +24,15 @@ namespace StaffApp
 
         public StandardListView StandardListView { get; set; }
 
+        public StandardListPage()
+        {
+            InitializeComponent();
+            // The list is made in code below the placeholder list, as on the other list pages.
+            StandardListView = new StandardListView();
+            StandardListView.Refreshing += RefreshListItems;
+            MainLayout.Children.Add(StandardListView);
+        }
+
         public Version MinimumMiddleWareVersion { get; set; }
 
         public PlaceholderItem EmptyPlaceholder { get; set; }
