@@ -42,6 +42,10 @@ namespace Com.Sage.AllaRix.Reusable.Enums
         /// <summary>
         /// Fallback for content that matches no other member.
         /// </summary>
-        unknown
+        unknown,
+        /// <summary>
+        /// A web address to load as it is.
+        /// </summary>
+        Url
     }
 }

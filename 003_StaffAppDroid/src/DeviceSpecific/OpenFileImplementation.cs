@@ -8,7 +8,6 @@ using AndroidX.Core.Content;
 using Infrastructure.Shared.Helpers;
 using Plugin.CurrentActivity;
 using StaffApp.Core.DeviceSpecific;
-using StaffApp.Core.Strings;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using static Xamarin.Essentials.Permissions;
