@@ -139,14 +139,15 @@ namespace Middleware.Tests
         }
 
         [Theory]
-        [InlineData(Anna, AnnaPassword, "FirstLabel", "Gleitzeitsaldo :", "FirstText", "12:30 Std.")]
-        [InlineData(Ben, BenPassword, "FirstLabelWithIcon", "Gleitzeitsaldo :", "FirstTextWithIcon", "-1:20 Std.")]
-        public void The_dashboard_shows_the_header_lines_or_else_the_balances(string email, string password, string labelName, string label, string valueName, string value)
+        [InlineData(Anna, AnnaPassword, "FirstLabel", "Gleitzeitsaldo :", "FirstText", "12:30 Std.", "FirstBalanceGridWithIcon")]
+        [InlineData(Ben, BenPassword, "FirstLabelWithIcon", "Gleitzeitsaldo :", "FirstTextWithIcon", "-1:20 Std.", "FirstBalanceGrid")]
+        public void The_dashboard_shows_the_header_lines_or_else_the_balances(string email, string password, string labelName, string label, string valueName, string value, string hiddenGrid)
         {
             using var app = Start();
             LogIn(app, email, password);
             Assert.Equal(label, app.Find<Label>(labelName)?.Text);
             Assert.Equal(value, app.Find<Label>(valueName)?.Text);
+            Assert.False(app.OnUi(() => ((BoardDetail)app.CurrentPage).FindByName<Grid>(hiddenGrid).IsVisible));
         }
 
         [Fact]
