@@ -11,7 +11,7 @@ namespace Headless.Host
 {
     public static class Program
     {
-        private const string Usage = "usage: dotnet run --project stubs/Host -- staffapp [--assigner URL] [--data DIR] [--photos DIR] [--location LAT,LON]";
+        private const string Usage = "usage: dotnet run --project stubs/Host -- staffapp [--assigner URL] | core [--gateway URL] [--data DIR] [--photos DIR] [--location LAT,LON]";
 
         public static int Main(string[] args)
         {
@@ -44,6 +44,9 @@ namespace Headless.Host
             {
                 case "staffapp":
                     session = StaffAppStart.Start(Option(options, "--assigner", "http://127.0.0.1:5080/"), sessionOptions);
+                    break;
+                case "core":
+                    session = CoreStart.Start(Option(options, "--gateway", "http://127.0.0.1/"), sessionOptions);
                     break;
                 default:
                     Console.Error.WriteLine(Usage);

@@ -87,9 +87,38 @@ namespace Headless
 
         public override SynchronizationContext CreateCopy() => this;
 
-        public override void OperationStarted() => Interlocked.Increment(ref asyncVoidInFlight);
+        public override void OperationStarted()
+        {
+            if (!OfForms())
+            {
+                Interlocked.Increment(ref asyncVoidInFlight);
+            }
+        }
 
-        public override void OperationCompleted() => Interlocked.Decrement(ref asyncVoidInFlight);
+        public override void OperationCompleted()
+        {
+            if (!OfForms())
+            {
+                Interlocked.Decrement(ref asyncVoidInFlight);
+            }
+        }
+
+        /// <summary>
+        /// True for Forms' own async void handlers (a presenter's or a binding's wait for its templated
+        /// parent), which wait for good when their element leaves the page: they are not the app's work.
+        /// </summary>
+        private static bool OfForms()
+        {
+            foreach (var frame in new StackTrace(2, false).GetFrames())
+            {
+                var type = frame.GetMethod()?.DeclaringType;
+                if (type?.Namespace != null && !type.Namespace.StartsWith("System", StringComparison.Ordinal))
+                {
+                    return type.Namespace == "Xamarin.Forms";
+                }
+            }
+            return false;
+        }
 
         /// <summary>Runs <paramref name="action"/> on the UI thread and waits for it.</summary>
         public void Invoke(Action action) => Send(_ => action(), null);

@@ -70,12 +70,12 @@ namespace StaffApp.Core.Store
         }
 
         /// <summary>
-        /// Returns a fresh store from the container when cached is false, and the cached one
-        /// otherwise.
+        /// Returns the cached store where the type has one, so that every reader sees what any
+        /// writer saved; a fresh store from the container otherwise.
         /// </summary>
         public IStore<TEntity> GetItemStore<TEntity>(bool cached = false)
         {
-            if (!cached)
+            if (!cached && !_container.IsRegistered<ICachedStore<TEntity>>())
             {
                 var store = _container.Resolve<IStore<TEntity>>();
                 return store;
@@ -89,7 +89,7 @@ namespace StaffApp.Core.Store
 
         public IStore<List<TEntity>> GetListStore<TEntity>(bool cached = false)
         {
-            if (!cached)
+            if (!cached && !_container.IsRegistered<ICachedStore<List<TEntity>>>())
             {
                 var store = _container.Resolve<IStore<List<TEntity>>>();
                 return store;
