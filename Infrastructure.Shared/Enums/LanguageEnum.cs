@@ -1,9 +1,13 @@
 namespace Infrastructure.Shared.Enums
 {
+    /// <summary>
+    /// The number of a member is the language code of the app's texts (StaffApp.Core's Languages:
+    /// nl 0, en 1, fr 2), which LanguageModel stores as the app's language.
+    /// </summary>
     public enum LanguageEnum
     {
-        English,
         Dutch,
+        English,
         French,
         German
     }

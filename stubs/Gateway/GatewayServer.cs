@@ -15,12 +15,13 @@ namespace StaffApp.Gateway
     public static class GatewayServer
     {
         /// <summary>
-        /// Builds the server on 127.0.0.1:port (0 takes a free port) with the state of the seed file.
+        /// Builds the server on address:port (a loopback address; port 0 takes a free port) with the
+        /// state of the seed file.
         /// </summary>
-        public static WebApplication Build(int port, string seedPath)
+        public static WebApplication Build(int port, string seedPath, string address = "127.0.0.1")
         {
             var builder = WebApplication.CreateSlimBuilder();
-            builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
+            builder.WebHost.UseUrls($"http://{address}:{port}");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
 
             var app = builder.Build();
