@@ -50,7 +50,7 @@ namespace Headless
             text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
             foreach (var toolbarItem in pages.SelectMany(p => p.ToolbarItems))
             {
-                Add(toolbarItem, "toolbar", toolbarItem.Text);
+                Add(toolbarItem, "toolbar", string.IsNullOrEmpty(toolbarItem.Text) ? $"({(toolbarItem.IconImageSource as FileImageSource)?.File ?? "no text"})" : toolbarItem.Text);
             }
             RenderPage(root);
             foreach (var item in items)
