@@ -12,54 +12,14 @@ using Unity;
 using Xamarin.Forms;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Gateway.Tests
 {
     /// <summary>
     /// 004's start, login and main menu through its own pages, started the way the Host does, against the
-    /// gateway stand-in in this process. The gateway listens on port 80, the port 004's connection check
-    /// probes, of a loopback address of its own, so that a gateway started by hand on 127.0.0.1 or another
-    /// test run does not hold it.
+    /// gateway stand-in in this process.
     /// </summary>
-    public sealed class CoreJobTests : IDisposable
+    public sealed class CoreJobTests : CoreTests
     {
-        private static readonly string Address = $"127.0.{new Random().Next(1, 255)}.{new Random().Next(1, 255)}";
-
-        private readonly Microsoft.AspNetCore.Builder.WebApplication gateway;
-
-        public CoreJobTests()
-        {
-            gateway = GatewayServer.Build(80, Path.Combine(AppContext.BaseDirectory, "gateway-seed.json"), Address);
-            gateway.StartAsync().GetAwaiter().GetResult();
-        }
-
-        public void Dispose() => gateway.DisposeAsync().AsTask().GetAwaiter().GetResult();
-
-        private static AppSession Start(string dataFolder = null)
-            => CoreStart.Start($"http://{Address}/", new SessionOptions { DataFolder = dataFolder });
-
-        private static void LogIn(AppSession app, string password = "jan-2024", string button = "Aanmelden")
-        {
-            app.Type("Username", "jan");
-            app.Type("Password", password);
-            app.Type("Hostname", "demo");
-            app.Tap(button);
-        }
-
-        private static AppSession StartLoggedIn()
-        {
-            var app = Start();
-            app.Tap("Overslaan");
-            LogIn(app);
-            app.Command("menu");
-            return app;
-        }
-
-        private static string Page(AppSession app) => app.OnUi(() => app.App.MainPage.GetType().Name);
-
-        private static AppState State(AppSession app) => UnityConfig.Container.Resolve<IStorageFactory>().GetItemStore<AppState>(true).Load().Result;
-
         [Fact]
         public void Start_shows_the_intro_once_then_the_login_in_the_downloaded_texts()
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Com.Sage.AllaRix.Reusable.Interfaces;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
@@ -12,27 +11,15 @@ using StaffApp.DataObjects;
 using Xamarin.Forms;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Middleware.Tests
 {
     /// <summary>
     /// Issue 6's jobs: 002 started the way the Host starts it, driven through its pages against the
     /// middleware stand-in.
     /// </summary>
-    public sealed class StaffAppJobTests : IAsyncLifetime
+    public sealed class StaffAppJobTests : StaffAppTests
     {
-        private const string Anna = "anna.berger@example.com";
-        private const string AnnaPassword = "Sommer2025!";
-        private const string Ben = "ben.kraus@example.com";
-        private const string BenPassword = "Winter2025!";
         private const string Changed = "Ihr Passwort wurde geändert.";
-
-        private MiddlewareFixture server;
-
-        public async Task InitializeAsync() => server = await MiddlewareFixture.StartAsync();
-
-        public async Task DisposeAsync() => await server.DisposeAsync();
 
         [Theory]
         [InlineData(AnnaPassword, null)]
@@ -186,22 +173,6 @@ namespace Middleware.Tests
 
             Assert.True(app.WaitUntil(() => app.CurrentPage is LoginMethodPage));
             Assert.Contains(app.OnUi(() => app.Platform.OpenDialogs.Select(d => d.Title).ToList()), t => t == "Session ungültig");
-        }
-
-        private AppSession Start(string dataFolder = null) => StaffAppStart.Start(server.Url, new SessionOptions { DataFolder = dataFolder });
-
-        private static void LogIn(AppSession app, string email, string password)
-        {
-            app.Type("User", email);
-            app.Tap("LoginButton");
-            app.Type("Password", password);
-            app.Tap("LoginButton");
-        }
-
-        private static void Menu(AppSession app, string entry)
-        {
-            app.Command("menu");
-            app.Tap(entry);
         }
 
         private static void SetPassword(AppSession app, string oldPasswordOrToken, string password)
