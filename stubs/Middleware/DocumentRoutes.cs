@@ -1,0 +1,119 @@
+// Part of the stand-in for the middleware: the documents (monthly and annual payslips behind the
+// payslip password).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace Middleware
+{
+    public static class DocumentRoutes
+    {
+        public const string WrongPassword = "Das eingegebene Passwort ist falsch.";
+
+        private static readonly CultureInfo German = new CultureInfo("de-DE");
+
+        public static void Map(WebApplication app, MiddlewareState state)
+        {
+            // The monthly payslips, newest first; year 0 and count 0 mean all of them.
+            app.MapGet("documents/paySlipHistory", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var year = Number(r, "year");
+                var count = Number(r, "count");
+                var payslips = BoardRoutes.List(user, "payslips").Where(p => year == 0 || (int)p["year"] == year)
+                    .OrderByDescending(p => (int)p["year"] * 100 + (int)p["month"]).Take(count > 0 ? count : int.MaxValue)
+                    .Select(p => (JsonNode)new JsonObject
+                    {
+                        ["month"] = (int)p["month"], ["year"] = (int)p["year"], ["pwd"] = (string)p["pwd"],
+                        ["besch"] = (string)p["besch"], ["erstellt"] = (string)p["erstellt"], ["gueltig"] = (int)p["gueltig"]
+                    });
+                return Wire.Json(new JsonObject { ["Payslips"] = new JsonArray(payslips.ToArray()), ["messages"] = new JsonArray() });
+            }));
+
+            app.MapGet("documents/payslipByMonthAndYear", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var (month, year) = (Number(r, "month"), Number(r, "year"));
+                var payslip = BoardRoutes.List(user, "payslips").FirstOrDefault(p => (int)p["month"] == month && (int)p["year"] == year);
+                if (payslip == null)
+                {
+                    return Refusal($"Für {month:00}/{year} liegt kein Nettozettel vor.");
+                }
+                if ((string)payslip["pwd"] == "yes" && !state.CheckProof(user, Wire.Query(r, "pwd")))
+                {
+                    return Refusal(WrongPassword);
+                }
+                var pay = Lines(payslip["pay"]);
+                var lines = Header(user).Append($"Abrechnungsmonat {month:00}/{year}, erstellt am {payslip["erstellt"]}").Append("")
+                    .Concat(pay.Select(l => Amount(l.Text, l.Amount))).Append("").Append(Amount("Auszahlungsbetrag", pay.Sum(l => l.Amount)));
+                return Results.Bytes(Pdf.Make((string)payslip["besch"], lines), "application/pdf");
+            }));
+
+            app.MapGet("documents/annualPaySlipHistory", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var annual = BoardRoutes.List(user, "annualPayslips").OrderByDescending(a => (int)a["Gueltigkeitsjahr"]).Select(a => (JsonNode)new JsonObject
+                {
+                    ["Zaehler"] = (int)a["Zaehler"], ["Gueltigkeitsjahr"] = (int)a["Gueltigkeitsjahr"],
+                    ["Zeitraum_von"] = (string)a["Zeitraum_von"], ["Zeitraum_bis"] = (string)a["Zeitraum_bis"],
+                    ["Uebermittelt_Finanzamt"] = (string)a["Uebermittelt_Finanzamt"] ?? "", ["Passwort_erforderlich"] = (bool)a["Passwort_erforderlich"]
+                });
+                var profile = user["profile"];
+                return Wire.Json(new JsonObject
+                {
+                    ["Mobilgruppe"] = (string)profile["bengrp"], ["Firma"] = long.Parse((string)profile["fnr"]), ["Personalnummer"] = long.Parse((string)profile["pnr"]),
+                    ["Funktion"] = "Jahreslohnzettel", ["Berechtigung"] = "1", ["pwd"] = annual.Any(a => (bool)a["Passwort_erforderlich"]),
+                    ["AnnualPayslips"] = new JsonArray(annual.ToArray()), ["messages"] = new JsonArray()
+                });
+            }));
+
+            app.MapGet("documents/annualPaySlip", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var annual = BoardRoutes.List(user, "annualPayslips").FirstOrDefault(a => (int)a["Zaehler"] == Number(r, "count"));
+                if (annual == null)
+                {
+                    return Refusal("Dieser Jahreslohnzettel liegt nicht vor.");
+                }
+                if ((bool)annual["Passwort_erforderlich"] && !state.CheckProof(user, Wire.Query(r, "pwd")))
+                {
+                    return Refusal(WrongPassword);
+                }
+                var sent = (string)annual["Uebermittelt_Finanzamt"];
+                var lines = Header(user).Append($"Zeitraum {annual["Zeitraum_von"]} bis {annual["Zeitraum_bis"]}")
+                    .Append(string.IsNullOrEmpty(sent) ? "Noch nicht an das Finanzamt übermittelt" : $"An das Finanzamt übermittelt am {sent}").Append("")
+                    .Concat(Lines(annual["pay"]).Select(l => Amount(l.Text, l.Amount)));
+                return Results.Bytes(Pdf.Make($"Jahreslohnzettel {annual["Gueltigkeitsjahr"]}", lines), "application/pdf");
+            }));
+        }
+
+        /// <summary>
+        /// The app's document error: JSON holding the word it looks for, and the message it shows.
+        /// </summary>
+        private static IResult Refusal(string message)
+        {
+            return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = message });
+        }
+
+        private static int Number(HttpRequest request, string name)
+        {
+            return int.TryParse(Wire.Query(request, name), out var value) ? value : 0;
+        }
+
+        private static IEnumerable<string> Header(JsonObject user)
+        {
+            var profile = user["profile"];
+            return new[] { $"{profile["userFullname"]}, Personalnummer {profile["pnr"]}, Firma {profile["fnr"]}" };
+        }
+
+        private static List<(string Text, decimal Amount)> Lines(JsonNode pay)
+        {
+            return (pay as JsonArray ?? new JsonArray()).Select(l => ((string)l["text"], (decimal)l["amount"])).ToList();
+        }
+
+        private static string Amount(string text, decimal amount)
+        {
+            return $"{text}: {amount.ToString("N2", German)} EUR";
+        }
+    }
+}
