@@ -1,5 +1,5 @@
 // Part of the stand-in for the middleware: the documents (monthly and annual payslips behind the
-// payslip password).
+// payslip password, A1 certificates).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -84,6 +84,31 @@ namespace Middleware
                     .Append(string.IsNullOrEmpty(sent) ? "Noch nicht an das Finanzamt übermittelt" : $"An das Finanzamt übermittelt am {sent}").Append("")
                     .Concat(Lines(annual["pay"]).Select(l => Amount(l.Text, l.Amount)));
                 return Results.Bytes(Pdf.Make($"Jahreslohnzettel {annual["Gueltigkeitsjahr"]}", lines), "application/pdf");
+            }));
+
+            // A1 certificates of the user's postings abroad.
+            app.MapGet("documents/a1CertificateArchive", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var certificates = BoardRoutes.List(user, "a1Certificates").OrderByDescending(c => (string)c["datum"]).Select(c => (JsonNode)new JsonObject
+                {
+                    ["paket"] = (string)c["paket"], ["art"] = (string)c["art"], ["art_besch"] = (string)c["art_besch"],
+                    ["datum"] = (string)c["datum"], ["doknr"] = (int)c["doknr"]
+                });
+                return Wire.Json(new JsonObject { ["Meldungen"] = new JsonArray(certificates.ToArray()) });
+            }));
+
+            app.MapGet("documents/a1Certificate", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var certificate = BoardRoutes.List(user, "a1Certificates").FirstOrDefault(c => (int)c["doknr"] == Number(r, "documentNr"));
+                if (certificate == null)
+                {
+                    return Refusal("Diese Bescheinigung liegt nicht vor.");
+                }
+                var issued = DateTime.ParseExact((string)certificate["datum"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                var lines = Header(user).Append($"Entsendung nach {certificate["ziel"]}, {certificate["land"]}")
+                    .Append($"Zeitraum {certificate["von"]} bis {certificate["bis"]}").Append($"Zweck: {certificate["zweck"]}")
+                    .Append($"Paket {certificate["paket"]}, ausgestellt am {issued:dd.MM.yyyy}");
+                return Results.Bytes(Pdf.Make((string)certificate["art_besch"], lines), "application/pdf");
             }));
         }
 

@@ -55,6 +55,18 @@ namespace Middleware.Tests
             Assert.StartsWith("[Share] would share \"Nettozettel\": file ", Said(() => app.Tap("Share")));
         }
 
+        [Fact]
+        public void The_certificate_tab_beside_the_refunds_lists_the_A1_certificates_and_opens_one()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Menu(app, "Meine Reisen/Spesenbelege");
+            app.Tap("Bescheinigungen");
+            Assert.NotNull(app.FindText("A1 Meldung - 19.05.2025"));
+            app.Tap("A1 Meldung - 10.03.2025");
+            Assert.Contains("Entsendung nach Wien, Österreich", PdfText(app));
+        }
+
         /// <summary>
         /// The texts of the PDF the viewer shows (the stand-in's PDFs hold them as hex strings).
         /// </summary>
