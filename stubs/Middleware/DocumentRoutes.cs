@@ -1,5 +1,5 @@
 // Part of the stand-in for the middleware: the documents (monthly and annual payslips behind the
-// payslip password, A1 certificates).
+// payslip password, A1 certificates) and the job ads to recruit from.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -109,6 +109,24 @@ namespace Middleware
                     .Append($"Zeitraum {certificate["von"]} bis {certificate["bis"]}").Append($"Zweck: {certificate["zweck"]}")
                     .Append($"Paket {certificate["paket"]}, ausgestellt am {issued:dd.MM.yyyy}");
                 return Results.Bytes(Pdf.Make((string)certificate["art_besch"], lines), "application/pdf");
+            }));
+
+            // The company's job ads, each with the user's own referral link to the job portal.
+            app.MapGet("documents/jobList", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            {
+                var portal = (string)state.Seed["jobPortal"];
+                var referrer = (string)user["profile"]["pnr"];
+                var ads = BoardRoutes.List(state.Seed, "jobAds").Select(a =>
+                {
+                    var ad = Wire.Copy(a).AsObject();
+                    ad["refid"] = $"{referrer}-{a["objnr"]}";
+                    ad["reflink"] = $"{portal}{a["objnr"]}?ref={ad["refid"]}";
+                    return (JsonNode)ad;
+                });
+                return Wire.Json(new JsonObject
+                {
+                    ["status"] = "ok", ["reflink_Uebersicht"] = $"{portal}?ref={referrer}", ["Ausschreibungen"] = new JsonArray(ads.ToArray())
+                });
             }));
         }
 

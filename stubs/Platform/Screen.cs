@@ -386,7 +386,8 @@ namespace Headless
                     }
                     return;
                 case WebView web:
-                    Add(web, "web", (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html ?? "");
+                    // 001's CustomWebView holds its address in Uri, which 003's renderer loads.
+                    Add(web, "web", (web.Source as UrlWebViewSource)?.Url ?? (web.Source as HtmlWebViewSource)?.Html ?? (web as Com.Sage.AllaRix.Reusable.XamarinExtentions.CustomWebView)?.Uri ?? "");
                     return;
                 case ListView list:
                     RenderList(list);

@@ -67,6 +67,20 @@ namespace Middleware.Tests
             Assert.Contains("Entsendung nach Wien, Österreich", PdfText(app));
         }
 
+        [Fact]
+        public void Employee_recruit_lists_the_job_ads_and_shares_the_users_referral_links()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Menu(app, "Mitarbeiter werben");
+            Assert.NotNull(app.FindText("Sachbearbeiter Lohn (m/w/d) | Keine Prämie | Erstellt am 20.05.2025"));
+            Assert.EndsWith(": https://jobs.example.com/?ref=1042", Said(() => app.Tap("IndexPageShareButton")).Trim());
+
+            app.Tap("Softwareentwickler (m/w/d) | 1500€ | Erstellt am 02.05.2025");
+            Assert.NotNull(app.FindText("https://jobs.example.com/311?ref=1042-311"));
+            Assert.EndsWith(": https://jobs.example.com/311?ref=1042-311", Said(() => app.Tap("Share")).Trim());
+        }
+
         /// <summary>
         /// The texts of the PDF the viewer shows (the stand-in's PDFs hold them as hex strings).
         /// </summary>
