@@ -1,7 +1,6 @@
 // Part of the stand-in for the middleware: what the dashboard loads when it appears, and the
 // balances list.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -34,36 +33,6 @@ namespace Middleware
                     ["year"] = (int?)last?["year"] ?? 0,
                     ["isPwdRequired"] = (string)last?["pwd"] ?? "no"
                 });
-            }));
-
-            app.MapGet("time/TimeAttestPeriodInformation", (HttpRequest r) => Wire.ForUser(state, r, null,
-                user => Wire.Json(Wire.Copy(user["timeAttestPeriod"]) ?? new JsonObject { ["zng"] = false })));
-
-            // The arrive/leave info line from the user's last punch.
-            app.MapGet("time/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
-            {
-                var last = List(user, "timeBookings").LastOrDefault();
-                var from = (string)last?["von"] ?? "";
-                var until = (string)last?["bis"] ?? "";
-                var day = last == null ? "" : DateTime.ParseExact((string)last["datum"], "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd.MM.yyyy");
-                var text = last == null ? "Noch keine Buchung vorhanden"
-                    : until.Length == 0 ? $"Gekommen am {day} um {from} Uhr" : $"Gegangen am {day} um {until} Uhr";
-                return Wire.Json(new JsonObject { ["Text"] = text, ["Von"] = from, ["Bis"] = until });
-            }));
-
-            app.MapGet("time/reasonsArrive", (HttpRequest r) => Wire.ForUser(state, r, null,
-                user => Wire.Json(new JsonObject { ["data"] = Wire.Copy(state.Seed["reasonsArrive"]) ?? new JsonArray() })));
-            app.MapGet("time/reasonsLeave", (HttpRequest r) => Wire.ForUser(state, r, null,
-                user => Wire.Json(new JsonObject { ["data"] = Wire.Copy(state.Seed["reasonsLeave"]) ?? new JsonArray() })));
-
-            // The last activity recording; one without an end can be stopped.
-            app.MapGet("activityRecording/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
-            {
-                var answer = Wire.Copy(List(user, "activityBookings").LastOrDefault()) as JsonObject
-                    ?? new JsonObject { ["datum"] = "", ["von"] = "", ["bis"] = "" };
-                answer["status"] = "ok";
-                answer["abschluss_moeglich"] = (string)answer["von"] != "" && (string)answer["bis"] == "" ? "yes" : "no";
-                return Wire.Json(answer);
             }));
 
             // Back-office receipts (typ Spesen or Reise), open ones only when asked with status.

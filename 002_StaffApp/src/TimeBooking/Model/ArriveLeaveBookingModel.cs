@@ -20,7 +20,7 @@ namespace StaffApp.TimeBooking.Model
         public string Date { get => DateTime.Now.ToString("yyyy-MM-dd"); }
 
         [JsonProperty("uhrzeit")]
-        public string Time { get => DateTime.Now.ToString("hh\\:mm"); }
+        public string Time { get => DateTime.Now.ToString("HH\\:mm"); }
 
         /// <summary>
         /// Defaults to an empty string, so a booking without a reason still sends "abw".

@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using Headless;
+using Middleware;
+using StaffApp;
+using StaffApp.TimeBooking.View;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Middleware.Tests
+{
+    /// <summary>
+    /// Issue 11's jobs: 002's time jobs (arrive and leave, activity recording, calendar, time attests)
+    /// through its pages against the middleware stand-in.
+    /// </summary>
+    public sealed class TimeJobTests : StaffAppTests
+    {
+        [Theory]
+        [InlineData("48.14,11.58")]
+        [InlineData(null)]
+        public void Arrive_and_leave_are_booked_with_the_location_the_user_must_send(string location)
+        {
+            using var app = StaffAppStart.Start(server.Url, new SessionOptions { Location = location });
+            LogIn(app, Anna, AnnaPassword);
+            var pairs = TimeRoutes.Pairs(server.State.User(Anna));
+            var today = DateTime.Today.ToString("dd.MM.yyyy");
+
+            app.Tap("TimeBookingPrimaryActionButton");
+            if (location == null)
+            {
+                Assert.Equal("Bitte aktivieren Sie den Standort Dienst auf Ihrem Gerät, um Kommen/Gehen Buchungen durchzuführen.", app.WaitForDialog().Message);
+                app.Answer("OK");
+                Assert.Single(pairs);
+                return;
+            }
+            var arrive = app.Find<TimeBookingOverlay>("TimeOverlayArrive");
+            Do(app, "pick", arrive.FindByName<Picker>("TimeReasonPicker"), " Homeoffice");
+            Do(app, "tap", arrive.FindByName<Button>("ButtonApprove"));
+            Assert.Matches($"^Gekommen am {today} um ..:.. Uhr \\(Homeoffice\\)$", app.Find<Label>("timeInfo").Text);
+            Assert.Equal("Gehen", app.Find<Button>("TimeBookingPrimaryActionButton").Text);
+
+            app.Tap("TimeBookingPrimaryActionButton");
+            Do(app, "tap", app.Find<TimeBookingOverlay>("TimeOverlayLeave").FindByName<Button>("ButtonApprove"));
+            Assert.Matches($"^Gegangen am {today} um ..:.. Uhr$", app.Find<Label>("timeInfo").Text);
+            Assert.Equal("Kommen", app.Find<Button>("TimeBookingPrimaryActionButton").Text);
+            var pair = pairs.Last();
+            Assert.Equal((today, "HO", "48.14, 11.58", "48.14, 11.58"), ((string)pair["datum"], (string)pair["zvonabw"], (string)pair["zvongps"], (string)pair["zbisgps"]));
+        }
+
+        /// <summary>
+        /// A user's command on the screen line of this element (for names a page holds twice).
+        /// </summary>
+        private static void Do(AppSession app, string command, Element element, string argument = "")
+        {
+            var line = app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.First(i => i.Element == element).Number;
+            });
+            Assert.Null(app.Command($"{command} {line}{argument}"));
+        }
+    }
+}
