@@ -81,6 +81,16 @@ namespace Middleware.Tests
             Assert.EndsWith(": https://jobs.example.com/311?ref=1042-311", Said(() => app.Tap("Share")).Trim());
         }
 
+        [Theory]
+        [InlineData("Arbeitgeber bewerten", "https://rating.example.com/company")]
+        [InlineData("Whistleblowing", "https://report.example.com/")]
+        public void Rate_company_and_whistleblowing_open_the_users_address_in_the_browser(string entry, string address)
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Assert.Equal($"[Browser] would open {address} (External)", Said(() => Menu(app, entry)).Trim());
+        }
+
         /// <summary>
         /// The texts of the PDF the viewer shows (the stand-in's PDFs hold them as hex strings).
         /// </summary>
