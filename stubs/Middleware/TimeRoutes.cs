@@ -1,5 +1,5 @@
-// Part of the stand-in for the middleware: 002's time jobs, the arrive and leave bookings of the
-// dashboard.
+// Part of the stand-in for the middleware: 002's time jobs, the arrive and leave bookings and the
+// activity recording of the dashboard.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -16,6 +16,8 @@ namespace Middleware
     /// </summary>
     public static class TimeRoutes
     {
+        private static readonly string[] ActivityFields = { "kst", "projekt", "paket", "zusatz1", "zusatz2", "zusatz3", "zusatz4", "zusatz5" };
+
         public static void Map(WebApplication app, MiddlewareState state)
         {
             // The arrive/leave info line from the user's last booking; "present" is an open pair.
@@ -70,15 +72,71 @@ namespace Middleware
             app.MapGet("time/TimeAttestPeriodInformation", (HttpRequest r) => Wire.ForUser(state, r, null,
                 user => Wire.Json(Wire.Copy(user["timeAttestPeriod"]) ?? new JsonObject { ["zng"] = false })));
 
-            // The last activity recording; one without an end can be stopped.
-            app.MapGet("activityRecording/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            // The last activity recording, every field a string; one without an end can be stopped.
+            app.MapGet("activityRecording/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null,
+                user => Wire.Json(Activity(BoardRoutes.List(user, "activityBookings").LastOrDefault(), "ok", ""))));
+
+            app.MapGet("activityRecording/fieldlistofTimeActivityRecording", (HttpRequest r) => Wire.ForUser(state, r, null,
+                user => Wire.Json(Wire.Copy(state.Seed["activityFields"]) ?? new JsonObject { ["error"] = "Die Leistungserfassung ist nicht eingerichtet." })));
+
+            // Start (K) opens a recording, a change (KSTW) ends the running one and opens the next,
+            // stop (G) ends it; all at the date and time sent.
+            app.MapPost("activityRecording/terminalBooking", async (HttpRequest r) =>
             {
-                var answer = Wire.Copy(BoardRoutes.List(user, "activityBookings").LastOrDefault()) as JsonObject
-                    ?? new JsonObject { ["datum"] = "", ["von"] = "", ["bis"] = "" };
-                answer["status"] = "ok";
-                answer["abschluss_moeglich"] = (string)answer["von"] != "" && (string)answer["bis"] == "" ? "yes" : "no";
-                return Wire.Json(answer);
-            }));
+                var body = await Wire.Body(r);
+                return Wire.ForUser(state, r, body, user =>
+                {
+                    var data = body["data"] as JsonObject ?? new JsonObject();
+                    var action = (string)data["aktion"];
+                    var day = DateTime.TryParseExact((string)data["datum"], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : DateTime.Today;
+                    var time = (string)data["uhrzeit"] ?? DateTime.Now.ToString("HH:mm");
+                    lock (user)
+                    {
+                        var records = user["activityBookings"] as JsonArray ?? new JsonArray();
+                        user["activityBookings"] = records;
+                        var running = records.LastOrDefault() is JsonObject last && (string)last["bis"] == "" ? last : null;
+                        if ((action == "K") == (running != null))
+                        {
+                            var problem = action == "K" ? "Es läuft bereits eine Leistungserfassung." : "Es läuft keine Leistungserfassung.";
+                            return Wire.Json(Activity(running, "error", problem));
+                        }
+                        if (running != null)
+                        {
+                            running["bis"] = time;
+                        }
+                        if (action != "G")
+                        {
+                            var record = new JsonObject { ["datum"] = day.ToString("dd-MM-yyyy"), ["von"] = time, ["bis"] = "" };
+                            foreach (var field in ActivityFields)
+                            {
+                                record[field] = (string)data[field] ?? "";
+                            }
+                            records.Add(record);
+                        }
+                        return Wire.Json(Activity(records.Last().AsObject(), "ok", ""));
+                    }
+                });
+            });
+
+            // A pick-list of project or absence rows, by the query that names it.
+            app.MapGet("time/Data", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(new JsonObject
+            {
+                ["data"] = Wire.Copy(state.Seed["timeData"]?[Wire.Query(r, "nortafenQueryString") ?? ""]) ?? new JsonArray()
+            })));
+        }
+
+        /// <summary>
+        /// An activity recording as the app reads it (no recording: empty fields), with the status.
+        /// </summary>
+        private static JsonObject Activity(JsonObject record, string status, string message)
+        {
+            var answer = new JsonObject { ["status"] = status, ["message"] = message, ["error"] = "" };
+            foreach (var field in new[] { "datum", "von", "bis" }.Concat(ActivityFields))
+            {
+                answer[field] = (string)record?[field] ?? "";
+            }
+            answer["abschluss_moeglich"] = (string)answer["von"] != "" && (string)answer["bis"] == "" ? "yes" : "no";
+            return answer;
         }
 
         public static JsonArray Pairs(JsonObject user)

@@ -47,17 +47,50 @@ namespace Middleware.Tests
             Assert.Equal((today, "HO", "48.14, 11.58", "48.14, 11.58"), ((string)pair["datum"], (string)pair["zvonabw"], (string)pair["zvongps"], (string)pair["zbisgps"]));
         }
 
+        [Fact]
+        public void Activity_recording_starts_changes_and_ends_with_the_leave()
+        {
+            using var app = StaffAppStart.Start(server.Url, new SessionOptions { Location = "48.14,11.58" });
+            LogIn(app, Anna, AnnaPassword);
+            var subtitle = app.Find<Label>("ActivityRecordingSubTitle");
+
+            app.Tap("ActivityRecordingStack");
+            Pick(app, "Projekt", "Messe München");
+            Pick(app, "Kostenstelle", "Vertrieb");
+            app.Tap("Leistungserfassung starten");
+            Assert.True(app.WaitUntil(() => subtitle.Text.EndsWith(" / Projekt Messe München")));
+            app.Tap("ActivityRecordingStack");
+            app.Tap("abschließen & Neu");
+            Pick(app, "Projekt", "Umstellung Lohnbuchhaltung");
+            app.Tap("Leistungserfassung starten");
+            Assert.True(app.WaitUntil(() => subtitle.Text.EndsWith(" / Projekt Umstellung Lohnbuchhaltung")));
+
+            app.Tap("TimeBookingSecondaryActionButton");
+            Do(app, "tap", app.Find<TimeBookingOverlay>("TimeOverlayLeave").FindByName<Button>("ButtonApprove"));
+            Assert.Equal("Ihre Leistungserfassung wird beendet.", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Assert.True(app.WaitUntil(() => subtitle.Text.StartsWith("Zuletzt gebucht am " + DateTime.Today.ToString("dd.MM.yyyy"))));
+            var records = BoardRoutes.List(server.State.User(Anna), "activityBookings").Select(b => $"{b["projekt"]} {b["kst"]} {(string)b["bis"] != ""}");
+            Assert.Equal(new[] { "P-200 4200 True", "P-100 4200 True" }, records);
+        }
+
         /// <summary>
         /// A user's command on the screen line of this element (for names a page holds twice).
         /// </summary>
         private static void Do(AppSession app, string command, Element element, string argument = "")
+            => Do(app, command, i => i.Element == element, argument);
+
+        private static void Pick(AppSession app, string title, string choice)
+            => Do(app, "pick", i => i.Kind == "picker" && i.Text.StartsWith($"\"{title}\""), " " + choice);
+
+        private static void Do(AppSession app, string command, Func<Screen.Item, bool> line, string argument = "")
         {
-            var line = app.OnUi(() =>
+            var number = app.OnUi(() =>
             {
                 app.Screen.Render();
-                return app.Screen.Items.First(i => i.Element == element).Number;
+                return app.Screen.Items.First(line).Number;
             });
-            Assert.Null(app.Command($"{command} {line}{argument}"));
+            Assert.Null(app.Command($"{command} {number}{argument}"));
         }
     }
 }
