@@ -136,9 +136,7 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
 					case "Bemerkung":
 						detailElement.ImageSource = "Bemerkung.png";
 						var name = GetNameInCorrectOrder(detail.User);
-						// The user string arrives as surname then first name. After reordering it
-						// keeps a trailing space, so it only matches a user name that ends the
-						// same way.
+						// The user string arrives as surname then first name.
 						if (SessionHandling.Instance?.LoggedOnUser != null && name.Equals(SessionHandling.Instance.LoggedOnUser.UserName))
 						{
 							var userRemarkLabel = Language.GetTextById(62, "Meine Bemerkung:");
@@ -451,8 +449,8 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
 		}
 
 		/// <summary>
-		/// Reverses the space-separated words, e.g. "Doe John" becomes "John Doe ". Every word,
-		/// including the last, gets a trailing space. A null name throws.
+		/// Reverses the space-separated words, e.g. "Doe John" becomes "John Doe". A null
+		/// name throws.
 		/// </summary>
 		public static string GetNameInCorrectOrder(string name)
 		{
@@ -468,7 +466,7 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
 					sb.Append(nameCompilations[nameCompilationLength - i]);
 					sb.Append(" ");
 				}
-				return sb.ToString();
+				return sb.ToString().TrimEnd();
 			}
 			else
 			{
