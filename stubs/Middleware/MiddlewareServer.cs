@@ -23,6 +23,7 @@ namespace Middleware
             BoardRoutes.Map(app, state);
             DocumentRoutes.Map(app, state);
             TimeRoutes.Map(app, state);
+            AbsenceRoutes.Map(app, state);
             // A route the server does not have still answers with a Content-Type, which the app needs.
             app.MapFallback(() => Wire.Text(404, "Unbekannte Anfrage"));
             return app;
