@@ -24,6 +24,7 @@ namespace Middleware
             DocumentRoutes.Map(app, state);
             TimeRoutes.Map(app, state);
             AbsenceRoutes.Map(app, state);
+            FieldRoutes.Map(app, state);
             // A route the server does not have still answers with a Content-Type, which the app needs.
             app.MapFallback(() => Wire.Text(404, "Unbekannte Anfrage"));
             return app;
