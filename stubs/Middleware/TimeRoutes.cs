@@ -20,6 +20,7 @@ namespace Middleware
 
         public static void Map(WebApplication app, MiddlewareState state)
         {
+            CalendarRoutes.Map(app, state);
             // The arrive/leave info line from the user's last booking; "present" is an open pair.
             app.MapGet("time/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(LastBooking(state, user))));
 
@@ -118,10 +119,11 @@ namespace Middleware
                 });
             });
 
-            // A pick-list of project or absence rows, by the query that names it.
+            // A pick-list of project or absence rows, by the query that names it (the pickers send it lower-cased).
             app.MapGet("time/Data", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(new JsonObject
             {
-                ["data"] = Wire.Copy(state.Seed["timeData"]?[Wire.Query(r, "nortafenQueryString") ?? ""]) ?? new JsonArray()
+                ["data"] = Wire.Copy((state.Seed["timeData"] as JsonObject ?? new JsonObject())
+                    .FirstOrDefault(q => string.Equals(q.Key, Wire.Query(r, "nortafenQueryString"), StringComparison.OrdinalIgnoreCase)).Value) ?? new JsonArray()
             })));
         }
 
@@ -196,8 +198,13 @@ namespace Middleware
 
         private static string Reason(MiddlewareState state, string list, string code)
         {
-            var name = (string)(state.Seed[list] as JsonArray)?.FirstOrDefault(a => (string)a["abwcode"] == code)?["besch"];
-            return name == null ? "" : $" ({name})";
+            var name = ReasonName(state, list, code);
+            return name == "" ? "" : $" ({name})";
+        }
+
+        public static string ReasonName(MiddlewareState state, string list, string code)
+        {
+            return (string)(state.Seed[list] as JsonArray)?.FirstOrDefault(a => (string)a["abwcode"] == code)?["besch"] ?? "";
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
+using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Headless;
 using Middleware;
 using StaffApp;
 using StaffApp.TimeBooking.View;
+using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xunit;
 
@@ -74,6 +76,43 @@ namespace Middleware.Tests
             Assert.Equal(new[] { "P-200 4200 True", "P-100 4200 True" }, records);
         }
 
+        [Fact]
+        public void My_times_create_change_and_delete_a_pair_and_the_server_refuses_an_invalid_one()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Menu(app, "Kalender");
+            var calendar = (CalendarPage)app.CurrentPage;
+            Func<string> day = () => string.Join("|", ((System.Collections.IEnumerable)calendar.FindByName<ListView>("DayListView").ItemsSource).Cast<StandardListElement>().Select(e => e.Title));
+            Assert.True(app.WaitUntil(() => app.FindText("+NEU") != null));
+
+            app.Tap("+NEU");
+            Do(app, "type", Line(app, "time", 0), " 08:00");
+            Do(app, "type", Line(app, "time", 1), " 07:00");
+            Do(app, "type", i => i.Kind == "entry" && i.Text.StartsWith("\"Projekt\""), " Messe München");
+            app.Tap("Speichern");
+            Assert.Equal("Die Gehen-Zeit muss nach der Kommen-Zeit liegen.", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Do(app, "type", Line(app, "time", 1), " 12:00");
+            app.Tap("Speichern");
+            Assert.True(app.WaitUntil(() => day() == "08:00 - 12:00"));
+            Assert.NotNull(app.FindText("4:00"));
+            Assert.True(app.WaitUntil(() => calendar.FindByName<RadCalendar>("MyTimesCalendar").AppointmentsSource.Cast<Appointment>().Any(a => a.StartDate == DateTime.Today)));
+
+            app.Tap("08:00 - 12:00");
+            Do(app, "type", Line(app, "time", 1), " 12:30");
+            app.Tap("Speichern");
+            Assert.True(app.WaitUntil(() => day() == "08:00 - 12:30"));
+            var pair = TimeRoutes.Pairs(server.State.User(Anna)).Last();
+            Assert.Equal((DateTime.Today.ToString("dd.MM.yyyy"), "08:00", "12:30", "P-200"), ((string)pair["datum"], (string)pair["zvon"], (string)pair["zbis"], (string)pair["projekt"]));
+
+            app.Tap("08:00 - 12:30");
+            app.Tap("(delete_white.png)");
+            app.Answer("OK");
+            Assert.True(app.WaitUntil(() => day() == ""));
+            Assert.Single(TimeRoutes.Pairs(server.State.User(Anna)));
+        }
+
         /// <summary>
         /// A user's command on the screen line of this element (for names a page holds twice).
         /// </summary>
@@ -82,6 +121,16 @@ namespace Middleware.Tests
 
         private static void Pick(AppSession app, string title, string choice)
             => Do(app, "pick", i => i.Kind == "picker" && i.Text.StartsWith($"\"{title}\""), " " + choice);
+
+        /// <summary>
+        /// The element of the n-th screen line of this kind (such as the time fields, which show no title).
+        /// </summary>
+        private static Element Line(AppSession app, string kind, int n)
+            => app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.Where(i => i.Kind == kind).ElementAt(n).Element;
+            });
 
         private static void Do(AppSession app, string command, Func<Screen.Item, bool> line, string argument = "")
         {
