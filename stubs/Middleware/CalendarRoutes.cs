@@ -12,7 +12,7 @@ namespace Middleware
 {
     /// <summary>
     /// Works on the pairs of <see cref="TimeRoutes"/>. A day is editable from the first day of the month
-    /// whose time attest is still open up to today; a weekday's target time is the seed's
+    /// whose time attest is still open (or else of this month) up to today; a weekday's target time is the seed's
     /// "dailyTargetMinutes".
     /// </summary>
     public static class CalendarRoutes
@@ -136,12 +136,12 @@ namespace Middleware
         }
 
         /// <summary>
-        /// The first day the user may still change: the first day of the month whose time attest is open.
+        /// The first day the user may still change: the first day of the month whose time attest is open,
+        /// else of this month.
         /// </summary>
         public static DateTime EditFrom(JsonObject user)
         {
-            var last = BoardRoutes.List(user, "timeAttests").Select(a => new DateTime((int)a["jahr"], (int)a["monat"], 1)).DefaultIfEmpty(DateTime.Today.AddMonths(-2)).Max();
-            return new DateTime(last.Year, last.Month, 1).AddMonths(1);
+            return TimeAttestRoutes.OpenMonth(user) ?? new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
         }
 
         private static bool Editable(JsonObject user, DateTime day)
@@ -236,8 +236,15 @@ namespace Middleware
 
         private static JsonObject Balance(string name, int minutes)
         {
-            var value = $"{(minutes < 0 ? "-" : "")}{Math.Abs(minutes) / 60}:{Math.Abs(minutes) % 60:D2}";
-            return new JsonObject { ["Saldo"] = name, ["Beschreibung"] = name, ["Hintergrundfarbe"] = "", ["Schriftfarbe"] = "", ["Art Minuten"] = "", ["Wert"] = value };
+            return new JsonObject { ["Saldo"] = name, ["Beschreibung"] = name, ["Hintergrundfarbe"] = "", ["Schriftfarbe"] = "", ["Art Minuten"] = "", ["Wert"] = Hours(minutes) };
+        }
+
+        /// <summary>
+        /// Minutes as hours and minutes, such as "-1:05".
+        /// </summary>
+        public static string Hours(int minutes)
+        {
+            return $"{(minutes < 0 ? "-" : "")}{Math.Abs(minutes) / 60}:{Math.Abs(minutes) % 60:D2}";
         }
 
         private static string Time(string text)

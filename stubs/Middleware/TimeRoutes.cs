@@ -21,6 +21,7 @@ namespace Middleware
         public static void Map(WebApplication app, MiddlewareState state)
         {
             CalendarRoutes.Map(app, state);
+            TimeAttestRoutes.Map(app, state);
             // The arrive/leave info line from the user's last booking; "present" is an open pair.
             app.MapGet("time/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(LastBooking(state, user))));
 
@@ -69,9 +70,6 @@ namespace Middleware
                     return Wire.Json(answer);
                 });
             });
-
-            app.MapGet("time/TimeAttestPeriodInformation", (HttpRequest r) => Wire.ForUser(state, r, null,
-                user => Wire.Json(Wire.Copy(user["timeAttestPeriod"]) ?? new JsonObject { ["zng"] = false })));
 
             // The last activity recording, every field a string; one without an end can be stopped.
             app.MapGet("activityRecording/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null,

@@ -94,7 +94,7 @@ namespace Middleware.Tests
         /// <summary>
         /// The texts of the PDF the viewer shows (the stand-in's PDFs hold them as hex strings).
         /// </summary>
-        private static string PdfText(Headless.AppSession app)
+        internal static string PdfText(Headless.AppSession app)
         {
             Assert.True(app.WaitUntil(() => app.CurrentPage is InternalViewerPage));
             var pdf = Encoding.Latin1.GetString(app.Find<RadPdfViewer>("pdfViewer").Document);
@@ -105,7 +105,7 @@ namespace Middleware.Tests
         /// <summary>
         /// What the stand-ins of the phone's share sheet and browser say while the action runs.
         /// </summary>
-        private static string Said(Action action)
+        internal static string Said(Action action)
         {
             var console = Console.Out;
             var said = new StringWriter();

@@ -1,9 +1,11 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Com.Sage.AllaRix.Reusable.XamarinExtentions;
 using Headless;
 using Middleware;
 using StaffApp;
+using StaffApp.DataObjects;
 using StaffApp.TimeBooking.View;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
@@ -111,6 +113,39 @@ namespace Middleware.Tests
             app.Answer("OK");
             Assert.True(app.WaitUntil(() => day() == ""));
             Assert.Single(TimeRoutes.Pairs(server.State.User(Anna)));
+        }
+
+        [Fact]
+        public void The_open_time_attest_of_last_month_opens_and_forwarding_archives_it()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            var month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+            var period = month.ToString("MM'/'yyyy", CultureInfo.InvariantCulture);
+
+            app.Tap($"Zeitnachweis {period} | Bitte prüfen und zur Genehmigung weiterleiten");
+            Assert.Contains($"Zeitraum {month:dd.MM.yyyy} bis {month.AddMonths(1).AddDays(-1):dd.MM.yyyy}", DocumentJobTests.PdfText(app));
+            app.Tap("Forward");
+            Assert.Equal("Möchten Sie den Zeitnachweis zur Genehmigung weiterleiten?", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Assert.Equal("Zeitnachweis wurde erfolgreich weitergeleitet", app.WaitForDialog().Message);
+            app.Answer("OK");
+
+            Assert.True(app.WaitUntil(() => app.CurrentPage is BoardDetail && ((System.Collections.IEnumerable)((BoardDetail)app.CurrentPage).ToDoView.ItemsSource).OfType<TimeAttest>().Count() == 0));
+            Assert.Contains(BoardRoutes.List(server.State.User(Anna), "timeAttests"), a => (string)a["Periode"] == period && (string)a["Status"] == "zur Genehmigung");
+        }
+
+        [Fact]
+        public void The_time_attest_archive_lists_the_attests_and_opens_and_shares_one()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Menu(app, "Meine Zeitnachweise");
+            Assert.True(app.WaitUntil(() => app.FindText("Periode: 05/2025 | Version: 1 | Status: genehmigt") != null));
+
+            app.Tap("Periode: 06/2025 | Version: 2 | Status: genehmigt");
+            Assert.Contains("02.06.2025  07:58 - 16:45  8:47 Std.", DocumentJobTests.PdfText(app));
+            Assert.StartsWith("[Share] would share \"Zeitnachweis\": file ", DocumentJobTests.Said(() => app.Tap("Share")));
         }
 
         /// <summary>
