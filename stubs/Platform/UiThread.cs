@@ -4,22 +4,32 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Headless
 {
     /// <summary>
     /// The main thread of the headless platform. It counts the app's running async void methods (event
-    /// handlers), so <see cref="WaitIdle"/> knows when a tap has been handled completely.
+    /// handlers), so <see cref="WaitIdle"/> knows when a tap has been handled completely. A method that
+    /// polls with Task.Delay (the app's waits for a page to close) waits for the user between its passes,
+    /// once each such method has made a pass since the last other callback (so it has seen what changed).
     /// </summary>
     public sealed class UiThread : SynchronizationContext, IDisposable
     {
         private readonly BlockingCollection<(SendOrPostCallback Callback, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
         private readonly List<Exception> errors = new List<Exception>();
         private readonly Thread thread;
+        private static readonly object Reading = new object();
+        private readonly Dictionary<object, long> polling = new Dictionary<object, long>();
         private int asyncVoidInFlight;
         private int running;
+        private int polls;
+        private long work;
 
         public UiThread()
         {
@@ -38,7 +48,7 @@ namespace Headless
 
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
-        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser();
+        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser() + Volatile.Read(ref polls) && Volatile.Read(ref polls) >= 0;
 
         public override void Post(SendOrPostCallback d, object state)
         {
@@ -79,7 +89,7 @@ namespace Headless
                     {
                         done.Set();
                     }
-                }, null);
+                }, state);
                 done.Wait();
             }
             error?.Throw();
@@ -151,7 +161,7 @@ namespace Headless
                     {
                         idleSince = clock.Elapsed;
                     }
-                    else if (clock.Elapsed - idleSince >= TimeSpan.FromMilliseconds(20) && Invoke(condition))
+                    else if (clock.Elapsed - idleSince >= TimeSpan.FromMilliseconds(20) && Read(condition))
                     {
                         ThrowErrors();
                         return true;
@@ -175,9 +185,23 @@ namespace Headless
             foreach (var (callback, state) in queue.GetConsumingEnumerable())
             {
                 Interlocked.Increment(ref running);
+                // An await's continuation is posted as the async method's MoveNext, whose target is the method's box.
+                var method = (state as Action)?.Target;
                 try
                 {
+                    if (method != null)
+                    {
+                        polling.Remove(method);
+                    }
                     callback(state);
+                    if (method != null && WaitsOnDelay(method))
+                    {
+                        polling[method] = work;
+                    }
+                    else if (state != Reading)
+                    {
+                        work++;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -189,9 +213,32 @@ namespace Headless
                 }
                 finally
                 {
+                    // Negative while a parked poll has not made a pass since the last other callback.
+                    Volatile.Write(ref polls, polling.Values.All(w => w == work) ? polling.Count : -1);
                     Interlocked.Decrement(ref running);
                 }
             }
+        }
+
+        /// <summary>
+        /// True when the async method of this box is parked on a pending Task.Delay (one of its awaiters holds it).
+        /// </summary>
+        private static bool WaitsOnDelay(object box)
+        {
+            var machine = box.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(box);
+            var awaitedTask = typeof(TaskAwaiter).GetField("m_task", BindingFlags.Instance | BindingFlags.NonPublic);
+            return machine != null && box is Task own && !own.IsCompleted && machine.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(TaskAwaiter))
+                .Select(f => awaitedTask.GetValue(f.GetValue(machine)) as Task)
+                .Any(t => t != null && !t.IsCompleted && t.GetType().Name.StartsWith("DelayPromise", StringComparison.Ordinal));
+        }
+
+        /// <summary>Checks a condition on the UI thread without counting it as the app's work.</summary>
+        private bool Read(Func<bool> condition)
+        {
+            var result = false;
+            Send(_ => result = condition(), Reading);
+            return result;
         }
 
         private void ThrowErrors()
