@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace StaffApp.Gateway
@@ -23,9 +24,11 @@ namespace StaffApp.Gateway
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.UseUrls($"http://{address}:{port}");
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
+            // The state is a service too, so a test can read what the app sent.
+            var state = GatewayState.Load(seedPath);
+            builder.Services.AddSingleton(state);
 
             var app = builder.Build();
-            var state = GatewayState.Load(seedPath);
             var tokens = new GatewayTokens(state);
 
             app.Use(async (context, next) =>

@@ -214,6 +214,7 @@ namespace StaffApp.Gateway
                 {
                     ["ReferenceGuid"] = Guid.NewGuid().ToString(),
                     ["DisplayText"] = $"{customer.Text("StreetName")} {customer.Text("StreetNumber")}, {customer.Text("PostalCode")} {customer.Text("City")}",
+                    ["City"] = customer.Text("City"),
                     ["Parent"] = guid
                 });
                 return guid;
@@ -234,35 +235,55 @@ namespace StaffApp.Gateway
                 }
 
                 Record("ExtraTask", account, task);
-                var guid = Guid.NewGuid().ToString();
-                var id = Array("Plannings").Count + 1000;
-                Array("Plannings").Add(new JsonObject
+                var location = Option("Location", task.Text("LocationGuid"));
+                return Plan(account, new JsonObject
                 {
-                    ["Id"] = id,
-                    ["ReferenceGuid"] = guid,
-                    ["Date"] = DateTime.Today.ToString("yyyy-MM-dd'T'00:00:00"),
-                    ["StartTime"] = DateTime.Now.ToString("HH:mm"),
-                    ["EndTime"] = DateTime.Now.AddHours(1).ToString("HH:mm"),
-                    ["ReferenceGuidsInGroup"] = new JsonArray(guid),
                     ["CustomerName"] = (string)customer["DisplayText"],
-                    ["LocationName"] = (string)Option("Location", task.Text("LocationGuid"))?["DisplayText"],
+                    ["LocationName"] = (string)location?["DisplayText"],
+                    ["LocationCity"] = (string)location?["City"],
                     ["ContractGuid"] = task.Text("ContractGuid"),
                     ["ContractCategoryGuid"] = task.Text("ContractCategoryGuid"),
-                    ["TaskDescription"] = task.Text("Description"),
-                    ["AssignedResources"] = new JsonArray(new JsonObject
-                    {
-                        ["Id"] = id,
-                        ["ReferenceGuid"] = Guid.NewGuid().ToString(),
-                        ["ResourceGuid"] = (string)account["ResourceGuid"],
-                        ["PlanningGuid"] = guid,
-                        ["PlanningId"] = id,
-                        ["Type"] = (string)account["ResourceType"],
-                        ["Name"] = (string)account["Name"],
-                        ["IsMainResource"] = true
-                    })
+                    ["TaskDescription"] = task.Text("Description")
                 });
-                return guid;
             }
+        }
+
+        /// <summary>
+        /// Adds a planning of today, from now for an hour, with the account's resource assigned and the
+        /// given fields; answers its guid.
+        /// </summary>
+        private string Plan(JsonObject account, JsonObject fields)
+        {
+            var guid = Guid.NewGuid().ToString();
+            var id = Array("Plannings").Count + 1000;
+            var planning = new JsonObject
+            {
+                ["Id"] = id,
+                ["ReferenceGuid"] = guid,
+                ["Date"] = DateTime.Today.ToString("yyyy-MM-dd'T'00:00:00"),
+                ["StartTime"] = DateTime.Now.ToString("HH:mm"),
+                ["EndTime"] = DateTime.Now.AddHours(1).ToString("HH:mm"),
+                ["ReferenceGuidsInGroup"] = new JsonArray(guid),
+                ["AssignedResources"] = new JsonArray(new JsonObject
+                {
+                    ["Id"] = id,
+                    ["ReferenceGuid"] = Guid.NewGuid().ToString(),
+                    ["ResourceGuid"] = (string)account["ResourceGuid"],
+                    ["PlanningGuid"] = guid,
+                    ["PlanningId"] = id,
+                    ["Type"] = (string)account["ResourceType"],
+                    ["Name"] = (string)account["Name"],
+                    ["IsMainResource"] = true
+                })
+            };
+            foreach (var field in fields.ToList())
+            {
+                fields.Remove(field.Key);
+                planning[field.Key] = field.Value;
+            }
+
+            Array("Plannings").Add(planning);
+            return guid;
         }
 
         public bool IsOption(string type, string guid)

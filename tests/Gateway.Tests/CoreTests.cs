@@ -31,6 +31,9 @@ namespace Gateway.Tests
 
         public void Dispose() => gateway.DisposeAsync().AsTask().GetAwaiter().GetResult();
 
+        /// <summary>What the gateway holds, with what the app sent it.</summary>
+        protected GatewayState Server => (GatewayState)gateway.Services.GetService(typeof(GatewayState));
+
         protected static AppSession Start(string dataFolder = null)
             => CoreStart.Start($"http://{Address}/", new SessionOptions { DataFolder = dataFolder });
 

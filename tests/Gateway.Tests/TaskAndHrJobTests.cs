@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Headless;
+using StaffApp.Gateway;
+using Xunit;
+
+namespace Gateway.Tests
+{
+    /// <summary>
+    /// 004's extra and internal tasks and commercial questions (the planning's "+"), HR requests and documents
+    /// (the menu), through its own pages against the gateway stand-in in this process.
+    /// </summary>
+    public sealed class TaskAndHrJobTests : CoreTests
+    {
+        [Fact]
+        public void Extra_task_for_an_existing_customer_is_planned_today_and_downloaded()
+        {
+            using var app = StartLoggedIn();
+            app.Command("menu");
+            app.Tap("(Plus.png)");
+            app.Answer("Extra taak");
+
+            On(app, "type", "\"Zoeken\"", "Bak");
+            app.Tap("Bakery Janssens");
+            app.Tap("Storage, Veldstraat 40, 9000 Gent");
+            app.Tap("Bestaand contract");
+            app.Tap("Weekly cleaning shop");
+            On(app, "type", "\"Omschrijving\"", "Clean the storage racks");
+            app.Tap("Toevoegen aan planning");
+
+            Assert.Equal("De taak werd aan de planning van vandaag toegevoegd", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Assert.True(app.WaitUntil(() => app.Render().Contains("Taak: Clean the storage racks |")), app.Render());
+            var planning = Plannings().Single(p => (string)p["TaskDescription"] == "Clean the storage racks");
+            Assert.Equal("Storage, Veldstraat 40, 9000 Gent", (string)planning["LocationName"]);
+            Assert.Equal("6d5c4b3a-6666-4162-8f06-000000000101", (string)planning["ContractGuid"]);
+        }
+
+        [Fact]
+        public void Extra_task_for_a_new_customer_refuses_missing_fields_then_takes_its_one_location_and_a_category()
+        {
+            using var app = StartLoggedIn();
+            app.Command("menu");
+            app.Tap("(Plus.png)");
+            app.Answer("Extra taak");
+            app.Tap("(Plus.png)");
+
+            app.Tap("Klant toevoegen");
+            Assert.NotNull(app.FindText("Naam is verplicht"));
+            On(app, "type", "\"Naam klant\"", "Garage Peeters");
+            app.Tap("Klant toevoegen");
+            Assert.NotNull(app.FindText("Straat is verplicht"));
+            On(app, "type", "\"Straat\"", "Dorpstraat");
+            On(app, "type", "\"Nummer\"", "5");
+            On(app, "type", "\"Gemeente\"", "Gent");
+            On(app, "type", "\"Postcode\"", "9000");
+            app.Tap("Klant toevoegen");
+
+            Assert.NotNull(app.FindText("Garage Peeters"));
+            app.Tap("Garage Peeters");
+            app.Tap("Nieuw contract");
+            app.Tap("Window cleaning");
+            app.Tap("Toevoegen aan planning");
+            app.Answer("OK");
+
+            var planning = Plannings().Single(p => (string)p["CustomerName"] == "Garage Peeters");
+            Assert.Equal("Gent", (string)planning["LocationCity"]);
+            Assert.Equal("c0a7e9d0-2222-4d2e-8b02-00000000d002", (string)planning["ContractCategoryGuid"]);
+        }
+
+        /// <summary>
+        /// A command on the nth screen line holding this text, for fields the page names by no x:Name.
+        /// </summary>
+        private static void On(AppSession app, string verb, string text, string argument, int nth = 0)
+        {
+            var line = app.Render().Split('\n').Where(l => l.StartsWith("[") && l.Contains(text)).ElementAt(nth);
+            Assert.Null(app.Command($"{verb} {line.Substring(1, line.IndexOf(']') - 1)} {argument}"));
+        }
+
+        private IEnumerable<JsonNode> Plannings() => Server.Plannings(Server.Account("demo", "1001"));
+    }
+}
