@@ -12,8 +12,8 @@ namespace Middleware
 {
     /// <summary>
     /// Works on the pairs of <see cref="TimeRoutes"/>. A day is editable from the first day of the month
-    /// whose time attest is still open (or else of this month) up to today; a weekday's target time is the seed's
-    /// "dailyTargetMinutes".
+    /// whose time attest is still open (or else of this month) up to today; a weekday's target time is
+    /// the seed's "dailyTargetMinutes".
     /// </summary>
     public static class CalendarRoutes
     {

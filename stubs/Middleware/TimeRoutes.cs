@@ -1,5 +1,6 @@
 // Part of the stand-in for the middleware: 002's time jobs, the arrive and leave bookings and the
-// activity recording of the dashboard.
+// activity recording of the dashboard (the calendar and the time attests are mapped from here, in their
+// own files).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace Middleware
         {
             CalendarRoutes.Map(app, state);
             TimeAttestRoutes.Map(app, state);
+
             // The arrive/leave info line from the user's last booking; "present" is an open pair.
             app.MapGet("time/lastBooking", (HttpRequest r) => Wire.ForUser(state, r, null, user => Wire.Json(LastBooking(state, user))));
 
