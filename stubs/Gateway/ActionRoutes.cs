@@ -51,15 +51,9 @@ namespace StaffApp.Gateway
             }));
 
             api.MapPost("/Action/AddInternalTask", (HttpRequest r, JsonNode body) => tokens.Answer(r, a =>
-            {
-                if (!state.IsOption("InternalTaskType", body.Text("TaskTypeGuid")))
-                {
-                    return Results.Text("Unknown task type", "text/plain", null, StatusCodes.Status400BadRequest);
-                }
-
-                state.Record("InternalTask", a, body);
-                return Results.Text("OK");
-            }));
+                state.AddInternalTask(a, body) == null
+                    ? Results.Text("Unknown task type", "text/plain", null, StatusCodes.Status400BadRequest)
+                    : Results.Text("OK")));
 
             api.MapGet("/Action/GetHrRequests/{year?}", (HttpRequest r, int? year) => tokens.Answer(r, a => Results.Json(state.HrRequests(a, year))));
 

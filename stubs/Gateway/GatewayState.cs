@@ -249,6 +249,30 @@ namespace StaffApp.Gateway
         }
 
         /// <summary>
+        /// Plans an internal task (its type and remark) for today for the account's resource; null when
+        /// the type is unknown.
+        /// </summary>
+        public string AddInternalTask(JsonObject account, JsonNode task)
+        {
+            lock (this)
+            {
+                var type = Option("InternalTaskType", task.Text("TaskTypeGuid"));
+                if (type == null)
+                {
+                    return null;
+                }
+
+                Record("InternalTask", account, task);
+                var remark = task.Text("Remark");
+                return Plan(account, new JsonObject
+                {
+                    ["CustomerName"] = (string)account["CompanyName"],
+                    ["TaskDescription"] = string.IsNullOrWhiteSpace(remark) ? (string)type["DisplayText"] : $"{type["DisplayText"]}: {remark}"
+                });
+            }
+        }
+
+        /// <summary>
         /// Adds a planning of today, from now for an hour, with the account's resource assigned and the
         /// given fields; answers its guid.
         /// </summary>
@@ -284,14 +308,6 @@ namespace StaffApp.Gateway
 
             Array("Plannings").Add(planning);
             return guid;
-        }
-
-        public bool IsOption(string type, string guid)
-        {
-            lock (this)
-            {
-                return Option(type, guid) != null;
-            }
         }
 
         public JsonArray HrRequests(JsonObject account, int? year)

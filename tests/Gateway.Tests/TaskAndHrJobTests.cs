@@ -70,6 +70,23 @@ namespace Gateway.Tests
             Assert.Equal("c0a7e9d0-2222-4d2e-8b02-00000000d002", (string)planning["ContractCategoryGuid"]);
         }
 
+        [Fact]
+        public void Internal_task_of_a_listed_type_is_planned_today_and_downloaded()
+        {
+            using var app = StartLoggedIn();
+            app.Command("menu");
+            app.Tap("(Plus.png)");
+            app.Answer("Interne taak");
+
+            app.Pick("InternalTaskList", "Maintenance of the van");
+            On(app, "type", "\"Omschrijving\"", "Winter tyres");
+            app.Tap("Toevoegen aan planning");
+
+            Assert.Equal("De interne taak werd toegevoegd", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Assert.True(app.WaitUntil(() => app.Render().Contains("Taak: Maintenance of the van: Winter tyres |")), app.Render());
+        }
+
         /// <summary>
         /// A command on the nth screen line holding this text, for fields the page names by no x:Name.
         /// </summary>
