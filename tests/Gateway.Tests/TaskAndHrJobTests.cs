@@ -87,6 +87,50 @@ namespace Gateway.Tests
             Assert.True(app.WaitUntil(() => app.Render().Contains("Taak: Maintenance of the van: Winter tyres |")), app.Render());
         }
 
+        [Fact]
+        public void Commercial_question_is_sent_to_the_gateway_and_confirmed_on_the_planning()
+        {
+            using var app = OpenCommercialQuestion();
+            app.Type("CustomerName", "Hotel Zonneweelde");
+            app.Type("CustomerPhone", "09 333 44 55");
+            app.Type("CustomerEmail", "info@hotel.test");
+            app.Type("TaskDescription", "Windows of the whole hotel, monthly");
+
+            app.Tap("Versturen");
+
+            Assert.NotNull(app.FindText("De vraag werd verstuurd"));
+            var question = Sent("CommercialQuestion").Single();
+            Assert.Equal("info@hotel.test", question.Text("CustomerEmail"));
+            Assert.Equal("Windows of the whole hotel, monthly", question.Text("TaskDescription"));
+        }
+
+        [Theory]
+        [InlineData("", "09 333 44 55", "info@hotel.test", "Verplicht")]
+        [InlineData("Hotel Zonneweelde", "+32 9 333 44 55", "info@hotel.test", "Ongeldig telefoonnummer")]
+        [InlineData("Hotel Zonneweelde", "09 333 44 55", "info-at-hotel.test", "Ongeldig e-mailadres")]
+        public void Commercial_question_with_a_missing_name_or_a_bad_phone_or_email_is_refused_with_the_apps_message(string name, string phone, string email, string message)
+        {
+            using var app = OpenCommercialQuestion();
+            app.Type("CustomerName", name);
+            app.Type("CustomerPhone", phone);
+            app.Type("CustomerEmail", email);
+
+            app.Tap("Versturen");
+
+            Assert.NotNull(app.FindText(message));
+            Assert.NotNull(app.FindText("Versturen"));
+            Assert.Empty(Sent("CommercialQuestion"));
+        }
+
+        private static AppSession OpenCommercialQuestion()
+        {
+            var app = StartLoggedIn();
+            app.Command("menu");
+            app.Tap("(Plus.png)");
+            app.Answer("Commerciele vraag");
+            return app;
+        }
+
         /// <summary>
         /// A command on the nth screen line holding this text, for fields the page names by no x:Name.
         /// </summary>
@@ -97,5 +141,7 @@ namespace Gateway.Tests
         }
 
         private IEnumerable<JsonNode> Plannings() => Server.Plannings(Server.Account("demo", "1001"));
+
+        private IEnumerable<JsonNode> Sent(string kind) => Server.Received.Where(r => (string)r["Kind"] == kind).Select(r => r["Body"]);
     }
 }
