@@ -122,6 +122,86 @@ namespace Gateway.Tests
             Assert.Empty(Sent("CommercialQuestion"));
         }
 
+        [Fact]
+        public void Vacation_request_over_the_days_left_is_refused_with_the_gateways_count_and_one_within_them_listed_in_its_year()
+        {
+            using var app = StartLoggedIn();
+            app.Tap("Mijn HR");
+            app.Tap("Verlof");
+            var start = new DateTime(DateTime.Today.Year + 1, 3, 1);
+            start = start.AddDays(((int)DayOfWeek.Monday - (int)start.DayOfWeek + 7) % 7);
+
+            app.Tap("(Plus.png)");
+            On(app, "pick", "\"Kies een reden\"", "Vacation");
+            On(app, "type", "date:", start.ToString("yyyy-MM-dd"));
+            On(app, "type", "date:", start.AddDays(18).ToString("yyyy-MM-dd"), 1);
+            app.Tap("Aanvragen");
+            Assert.Equal("Er blijven maar 12 dagen Vacation over", app.WaitForDialog().Message);
+            app.Answer("OK");
+            On(app, "type", "date:", start.AddDays(4).ToString("yyyy-MM-dd"), 1);
+            app.Tap("Aanvragen");
+            Assert.Equal("Vacation: nog 7 dagen", app.WaitForDialog().Message);
+            app.Answer("OK");
+
+            app.Tap("+");
+            var row = $"Vacation | {start:dd/MM/yyyy} - {start.AddDays(4):dd/MM/yyyy} | Aangevraagd";
+            Assert.True(app.WaitUntil(() => app.FindText(row) != null), app.Render());
+            app.Tap(row);
+            Assert.NotNull(app.FindText("Aangevraagd"));
+            Assert.Single(Server.HrRequests(Server.Account("demo", "1001"), start.Year));
+            app.Back();
+            for (var year = start.Year; year > DateTime.Today.AddDays(-365).Year; year--)
+            {
+                app.Tap("-");
+            }
+            Assert.Contains("| Goedgekeurd", app.Render());
+        }
+
+        [Fact]
+        public void Vacation_requests_in_two_columns_list_their_states_and_a_new_one_joins_the_list_with_its_detail()
+        {
+            using var app = StartLoggedIn();
+            app.Tap("Instellingen");
+            app.Tap("Weergave");
+            app.Tap("Twee kolommen");
+            app.Command("menu");
+            app.Tap("Mijn HR");
+            app.Tap("Verlof");
+            var day = DateTime.Today.AddDays(1);
+            while (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday)
+            {
+                day = day.AddDays(1);
+            }
+
+            app.Tap("(Plus.png)");
+            On(app, "pick", "\"Kies een reden\"", "Vacation");
+            On(app, "type", "date:", day.ToString("yyyy-MM-dd"));
+            On(app, "type", "date:", day.ToString("yyyy-MM-dd"), 1);
+            app.Tap("Aanvragen");
+            Assert.Equal("Vacation: nog 11 dagen", app.WaitForDialog().Message);
+            app.Answer("OK");
+
+            Assert.Contains($"item: Vacation | {day:dd/MM/yyyy} | Aangevraagd (selected)", app.Render());
+            Assert.NotNull(app.FindText(day.ToString("dd/MM/yyyy")));
+        }
+
+        [Fact]
+        public void Other_request_refuses_empty_fields_then_sends_the_varia_mail()
+        {
+            using var app = StartLoggedIn();
+            app.Tap("Mijn HR");
+            app.Tap("Andere vraag");
+
+            app.Tap("Versturen");
+            Assert.NotNull(app.FindText("Verplicht"));
+            On(app, "type", "\"Onderwerp\"", "New work shoes");
+            On(app, "type", "editor:", "My safety shoes are worn out, size 43.");
+            app.Tap("Versturen");
+
+            Assert.NotNull(app.FindText("Je aanvraag werd verstuurd"));
+            Assert.Equal("New work shoes", Sent("HrVariaMail").Single().Text("Subject"));
+        }
+
         private static AppSession OpenCommercialQuestion()
         {
             var app = StartLoggedIn();

@@ -340,8 +340,8 @@ namespace StaffApp.Core.ViewModels
 		}
 
         /// <summary>
-        /// An invalid form keeps add mode on so the user can correct it. A valid one selects the
-        /// last list item and scrolls to it.
+        /// An invalid form keeps add mode on so the user can correct it. A valid one is added at the
+        /// end of the list, selected and scrolled to.
         /// </summary>
         private Task OnNewRequestAdded(HrRequestVacationNewViewModel viewModel)
         {
@@ -350,6 +350,7 @@ namespace StaffApp.Core.ViewModels
 
             try
             {
+                HrRequests.Add(viewModel.NewRequest);
                 SelectedHRRequest = HrRequests.LastOrDefault();
                 if (SelectedHRRequest != null)
                 {

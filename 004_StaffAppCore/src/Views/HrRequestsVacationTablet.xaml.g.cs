@@ -427,6 +427,15 @@ namespace StaffApp.Core.Views
 
 			contentView.Content = mainGrid;
 			Content = contentView;
+
+			// The names the item template looks up (FindByName), as XAML registers its x:Name elements.
+			Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+			Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+			nameScope.RegisterName("HRMenuView", HRMenuView);
+			nameScope.RegisterName("NotificationBar", NotificationBar);
+			nameScope.RegisterName("NoDataPane", NoDataPane);
+			nameScope.RegisterName("absenceGrid", absenceGrid);
+			nameScope.RegisterName("newAbsenceGrid", newAbsenceGrid);
 		}
 	}
 }
