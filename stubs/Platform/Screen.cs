@@ -149,14 +149,7 @@ namespace Headless
             switch (item.Element)
             {
                 case Button button:
-                    if (!button.IsEnabled)
-                    {
-                        return "the button is disabled";
-                    }
-                    ((IButtonController)button).SendPressed();
-                    ((IButtonController)button).SendReleased();
-                    ((IButtonController)button).SendClicked();
-                    return null;
+                    return Click(button);
                 case ImageButton imageButton:
                     ((IButtonController)imageButton).SendPressed();
                     ((IButtonController)imageButton).SendReleased();
@@ -194,6 +187,9 @@ namespace Headless
                 case InputView input:
                     input.Focus();
                     return null;
+                case View view when Descendants(view).OfType<Button>().FirstOrDefault(IsShown) is Button inner:
+                    // A button in a tappable row (a list row) takes the touch, as on a phone.
+                    return Click(inner);
                 case View view:
                     var gestures = Gestures(view).ToList();
                     if (gestures.Count == 0)
@@ -437,6 +433,18 @@ namespace Headless
             }
         }
 
+        private static string Click(Button button)
+        {
+            if (!button.IsEnabled)
+            {
+                return "the button is disabled";
+            }
+            ((IButtonController)button).SendPressed();
+            ((IButtonController)button).SendReleased();
+            ((IButtonController)button).SendClicked();
+            return null;
+        }
+
         private static View ItemView(CollectionView collection, object listItem)
         {
             if (collection.ItemTemplate == null || listItem == null)
@@ -467,6 +475,10 @@ namespace Headless
                     return null;
                 default:
                     var view = ItemView(collection, listItem);
+                    if (view != null && Descendants(view).OfType<Button>().FirstOrDefault() is Button button)
+                    {
+                        return Click(button);
+                    }
                     var tappable = view == null ? null : Descendants(view).OfType<View>().FirstOrDefault(v => Gestures(v).Any());
                     if (tappable == null)
                     {
