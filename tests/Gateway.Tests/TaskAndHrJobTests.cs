@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Headless;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using StaffApp.Gateway;
 using Xunit;
 
@@ -202,6 +206,31 @@ namespace Gateway.Tests
             Assert.Equal("New work shoes", Sent("HrVariaMail").Single().Text("Subject"));
         }
 
+        [Fact]
+        public void My_document_downloads_under_the_busy_popup_and_opens_in_the_viewer()
+        {
+            var popups = new PopupLog(PopupNavigation.Instance);
+            PopupNavigation.Instance = popups;
+            try
+            {
+                using var app = StartLoggedIn();
+                app.Tap("Mijn documenten");
+                app.Tap("Mijn documenten");
+
+                app.Tap("payslip-jan-2025-03.pdf");
+
+                var file = Path.Combine(app.DataFolder, "Documents", "payslip-jan-2025-03.pdf");
+                Assert.Contains($"(toast) The viewer for application/pdf would open {file}", app.Render());
+                Assert.Contains("Payslip March 2025, Jan Peeters", File.ReadAllText(file));
+                Assert.Equal(new[] { "BusyPopupPage" }, popups.Shown);
+                Assert.Empty(popups.PopupStack);
+            }
+            finally
+            {
+                PopupNavigation.Instance = popups.Inner;
+            }
+        }
+
         private static AppSession OpenCommercialQuestion()
         {
             var app = StartLoggedIn();
@@ -223,5 +252,27 @@ namespace Gateway.Tests
         private IEnumerable<JsonNode> Plannings() => Server.Plannings(Server.Account("demo", "1001"));
 
         private IEnumerable<JsonNode> Sent(string kind) => Server.Received.Where(r => (string)r["Kind"] == kind).Select(r => r["Body"]);
+
+        /// <summary>
+        /// The popup navigation, noting the popups shown.
+        /// </summary>
+        private sealed class PopupLog : IPopupNavigation
+        {
+            public PopupLog(IPopupNavigation inner) => Inner = inner;
+
+            public IPopupNavigation Inner { get; }
+
+            public List<string> Shown { get; } = new List<string>();
+
+            public IReadOnlyList<PopupPage> PopupStack => Inner.PopupStack;
+
+            public Task PushAsync(PopupPage page, bool animate = true)
+            {
+                Shown.Add(page.GetType().Name);
+                return Inner.PushAsync(page, animate);
+            }
+
+            public Task PopAsync(bool animate = true) => Inner.PopAsync(animate);
+        }
     }
 }

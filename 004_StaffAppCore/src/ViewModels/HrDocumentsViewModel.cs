@@ -168,8 +168,7 @@ namespace StaffApp.Core.ViewModels
         {
             // A non-HrDocument argument becomes null and is passed on as such.
             var item = argument as HrDocument;
-            var downloadManager = new AttachmentsDownloadManager(this);
-            await downloadManager.DownloadAttachment(item);
+            await DownloadManager.DownloadAttachment(item);
         }
 
         private async void ShowNotification(SimpleNotificationMessage msg)
