@@ -187,6 +187,10 @@ namespace Headless
                 case InputView input:
                     input.Focus();
                     return null;
+                case RefreshView refresh:
+                    // The pull: the view starts refreshing, which runs its command.
+                    refresh.IsRefreshing = true;
+                    return null;
                 case View view when Descendants(view).OfType<Button>().FirstOrDefault(IsShown) is Button inner:
                     // A button in a tappable row (a list row) takes the touch, as on a phone.
                     return Click(inner);
@@ -394,6 +398,9 @@ namespace Headless
                 case View view when Gestures(view).Any():
                     Add(view, "link", TextOf(view));
                     return;
+                case RefreshView refresh:
+                    Add(refresh, "refresh", refresh.IsRefreshing ? "(refreshing)" : "(pull to refresh)");
+                    break;
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
             {
@@ -508,7 +515,7 @@ namespace Headless
 
             public Element Element { get; }
 
-            /// <summary>label, link, entry, editor, search, button, switch, checkbox, radio, picker, date, time, busy, web, item, group, tab, toolbar, menu.</summary>
+            /// <summary>label, link, entry, editor, search, button, switch, checkbox, radio, picker, date, time, busy, web, item, group, tab, toolbar, menu, refresh.</summary>
             public string Kind { get; }
 
             public string Text { get; }

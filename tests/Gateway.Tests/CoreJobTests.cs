@@ -58,7 +58,7 @@ namespace Gateway.Tests
 
             LogIn(app);
             Assert.Equal("Master", Page(app));
-            Assert.Contains("Taak: Weekly cleaning of the shop", app.Render());
+            Assert.Contains("Shop |  -  | Gent", app.Render());
             app.Command("menu");
             Assert.NotNull(app.FindText("Demo Cleaning"));
             Assert.NotNull(app.FindText("Instellingen"));
