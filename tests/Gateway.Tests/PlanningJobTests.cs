@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Headless;
+using StaffApp.Gateway;
 using Xunit;
 
 namespace Gateway.Tests
@@ -34,6 +36,43 @@ namespace Gateway.Tests
             Assert.NotNull(app.FindText("Storage | 0.1 km | 09:00 - 12:00 | Gent"));
         }
 
+        [Fact]
+        public void Planning_detail_shows_addresses_and_contacts_notifies_arrival_navigates_calls_and_opens_attachments()
+        {
+            var console = new StringWriter();
+            var before = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                using var app = StartAt("51.05,3.72");
+                // Returns as soon as the page is shown (the list's wait for its close held the tap for the Host's 30 s).
+                app.Tap("Shop |  -  | Gent");
+                Assert.Equal("Shop", app.CurrentPage.Title);
+                Assert.Matches("Kerkstraat 12\\n.*9000 Gent\\n.*\\+32 9 123 45 67\\n.*\\n.*An Janssens - Owner\\n", app.Render());
+
+                TapLine(app, "De klant laten weten dat je onderweg bent?");
+                Assert.NotNull(app.FindText("De klant werd verwittigd"));
+                Assert.Contains(Server.Received, r => (string)r["Kind"] == "ArrivalNotification" && r["Body"].Text("PlanningGuid") == Shop);
+
+                TapLine(app, "Navigeren");
+                app.Answer("Waze");
+                TapLine(app, "+32 475 12 34 56", 1);
+                app.Tap("floor-plan.pdf");
+                Assert.Matches("The viewer for application/pdf would open .*/Documents/floor-plan.pdf", app.Render());
+                Assert.Contains("would open https://waze.com/ul?ll=51.0543%2C3.7174&navigate=yes", console.ToString());
+                Assert.Contains("would open tel:+32 475 12 34 56", console.ToString());
+
+                // The planning of tomorrow allows no arrival notice.
+                app.Back();
+                app.Tap("Storage |  -  | Gent");
+                Assert.DoesNotContain("De klant laten weten", app.Render());
+            }
+            finally
+            {
+                Console.SetOut(before);
+            }
+        }
+
         private static AppSession StartAt(string location)
         {
             var app = CoreStart.Start($"http://{Address}/", new SessionOptions { Location = location });
@@ -41,5 +80,13 @@ namespace Gateway.Tests
             LogIn(app);
             return app;
         }
+
+        /// <summary>Taps the line that holds the text, or the one that many lines below it.</summary>
+        private static void TapLine(AppSession app, string text, int below = 0)
+            => app.Command("tap " + app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.First(i => i.Text.Contains(text)).Number + below;
+            }));
     }
 }

@@ -434,7 +434,7 @@ namespace StaffApp.Core.ViewModels
 			}
 		}
 
-		public bool IsNormalTask => Planning.Kind == ContractTaskKindEnum.Normal;
+		public bool IsNormalTask => Planning.Kind == ContractTaskKindEnum.Planned;
 
 		public bool HasWorkInstructions => !string.IsNullOrWhiteSpace(Planning.WorkInstructions);
 

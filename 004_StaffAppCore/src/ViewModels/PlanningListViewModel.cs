@@ -322,14 +322,15 @@ namespace StaffApp.Core.ViewModels
 
 				// On a phone the details open as their own page. The detail model is destroyed
 				// only after that page closes, and then the selected row is refreshed to show
-				// edits.
+				// edits; the tap itself is done once the page is shown.
 				await Navigation.PushAsync(view);
 
-				await Navigation.WaitForClose(view);
+				_ = Navigation.WaitForClose(view).ContinueWith(_ =>
+				{
+					afterPlanningDetailViewModel.Destroy();
 
-				afterPlanningDetailViewModel.Destroy();
-
-				SelectedModel?.UpdateProperties();
+					SelectedModel?.UpdateProperties();
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 		}
 

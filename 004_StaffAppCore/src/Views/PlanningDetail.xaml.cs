@@ -9,9 +9,10 @@ namespace StaffApp.Core.Views
     {
         public PlanningDetail()
         {
-            // Builds the three buttons; their bindings read state from bottomButtonBar's
-            // BindingContext, not this view's.
+            // Builds the details above the three buttons; the buttons' bindings read state from
+            // bottomButtonBar's BindingContext, not this view's.
             InitializeComponent();
+            BindableLayout.SetItemTemplate(ImportantDocuments_Container, CreateImportantDocumentTemplate());
         }
     }
 }
