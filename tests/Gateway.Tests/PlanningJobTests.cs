@@ -73,6 +73,26 @@ namespace Gateway.Tests
             }
         }
 
+        [Fact]
+        public void Two_columns_show_the_list_beside_the_detail_of_the_tapped_planning()
+        {
+            using var app = StartAt("51.05,3.72");
+            app.Command("menu");
+            app.Tap("Instellingen");
+            app.Tap("Weergave");
+            app.Tap("Twee kolommen");
+            app.Command("menu");
+            app.Tap("Planning");
+            Assert.Equal("TabletPlanning", app.CurrentPage.GetType().Name);
+
+            app.Tap("Building B |  -  | Mariakerke");
+            Assert.Matches("link: Shop .*\\n.*link: Building B .*\\n(.*\\n)*.*label: Industrieweg 7\\n.*label: 9030 Mariakerke\\n", app.Render());
+
+            app.Tap("Shop |  -  | Gent");
+            Assert.NotNull(app.FindText("Kerkstraat 12"));
+            Assert.Null(app.FindText("Industrieweg 7"));
+        }
+
         private static AppSession StartAt(string location)
         {
             var app = CoreStart.Start($"http://{Address}/", new SessionOptions { Location = location });
