@@ -3,11 +3,13 @@ namespace Infrastructure.Shared.Enums
     public enum PlanningRegistrationStatus
     {
         No,
-        NotStarted,
-        Running,
-        Paused,
         Progress,
         Stopped,
-        Finished
+        Finished,
+
+        /// <summary>The names the planning list's day bar gives the states TimeRegistrationManager sets.</summary>
+        NotStarted = No,
+        Running = Progress,
+        Paused = Stopped
     }
 }

@@ -93,6 +93,25 @@ namespace Gateway.Tests
             Assert.Null(app.FindText("Industrieweg 7"));
         }
 
+        [Fact]
+        public void Day_time_registration_starts_pauses_resumes_and_stops_and_its_job_uploads_the_day()
+        {
+            using var app = StartAt("51.05,3.72");
+            app.Tap("Start dag");
+            Assert.Matches("label: Vandaag\\n.*label: : \\n.*label: 0h 00m 0\\ds\\n.*button: Pauze\\n.*button: Stop dag\\n", app.Render());
+
+            app.Tap("Pauze");
+            app.Tap("Hervatten");
+            app.Tap("Stop dag");
+            app.Answer("Ja");
+
+            Assert.NotNull(app.FindText("Start dag"));
+            var day = Server.Received.Single(r => (string)r["Kind"] == "DayRegistration")["Body"];
+            Assert.Equal(DateTime.Today, day.Date("StartTime")?.ToLocalTime().Date);
+            Assert.True(day.Date("EndTime") > day.Date("StartTime"));
+            Assert.True(TimeSpan.Parse(day.Text("BreakTime")) > TimeSpan.Zero);
+        }
+
         private static AppSession StartAt(string location)
         {
             var app = CoreStart.Start($"http://{Address}/", new SessionOptions { Location = location });
