@@ -322,15 +322,14 @@ namespace StaffApp.Core.ViewModels
 
 				// On a phone the details open as their own page. The detail model is destroyed
 				// only after that page closes, and then the selected row is refreshed to show
-				// edits; the tap itself is done once the page is shown.
+				// edits.
 				await Navigation.PushAsync(view);
 
-				_ = Navigation.WaitForClose(view).ContinueWith(_ =>
-				{
-					afterPlanningDetailViewModel.Destroy();
+				await Navigation.WaitForClose(view);
 
-					SelectedModel?.UpdateProperties();
-				}, TaskScheduler.FromCurrentSynchronizationContext());
+				afterPlanningDetailViewModel.Destroy();
+
+				SelectedModel?.UpdateProperties();
 			}
 		}
 
