@@ -218,7 +218,9 @@ namespace Headless
                     input.Unfocus();
                     return null;
                 case DatePicker datePicker:
-                    if (!DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out var date))
+                    // The date as the screen shows it (the picker's format), else any date the culture reads.
+                    if (!DateTime.TryParseExact(text, datePicker.Format ?? "d", CultureInfo.CurrentCulture, DateTimeStyles.None, out var date)
+                        && !DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
                     {
                         return $"\"{text}\" is no date";
                     }
