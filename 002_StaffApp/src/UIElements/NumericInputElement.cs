@@ -79,15 +79,10 @@ namespace StaffApp.UIElements
         public NumericInputElement() : base()
         {
             numericInputBehavior = new NumericInputBehavior();
-            entry = new NumericEntry
-            {
-                WidthRequest = 5000, //needed for iPad to prevent the cursor from being missing if the editor gets slim
-                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(NumericEntry)),
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                TextColor = Com.Sage.AllaRix.Reusable.AppCommons.App.AccentedText,
-                PlaceholderColor = Com.Sage.AllaRix.Reusable.AppCommons.App.SecondaryText
-
-            };
+            // The base constructor already built the entry through the Entry getter and laid it
+            // out with its handlers; a second one made here stood outside the layout.
+            Entry.TextColor = Com.Sage.AllaRix.Reusable.AppCommons.App.AccentedText;
+            Entry.PlaceholderColor = Com.Sage.AllaRix.Reusable.AppCommons.App.SecondaryText;
             lastParsed = null;
             numericValue = 0;
             valueInternal = "";
