@@ -87,9 +87,9 @@ namespace StaffApp.UIElements
         /// </returns>
         public override int GetHashCode()
         {
-            // Throws if LabelText or Name is null; equal elements share both, so hashes stay
-            // consistent with Equals.
-            return LabelText.GetHashCode() * Name.GetHashCode();
+            // Equal elements share LabelText and Name, so hashes stay consistent with Equals. Either
+            // may still be unset, as while XAML registers a named element.
+            return (LabelText?.GetHashCode() ?? 0) * (Name?.GetHashCode() ?? 0);
         }
 
         /// <summary>

@@ -82,6 +82,8 @@ namespace StaffApp.UIElements
                 Text = "Die Auswirkung der Senkung des Umsatzsteuersatzes auf 5% bis Ende 2021 auf Registrierkassen ist nicht einheitlich geregelt. Der Scan von QR-Codes funktioniert in dieser Zeit daher unter Umständen nicht wie gewohnt."
             };
             LabelText = Language.GetTextById(155, "QR Code scannen");
+            // The expense pages read the name of every element they show (UpdateSum).
+            Name = "qrcode";
             button.Clicked += OpenQRScanner;
             bsy.Children.Add(button);
             // The note is shown only while the current local date is before showUntil.
