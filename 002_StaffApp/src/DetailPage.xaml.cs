@@ -67,6 +67,14 @@ namespace StaffApp
 
         #endregion Page lifecycle
 
+        public DetailPage()
+        {
+            InitializeComponent();
+            // The list view stands in the layout from the start, so the items set before the page
+            // first appears stay (OnAppearing re-inserts a list view that is in the layout).
+            CreateNewElementsList();
+        }
+
 
         /// <summary>
         /// Sets the Visibility of the ActivityIndicator (and thereby the Working-Status) for text inputs
