@@ -215,7 +215,12 @@ namespace Headless
                 case InputView input:
                     input.Focus();
                     input.Text = text;
-                    input.Unfocus();
+                    // Typing into a suggest box opens its suggestions, and the user taps one next:
+                    // the box keeps the focus, as it does on a phone.
+                    if (!(input.Parent?.Parent is dotMorten.Xamarin.Forms.AutoSuggestBox))
+                    {
+                        input.Unfocus();
+                    }
                     return null;
                 case DatePicker datePicker:
                     // The date as the screen shows it (the picker's format), else any date the culture reads.
