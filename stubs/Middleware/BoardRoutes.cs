@@ -38,10 +38,6 @@ namespace Middleware
             // Back-office receipts (typ Spesen or Reise), open ones only when asked with status.
             app.MapGet("expense/ExpenseList", (HttpRequest r) => Wire.ForUser(state, r, null, user => Receipts(user, "Spesen", Wire.Query(r, "status"))));
             app.MapGet("travel/TravelList", (HttpRequest r) => Wire.ForUser(state, r, null, user => Receipts(user, "Reise", Wire.Query(r, "status"))));
-
-            // The user's drafts, a JSON array.
-            app.MapGet("expense/Expenses", (HttpRequest r) => Wire.ForUser(state, r, null, user => Drafts(user, "expense")));
-            app.MapGet("travel/Travels", (HttpRequest r) => Wire.ForUser(state, r, null, user => Drafts(user, "travel")));
         }
 
         public static JsonObject[] List(JsonObject user, string name)
@@ -51,15 +47,14 @@ namespace Middleware
 
         private static IResult Receipts(JsonObject user, string type, string status)
         {
-            var receipts = List(user, "receipts").Where(b => (string)b["typ"] == type && (string.IsNullOrEmpty(status) || (string)b["rstatus"] == status));
-            return Wire.Json(new JsonObject { ["Belege"] = new JsonArray(receipts.Select(Wire.Copy).ToArray()) });
-        }
-
-        private static IResult Drafts(JsonObject user, string type)
-        {
-            var drafts = List(user, "drafts").Where(d => (string)d["type"] == type)
-                .Select(d => (JsonNode)new JsonObject { ["user"] = (string)user["email"], ["id"] = (string)d["id"], ["item"] = Wire.Copy(d["item"]) });
-            return Wire.Json(new JsonArray(drafts.ToArray()));
+            var receipts = List(user, "receipts").Where(b => (string)b["typ"] == type && (string.IsNullOrEmpty(status) || (string)b["rstatus"] == status))
+                .Select(b => Wire.Copy(b).AsObject()).ToArray();
+            // The detail (accounting, lines, sections) is expense/ExpenseDetail's answer, not the list's.
+            foreach (var receipt in receipts)
+            {
+                receipt.Remove("detail");
+            }
+            return Wire.Json(new JsonObject { ["Belege"] = new JsonArray(receipts) });
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Middleware
             TimeRoutes.Map(app, state);
             AbsenceRoutes.Map(app, state);
             FieldRoutes.Map(app, state);
+            RefundRoutes.Map(app, state);
             // A route the server does not have still answers with a Content-Type, which the app needs.
             app.MapFallback(() => Wire.Text(404, "Unbekannte Anfrage"));
             return app;
