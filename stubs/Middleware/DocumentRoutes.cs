@@ -33,7 +33,7 @@ namespace Middleware
                 return Wire.Json(new JsonObject { ["Payslips"] = new JsonArray(payslips.ToArray()), ["messages"] = new JsonArray() });
             }));
 
-            app.MapGet("documents/payslipByMonthAndYear", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/payslipByMonthAndYear", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
                 var (month, year) = (Number(r, "month"), Number(r, "year"));
                 var payslip = BoardRoutes.List(user, "payslips").FirstOrDefault(p => (int)p["month"] == month && (int)p["year"] == year);
@@ -68,7 +68,7 @@ namespace Middleware
                 });
             }));
 
-            app.MapGet("documents/annualPaySlip", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/annualPaySlip", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
                 var annual = BoardRoutes.List(user, "annualPayslips").FirstOrDefault(a => (int)a["Zaehler"] == Number(r, "count"));
                 if (annual == null)
@@ -97,7 +97,7 @@ namespace Middleware
                 return Wire.Json(new JsonObject { ["Meldungen"] = new JsonArray(certificates.ToArray()) });
             }));
 
-            app.MapGet("documents/a1Certificate", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/a1Certificate", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
                 var certificate = BoardRoutes.List(user, "a1Certificates").FirstOrDefault(c => (int)c["doknr"] == Number(r, "documentNr"));
                 if (certificate == null)

@@ -39,7 +39,7 @@ namespace Middleware
                 return Wire.Json(answer);
             }));
 
-            app.MapGet("documents/TimeAttestRequestFile", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/TimeAttestRequestFile", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
                 int.TryParse(Wire.Query(r, "month"), out var month) && int.TryParse(Wire.Query(r, "year"), out var year) && month is >= 1 and <= 12
                     ? Attest(state, user, new DateTime(year, month, 1), "")
                     : Refusal("Der Zeitnachweis braucht Monat und Jahr.")));
@@ -80,7 +80,7 @@ namespace Middleware
                 }).ToArray())
             })));
 
-            app.MapGet("documents/TimeAttestFile", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/TimeAttestFile", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
                 var attest = BoardRoutes.List(user, "timeAttests").FirstOrDefault(a => a["doknr"].ToString() == Wire.Query(r, "doknr"));
                 return attest == null

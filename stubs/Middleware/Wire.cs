@@ -86,6 +86,16 @@ namespace Middleware
         }
 
         /// <summary>
+        /// Runs a file answer for the session's user. A session that is not live gets the JSON error
+        /// with code 5, which the app's file download reads as 403 (it ignores the HTTP status).
+        /// </summary>
+        public static IResult ForUserFile(MiddlewareState state, HttpRequest request, Func<JsonObject, IResult> answer)
+        {
+            var user = state.UserForSession(Session(request));
+            return user == null ? Json(new JsonObject { ["_error_code_"] = 5, ["status"] = "error", ["message"] = SessionExpired }) : answer(user);
+        }
+
+        /// <summary>
         /// A deep copy of a node from the state, so an answer never shares nodes with it.
         /// </summary>
         public static JsonNode Copy(JsonNode node)
