@@ -36,6 +36,9 @@ namespace Headless
 
         public string Placeholder { get; internal set; }
 
+        /// <summary>The task the app awaits, which the answer completes.</summary>
+        internal System.Threading.Tasks.Task Answered { get; set; }
+
         internal bool IsOpen { get; private set; } = true;
 
         /// <summary>

@@ -68,16 +68,18 @@ namespace Headless
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new HeadlessSystemResources());
             Xamarin.Forms.Internals.Log.Listeners.Add(platform.logListener);
             ui.WaitingForUser = () => platform.OpenDialogs.Count;
+            ui.DialogAnswers = () => platform.OpenDialogs.Select(d => d.Answered);
 
             MessagingCenter.Subscribe<Page, AlertArguments>(platform, Page.AlertSignalName, (page, a) =>
-                platform.Open(new Dialog("Alert", a.Title, a.Message, new[] { a.Accept, a.Cancel }, a.Cancel, reply => a.SetResult(reply == a.Accept))));
+                platform.Open(new Dialog("Alert", a.Title, a.Message, new[] { a.Accept, a.Cancel }, a.Cancel, reply => a.SetResult(reply == a.Accept)) { Answered = a.Result.Task }));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(platform, Page.ActionSheetSignalName, (page, a) =>
-                platform.Open(new Dialog("ActionSheet", a.Title, null, (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel }), a.Cancel, a.SetResult)));
+                platform.Open(new Dialog("ActionSheet", a.Title, null, (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel }), a.Cancel, a.SetResult) { Answered = a.Result.Task }));
             MessagingCenter.Subscribe<Page, PromptArguments>(platform, Page.PromptSignalName, (page, a) =>
                 platform.Open(new Dialog("Prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel }, a.Cancel, reply => a.SetResult(reply == a.Cancel ? null : reply))
                 {
                     InitialValue = a.InitialValue,
-                    Placeholder = a.Placeholder
+                    Placeholder = a.Placeholder,
+                    Answered = a.Result.Task
                 }));
             return platform;
         }

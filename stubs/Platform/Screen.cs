@@ -167,6 +167,10 @@ namespace Headless
                 case RadioButton radio:
                     radio.IsChecked = true;
                     return null;
+                case ViewCell row when item.List is ListView && Descendants(row.View).OfType<View>().FirstOrDefault(v => Gestures(v).Any()) is View part:
+                    // The tappable part of a row (its text) takes the touch, as on a phone.
+                    Gestures(part).ToList().ForEach(g => g.SendTapped(part));
+                    return null;
                 case Cell cell when item.List is ListView listView:
                     var controller = (IListViewController)listView;
                     if (item.Group >= 0)
@@ -282,6 +286,9 @@ namespace Headless
                     return $"{switchCell.Text} {(switchCell.On ? "on" : "off")}";
                 case ViewCell viewCell:
                     return TextOf(viewCell.View);
+                case Image image:
+                    // A tappable picture shows its file's name, as a toolbar item without text does.
+                    return $"({(image.Source as FileImageSource)?.File})";
                 case View view:
                     return string.Join(" | ", Descendants(view).Where(e => e is Label || e is Button).Where(IsShown).Select(TextOf).Where(t => !string.IsNullOrEmpty(t)));
                 default:

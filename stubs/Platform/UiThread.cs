@@ -17,7 +17,9 @@ namespace Headless
     /// The main thread of the headless platform. It counts the app's running async void methods (event
     /// handlers), so <see cref="WaitIdle"/> knows when a tap has been handled completely. A method that
     /// polls with Task.Delay (the app's waits for a page to close) waits for the user between its passes,
-    /// once each such method has made a pass since the last other callback (so it has seen what changed).
+    /// once each such method has made a pass since the last other callback (so it has seen what changed). So
+    /// does an async void method that awaits a TaskCompletionSource, which a page completes (the planning's start
+    /// and stop wizards wait so for their NFC and questions pages), other than a dialog's answer.
     /// </summary>
     public sealed class UiThread : SynchronizationContext, IDisposable
     {
@@ -26,10 +28,17 @@ namespace Headless
         private readonly Thread thread;
         private static readonly object Reading = new object();
         private readonly Dictionary<object, long> polling = new Dictionary<object, long>();
+        private static readonly FieldInfo ActiveTasks = typeof(Task).GetField("s_currentActiveTasks", BindingFlags.Static | BindingFlags.NonPublic);
         private int asyncVoidInFlight;
         private int running;
         private int polls;
         private long work;
+
+        static UiThread()
+        {
+            // What a debugger does: the runtime keeps the running async methods in a list, where the waits for pages are found.
+            typeof(Task).GetField("s_asyncDebuggingEnabled", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, true);
+        }
 
         public UiThread()
         {
@@ -40,6 +49,9 @@ namespace Headless
         /// <summary>How many async void methods may wait for the user (open dialogs) with the UI still idle.</summary>
         public Func<int> WaitingForUser { get; set; } = () => 0;
 
+        /// <summary>The tasks the open dialogs complete with the user's answer (counted by <see cref="WaitingForUser"/>).</summary>
+        public Func<IEnumerable<Task>> DialogAnswers { get; set; } = Enumerable.Empty<Task>;
+
         /// <summary>Called on the UI thread with each exception a callback threw.</summary>
         public Action<Exception> Error { get; set; }
 
@@ -48,7 +60,8 @@ namespace Headless
 
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
-        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser() + Volatile.Read(ref polls) && Volatile.Read(ref polls) >= 0;
+        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref polls) >= 0
+            && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser() + Volatile.Read(ref polls) + AwaitingPages();
 
         public override void Post(SendOrPostCallback d, object state)
         {
@@ -187,6 +200,8 @@ namespace Headless
                 Interlocked.Increment(ref running);
                 // An await's continuation is posted as the async method's MoveNext, whose target is the method's box.
                 var method = (state as Action)?.Target;
+                // Listed async methods (see the static constructor) hand their continuations over in a wrapper.
+                method = method?.GetType().GetField("_continuation", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(method) is Action inner ? inner.Target : method;
                 try
                 {
                     if (method != null)
@@ -231,6 +246,71 @@ namespace Headless
                 .Where(f => f.FieldType == typeof(TaskAwaiter))
                 .Select(f => awaitedTask.GetValue(f.GetValue(machine)) as Task)
                 .Any(t => t != null && !t.IsCompleted && t.GetType().Name.StartsWith("DelayPromise", StringComparison.Ordinal));
+        }
+
+        /// <summary>
+        /// How many async void methods of the app (not of Forms, see <see cref="OfForms"/>) running on this thread
+        /// await a TaskCompletionSource other than a dialog's answer.
+        /// </summary>
+        private int AwaitingPages()
+        {
+            var active = ActiveTasks?.GetValue(null) as Dictionary<int, Task>;
+            if (active == null)
+            {
+                return 0;
+            }
+            Task[] running;
+            lock (active)
+            {
+                running = active.Values.ToArray();
+            }
+            var answers = DialogAnswers().ToList();
+            return running.Where(t => t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
+                    && machine.GetType().Namespace != "Xamarin.Forms" && Builder(machine) == this)
+                .Select(AwaitedSource).Count(t => t != null && !answers.Contains(t));
+        }
+
+        /// <summary>The context an async void method's builder started on (this thread for the app's own), or null.</summary>
+        private static object Builder(object machine)
+        {
+            var builder = machine.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(f => f.FieldType == typeof(AsyncVoidMethodBuilder))?.GetValue(machine);
+            return builder?.GetType().GetField("_synchronizationContext", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(builder);
+        }
+
+        /// <summary>
+        /// The pending task of a TaskCompletionSource that the async method of this box awaits, through the
+        /// async methods it awaits in turn (awaits without ConfigureAwait, as the app's own); else null.
+        /// </summary>
+        private static Task AwaitedSource(object box)
+        {
+            var machine = box.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(box);
+            if (machine == null || !(box is Task own) || own.IsCompleted)
+            {
+                return null;
+            }
+            foreach (var field in machine.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(TaskAwaiter) || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(TaskAwaiter<>)))
+            {
+                var awaiter = field.GetValue(machine);
+                var task = awaiter.GetType().GetField("m_task", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(awaiter) as Task;
+                var type = task?.GetType();
+                if (task == null || task.IsCompleted)
+                {
+                    continue;
+                }
+                if (type.GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+                {
+                    return AwaitedSource(task);
+                }
+                // A TaskCompletionSource's task is a plain Task or Task<T> that runs no delegate of its own.
+                var plain = type == typeof(Task) || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>);
+                if (plain && typeof(Task).GetField("m_action", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(task) == null)
+                {
+                    return task;
+                }
+            }
+            return null;
         }
 
         /// <summary>Checks a condition on the UI thread without counting it as the app's work.</summary>
