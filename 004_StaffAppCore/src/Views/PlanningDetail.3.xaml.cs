@@ -79,21 +79,5 @@ namespace StaffApp.Core.Views
 
             return layout;
         }
-
-        /// <summary>
-        /// Looks in this view's resources first, then the application's, so a local style with the
-        /// same key wins. Returns null when the key is missing in both or the value is not a Style.
-        /// </summary>
-        private Style FindStyle(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value as Style;
-
-            var appResources = Application.Current?.Resources;
-            if (appResources != null && appResources.TryGetValue(key, out value))
-                return value as Style;
-
-            return null;
-        }
     }
 }

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace StaffApp.Core.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlanningDetail : ContentView
     {
-        public PlanningDetail()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// No default value is given, so the bindable property's own value starts at the type
         /// default for Color, not DarkGoldenrod.

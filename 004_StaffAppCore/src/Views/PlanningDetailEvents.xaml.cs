@@ -11,7 +11,13 @@ namespace StaffApp.Core.Views
         public PlanningDetailTwoColumn()
         {
             // Builds the XAML-compiled grid; the commands are bound through Employees_Container.
+            // The bars of a registration not started, running and paused, which the bar's triggers pick.
+            Resources.Add("NotStarted", new ControlTemplate(LoadDataTemplate));
+            Resources.Add("Running", new ControlTemplate(LoadTimeInfoTemplate));
+            Resources.Add("Paused", new ControlTemplate(CreateElapsedTimeView));
             InitializeComponent();
+            // The bar below the detail is this view's own.
+            ((View)Detail.FindByName("bottomButtonBar")).IsVisible = false;
         }
     }
 }

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace StaffApp.Core.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlanningDetailTwoColumn : ContentView
 	{
 		private View CreateElapsedTimeView()

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Headless;
+using StaffApp.Gateway;
+using Xunit;
+
+namespace Gateway.Tests
+{
+    /// <summary>
+    /// 004's registration of a planning: start and stop with their location check and questions, pause and
+    /// resume, the ExecutionUpload job's uploads, and the background jobs offline and back, through its own
+    /// pages against the gateway stand-in.
+    /// </summary>
+    public sealed class ExecutionJobTests : CoreTests
+    {
+        private const string Shop = "a1b2c3d4-7777-4273-9007-000000000101";
+        private const string Tag = "04:A2:3B:4C:5D:6E:80";
+
+        [Fact]
+        public void Start_and_stop_with_the_gps_check_answer_the_questions_by_type_and_pause_and_resume_between()
+        {
+            using var app = StartAs("jan", "jan-2024", "51.05,3.72");
+            app.Tap("Shop |  -  | Gent");
+            On(app, "tap", "Starten");
+            app.Answer("Ja");
+            // A required question left empty is refused with the app's message.
+            app.Tap("(fab_done.png)");
+            Assert.Equal("Beantwoord alle verplichte vragen", app.WaitForDialog().Message);
+            app.Answer("OK");
+            app.Tap("Ja");
+            app.Tap("(fab_done.png)");
+
+            app.Tap("Pauze");
+            app.Tap("Hervatten");
+            app.Tap("Stop");
+            app.Answer("Ja");
+            On(app, "type", "\"\"", "editor", "Floor was wet");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("dirty");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("Product toevoegen");
+            app.Tap("Microfibre cloth");
+            app.Tap("Floor cleaner");
+            app.Type("Amount", "3");
+            app.Tap("Wijzigen");
+            app.Tap("(fab_next_o.png)");
+            Assert.NotNull(app.FindText("Products used | Floor cleaner l x 3 - €4.5 (21.0%)\nMicrofibre cloth pc x 1 - €2.2 (21.0%)"));
+            app.Tap("Tekenen");
+            On(app, "type", "\"Naam klant\"", "entry", "An Janssens");
+            On(app, "type", "\"\"", "entry", "A. Janssens");
+            app.Tap("(fab_done.png)");
+
+            Assert.NotNull(app.FindText("Geregistreerde tijd"));
+            Assert.Equal(new[] { "StartPlanning", "PausePlanning", "ResumePlanning", "UploadSignature", "EndPlanning", "ConfirmPlanningSynchronized" },
+                Server.Received.Select(r => (string)r["Kind"]).Where(k => k != "DayRegistration"));
+            var end = Sent("EndPlanning");
+            Assert.Equal(new[] { "Floor was wet", "dirty" }, end["feedbackItems"].AsArray().Select(f => f.Text("Value")).Take(2));
+            Assert.Equal(new[] { "Floor cleaner 3.0", "Microfibre cloth 1.0" }, end["invoiceLines"].AsArray().Select(l => $"{l.Text("Description")} {l.Text("Amount")}"));
+            Assert.EndsWith(";An Janssens", Sent("UploadSignature").Text("Value"));
+        }
+
+        /// <summary>
+        /// The location check before the start questions: GPS against the tolerance of 0.5 km, NFC with the
+        /// site's tag, NFC falling back to GPS when the tag can't be reached, and none.
+        /// </summary>
+        [Theory]
+        [InlineData("jan", "51.10,3.72", "Shop |  -  | Gent", null, "Je bent niet dicht genoeg bij de locatie")]
+        [InlineData("jan", "51.05,3.72", "Building B |  -  | Mariakerke", "04:00:00:00:00:00:01", "Deze tag hoort niet bij deze locatie")]
+        [InlineData("jan", "51.05,3.72", "Storage |  -  | Gent", "Cancel", "Beantwoord de vragen")]
+        [InlineData("jan", "51.10,3.72", "Storage |  -  | Gent", "Cancel", "Je bent niet dicht genoeg bij de locatie")]
+        [InlineData("els", null, "Main building |  -  | Sint-Amandsberg", null, "Beantwoord de vragen")]
+        public void The_location_check_lets_the_start_questions_follow_or_refuses_the_start(string user, string location, string planning, string tag, string shown)
+        {
+            using var app = StartAs(user, user + "-2024", location);
+            app.Tap(planning);
+            On(app, "tap", "Starten");
+            if (app.Dialog?.Title == "Planning")
+            {
+                // Storage is planned for tomorrow.
+                app.Answer("OK");
+            }
+            if (tag != null)
+            {
+                app.Answer(tag);
+            }
+            if (tag == "Cancel")
+            {
+                app.Tap("Werkt de tag niet?");
+                app.Tap("Ik kan de tag niet bereiken");
+            }
+
+            Assert.True(app.Dialog?.Message == shown || app.FindText(shown) != null, app.Render());
+            Assert.DoesNotContain(Server.Received, r => (string)r["Kind"] == "StartPlanning");
+        }
+
+        private static AppSession StartAs(string user, string password, string location, string data = null)
+        {
+            var app = CoreStart.Start($"http://{Address}/", new SessionOptions { Location = location, DataFolder = data });
+            app.Tap("Overslaan");
+            app.Type("Username", user);
+            app.Type("Password", password);
+            app.Type("Hostname", "demo");
+            app.Tap("Aanmelden");
+            return app;
+        }
+
+        /// <summary>A command of the Host on the first line (of that kind) that holds the text.</summary>
+        private static void On(AppSession app, string command, string text, string kind = null, string typed = null)
+            => Assert.Null(app.Command($"{command} " + app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.First(i => (kind == null || i.Kind == kind) && i.Text.Contains(text)).Number;
+            }) + (typed == null ? "" : " " + typed)));
+
+        /// <summary>The body of the last upload of this kind the gateway holds.</summary>
+        private JsonNode Sent(string kind) => Server.Received.Last(r => (string)r["Kind"] == kind)["Body"];
+    }
+}
