@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Headless;
+using Plugin.Media;
+using SkiaSharp;
 using StaffApp.Gateway;
 using Xunit;
 
@@ -16,6 +18,7 @@ namespace Gateway.Tests
     public sealed class ExecutionJobTests : CoreTests
     {
         private const string Shop = "a1b2c3d4-7777-4273-9007-000000000101";
+        private const string BuildingB = "a1b2c3d4-7777-4273-9007-000000000102";
         private const string Tag = "04:A2:3B:4C:5D:6E:80";
 
         [Fact]
@@ -59,6 +62,75 @@ namespace Gateway.Tests
             Assert.Equal(new[] { "Floor was wet", "dirty" }, end["feedbackItems"].AsArray().Select(f => f.Text("Value")).Take(2));
             Assert.Equal(new[] { "Floor cleaner 3.0", "Microfibre cloth 1.0" }, end["invoiceLines"].AsArray().Select(l => $"{l.Text("Description")} {l.Text("Amount")}"));
             Assert.EndsWith(";An Janssens", Sent("UploadSignature").Text("Value"));
+        }
+
+        [Fact]
+        public void ExecutionUpload_sends_the_registration_with_its_answers_and_resized_photo_and_the_next_download_shows_it_finished()
+        {
+            var photos = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "core-photos-" + Guid.NewGuid().ToString("N"))).FullName;
+            using (var bitmap = new SKBitmap(1600, 1200))
+            using (var file = File.Create(Path.Combine(photos, "result.png")))
+            {
+                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+            }
+            CrossMedia.PhotoFolder = photos;
+            try
+            {
+                using (var app = StartAs("jan", "jan-2024", "51.05,3.72"))
+                {
+                    app.Tap("Building B |  -  | Mariakerke");
+                    On(app, "tap", "Starten");
+                    app.Answer(Tag);
+                    app.Tap("(fab_done.png)");
+                    app.Answer("Ja");
+                    On(app, "type", "\"Contact on site\"", "entry", "Piet Smet");
+                    app.Tap("(fab_done.png)");
+
+                    app.Tap("Stop");
+                    app.Answer("Ja");
+                    app.Tap("Neem of kies een foto");
+                    app.Answer("Uit de galerij");
+                    app.Tap("(fab_next_o.png)");
+                    app.Tap("inside");
+                    app.Tap("frames");
+                    app.Tap("(fab_next_o.png)");
+                    app.Tap("Registratie toevoegen");
+                    app.Tap("Voertuig");
+                    app.Tap("Van 1-ABC-123");
+                    app.Tap("(fab_next_o.png)");
+                    app.Tap("Product toevoegen");
+                    app.Tap("Window cleaning");
+                    app.Tap("Contant betaald");
+                    app.Tap("(fab_done.png)");
+                    app.Answer(Tag);
+                    app.Tap("(fab_done.png)");
+                    Assert.NotNull(app.FindText("Geregistreerde tijd"));
+                }
+
+                Assert.Equal("Piet Smet", Sent("StartPlanning")["feedbackItems"][0].Text("Value"));
+                using (var photo = SKBitmap.Decode(Convert.FromBase64String(Sent("UploadFeedbackPhoto").Text("Value"))))
+                {
+                    Assert.Equal((1000, 750), (photo.Width, photo.Height));
+                }
+                var end = Sent("EndPlanning");
+                Assert.Contains(end["feedbackItems"].AsArray(), f => f.Text("Value") == "inside;frames");
+                Assert.Contains(end["resources"].AsArray(), r => r.Text("Name") == "Van 1-ABC-123" && r.Text("IsAdded") == "true");
+                Assert.Equal("Ramen wassen", end["invoiceLines"][0].Text("Description"));
+                Assert.Equal(Server.Planning(BuildingB).Text("WorkEndTime"), end.Text("WorkEndTime"));
+
+                // Els works on the same planning: her phone's download shows it done.
+                using (var app = StartAs("els", "els-2024", "51.05,3.72"))
+                {
+                    app.Tap("Building B |  -  | Mariakerke");
+                    Assert.NotNull(app.FindText("Geregistreerde tijd"));
+                    Assert.DoesNotContain("Starten", app.Render());
+                }
+            }
+            finally
+            {
+                CrossMedia.PhotoFolder = null;
+                Directory.Delete(photos, true);
+            }
         }
 
         /// <summary>
