@@ -21,9 +21,12 @@ namespace Gateway.Tests
     {
         protected static readonly string Address = $"127.0.{new Random().Next(1, 255)}.{new Random().Next(1, 255)}";
 
-        private readonly Microsoft.AspNetCore.Builder.WebApplication gateway;
+        private Microsoft.AspNetCore.Builder.WebApplication gateway;
 
-        protected CoreTests()
+        protected CoreTests() => StartGateway();
+
+        /// <summary>Starts the gateway with its seed's state (again, after a test stopped it with Dispose).</summary>
+        protected void StartGateway()
         {
             gateway = GatewayServer.Build(80, Path.Combine(AppContext.BaseDirectory, "gateway-seed.json"), Address);
             gateway.StartAsync().GetAwaiter().GetResult();

@@ -167,6 +167,50 @@ namespace Gateway.Tests
             Assert.DoesNotContain(Server.Received, r => (string)r["Kind"] == "StartPlanning");
         }
 
+        [Fact]
+        public void Background_jobs_wait_while_the_gateway_is_away_and_run_when_it_returns_and_a_failed_login_stays_failed()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "core-jobs-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var app = StartAs("jan", "wrong", "51.05,3.72", data))
+                {
+                    app.Type("Password", "jan-2024");
+                    app.Tap("Aanmelden");
+                    // The gateway goes away.
+                    Dispose();
+                    app.Tap("Shop |  -  | Gent");
+                    On(app, "tap", "Starten");
+                    app.Answer("Nee");
+                    app.Back();
+                    app.Command("menu");
+                    app.Tap("Synchronisatie");
+                    Assert.Contains($"item: Created | ExecutionUpload |  ( | {Shop} | ) |", app.Render());
+
+                    StartGateway();
+                    app.Command("menu");
+                    app.Tap("Planning");
+                    app.Tap("(pull to refresh)");
+                    Assert.Equal(Shop, Sent("StartPlanning").Texts("PlanningGuids").Single());
+                    app.Command("menu");
+                    app.Tap("Synchronisatie");
+                    Assert.Contains($"item: Finished | ExecutionUpload |  ( | {Shop} | ) |", app.Render());
+                }
+
+                // The failed login's job is written as failed.
+                using (var app = CoreStart.Start($"http://{Address}/", new SessionOptions { DataFolder = data }))
+                {
+                    app.Command("menu");
+                    app.Tap("Synchronisatie");
+                    Assert.Contains("item: Failed | Login_Authentication |", app.Render());
+                }
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
         private static AppSession StartAs(string user, string password, string location, string data = null)
         {
             var app = CoreStart.Start($"http://{Address}/", new SessionOptions { Location = location, DataFolder = data });

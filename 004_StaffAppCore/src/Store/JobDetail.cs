@@ -9,6 +9,8 @@ namespace StaffApp.Core.Store
         public JobState State { get; set; }
         public DateTime? ScheduledAfter { get; set; }
         public DateTime LastUpdate { get; set; }
+        // In memory only: an ApiException can't be written, and the job file kept the state before it.
+        [Newtonsoft.Json.JsonIgnore]
         public Exception Exception { get; set; }
         public string Name { get; set; }
         public string Topic { get; set; }
