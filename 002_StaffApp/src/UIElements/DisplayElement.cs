@@ -43,9 +43,10 @@ namespace StaffApp.UIElements
 
         public bool Matches(DisplayfieldModel model) => Name == model.Name;
         /// <summary>
-        /// Throws if Name is null, so Name must be set before the element is hashed.
+        /// Name may still be unset, as on the picture display element or while XAML registers a
+        /// named element.
         /// </summary>
-        public override int GetHashCode() => Name.GetHashCode();
+        public override int GetHashCode() => Name?.GetHashCode() ?? 0;
 
         /// <summary>
         /// Builds a new snapshot on every access, reading Value and DisplayValue at that moment.
