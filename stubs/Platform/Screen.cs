@@ -375,6 +375,13 @@ namespace Headless
                 case ImageButton imageButton:
                     Add(imageButton, "button", (imageButton.Source as FileImageSource)?.File ?? "(image)");
                     return;
+                case Image image when image.Source is StreamImageSource picture && !Gestures(image).Any():
+                    // A picture the app loaded (a photo, a receipt's document): its size.
+                    using (var stream = picture.Stream(System.Threading.CancellationToken.None).Result)
+                    {
+                        Add(image, "picture", $"({stream.Length} bytes)");
+                    }
+                    return;
                 case Switch toggle:
                     Add(toggle, "switch", toggle.IsToggled ? "on" : "off");
                     return;
