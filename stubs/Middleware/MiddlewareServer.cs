@@ -26,6 +26,7 @@ namespace Middleware
             AbsenceRoutes.Map(app, state);
             FieldRoutes.Map(app, state);
             RefundRoutes.Map(app, state);
+            ReceiptRoutes.Map(app, state);
             // A route the server does not have still answers with a Content-Type, which the app needs.
             app.MapFallback(() => Wire.Text(404, "Unbekannte Anfrage"));
             return app;
