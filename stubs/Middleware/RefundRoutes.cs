@@ -181,10 +181,14 @@ namespace Middleware
             var total = 0.0;
             for (var i = 0; i < lines.Count; i++)
             {
-                var amount = Amount(lines[i]);
+                var amount = Amount(lines[i], out var inCurrency);
                 total += amount;
                 lines[i]["nr"] = i + 1;
                 lines[i]["gesamt"] = amount.ToString("N2", German);
+                if (i < bills.Count)
+                {
+                    lines[i]["betrag"] = inCurrency.ToString("N2", German);
+                }
             }
 
             var header = Fields(item["accounting"]);
@@ -206,6 +210,17 @@ namespace Middleware
             header["zbis"] = (string)last?["zeitbis"] ?? "";
             header["land"] ??= (string)first?["land"] ?? (string)user["profile"]["tripCountry"];
             header["ziel"] ??= (string)first?["ziel"] ?? "";
+            if (type == "travel")
+            {
+                header["rzvondat"] = header["vondat"]?.ToString();
+                header["rzvon"] = header["zvon"]?.ToString();
+                header["rzbisdat"] = header["bisdat"]?.ToString();
+                header["rzbis"] = header["zbis"]?.ToString();
+            }
+            foreach (var bill in bills)
+            {
+                bill["land"] ??= (string)bill["countryCodeInternalField"] ?? header["land"]?.ToString();
+            }
             header["auszahl"] = total.ToString("N2", German);
             header["fehler"] = false;
             header["fehlertxt"] = "";
@@ -222,9 +237,21 @@ namespace Middleware
             {
                 ["kontierung"] = header,
                 ["verlauf"] = new JsonArray(sections.ToArray()),
-                ["rzlz"] = new JsonArray(Lists(item["driveTimes"]).ToArray()),
+                ["rzlz"] = new JsonArray(Lists(item["driveTimes"]).Select(d =>
+                {
+                    d["kategorie"] ??= ((string)d["art"])?.ToLowerInvariant();
+                    return d;
+                }).ToArray()),
                 ["spesen"] = new JsonArray(lines.ToArray()),
-                ["kuerz"] = new JsonArray(Lists(item["retrenchments"]).ToArray())
+                ["kuerz"] = new JsonArray(Lists(item["retrenchments"]).Select(k =>
+                {
+                    // The meals' labels, which the app shows for the ticked ones.
+                    foreach (var meal in Meals(state))
+                    {
+                        k[(string)meal["name"] + "_besch"] ??= (string)meal["label"];
+                    }
+                    return k;
+                }).ToArray())
             };
         }
 
@@ -260,9 +287,10 @@ namespace Middleware
 
         /// <summary>
         /// A line's amount in euros as the app sums it: "betrag", or "satz" times "anzahl" for
-        /// expense allowances, else the "wert" fields, divided by the line's rate.
+        /// expense allowances, else the "wert" fields, divided by the line's rate; before that
+        /// division it is the amount in the line's currency.
         /// </summary>
-        private static double Amount(JsonObject line)
+        private static double Amount(JsonObject line, out double inCurrency)
         {
             double Number(string name) => double.TryParse((string)line[name], NumberStyles.Any, German, out var n) ? n : 0;
             var rate = double.TryParse((string)line["conversionRate"], NumberStyles.Any, CultureInfo.InvariantCulture, out var r) && r != 0 ? r
@@ -270,7 +298,13 @@ namespace Middleware
             var amount = (string)line["kategorie"] == "spesen"
                 ? (Number("betrag") != 0 ? Number("betrag") : Number("satz") * Number("anzahl"))
                 : line.Where(f => f.Key.StartsWith("wert") && !f.Key.EndsWith("_besch")).Sum(f => Number(f.Key));
+            inCurrency = amount;
             return Math.Round(amount / rate, 2);
+        }
+
+        private static IEnumerable<JsonNode> Meals(MiddlewareState state)
+        {
+            return (state.Seed["fields"]?["retrenchment"]?["eingabefelder"] as JsonArray ?? new JsonArray()).Where(f => ((string)f["name"]).StartsWith("kuerz"));
         }
 
         /// <summary>
