@@ -119,19 +119,5 @@ namespace Middleware.Tests
             app.Tap("CreateButton");
             app.Answer(page);
         }
-
-        /// <summary>
-        /// A command on the nth screen line of a kind whose text starts so (the lines the pages build
-        /// in code have no x:Name).
-        /// </summary>
-        private static void On(AppSession app, string command, string kind, string start = "", int nth = 0)
-        {
-            var number = app.OnUi(() =>
-            {
-                app.Screen.Render();
-                return app.Screen.Items.Where(i => i.Kind == kind && (i.Text ?? "").StartsWith(start)).ElementAt(nth).Number;
-            });
-            Assert.Null(app.Command(string.Format(command, number)));
-        }
     }
 }

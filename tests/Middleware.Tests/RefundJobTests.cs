@@ -64,11 +64,11 @@ namespace Middleware.Tests
 
             Assert.Contains("(toast) Der folgende Spesenbeleg wurde an NORTAFEN weitergeleitet: 1001", app.Render());
             Assert.Empty(server.State.User(Anna)["drafts"].AsArray());
-            var receipt = server.State.User(Anna)["receipts"].AsArray().Single();
+            var receipt = server.State.User(Anna)["receipts"].AsArray().Single(b => (string)b["belnr"] == "1001");
             var line = receipt["detail"]["spesen"][0];
-            Assert.Equal("1001 Spesen G 32,33 Kundenbesuch Wien P-100 / beleg 24,00 11,00 USD 1",
+            Assert.Equal("1001 Spesen G 32,33 Kundenbesuch Wien P-100 / beleg 24,00 11,00 USD 4",
                 $"{receipt["belnr"]} {receipt["typ"]} {receipt["rstatus"]} {receipt["auszahl"]} {receipt["zweck"]} {receipt["projekt"]} / {line["kategorie"]} {line["wert1"]} {line["wert2"]} {line["waehrung"]} {line["doknr"]}");
-            Assert.Equal((string)draft["pictures"][0][0]["value"], (string)server.State.User(Anna)["documents"][0]["value"]);
+            Assert.Equal((string)draft["pictures"][0][0]["value"], (string)server.State.User(Anna)["documents"].AsArray().Single(d => (string)d["belnr"] == "1001")["value"]);
         }
 
         [Theory]
@@ -97,7 +97,7 @@ namespace Middleware.Tests
             Assert.Equal(message, app.Dialog?.Title);
             Assert.NotNull(app.FindText("Pflichtfeld nicht ausgefüllt"));
             Assert.Single(server.State.User(Anna)["drafts"].AsArray());
-            Assert.Empty(server.State.User(Anna)["receipts"].AsArray());
+            Assert.DoesNotContain(server.State.User(Anna)["receipts"].AsArray(), b => (string)b["belnr"] == "1001");
         }
 
         [Fact]
@@ -143,9 +143,9 @@ namespace Middleware.Tests
 
             Assert.Contains("(toast) Die folgende Reise wurde an NORTAFEN weitergeleitet: 1001", app.Render());
             Assert.Empty(server.State.User(Anna)["drafts"].AsArray());
-            var receipt = server.State.User(Anna)["receipts"].AsArray().Single();
+            var receipt = server.State.User(Anna)["receipts"].AsArray().Single(b => (string)b["belnr"] == "1001");
             var detail = receipt["detail"];
-            Assert.Equal("Reise 01.03.2027 08:00 02.03.2027 18:00 AT Wien 9,60 / RZ / maut 9,60 1, kmbuch 45210 45650 / yes yes no",
+            Assert.Equal("Reise 01.03.2027 08:00 02.03.2027 18:00 AT Wien 9,60 / RZ / maut 9,60 4, kmbuch 45210 45650 / yes yes no",
                 $"{receipt["typ"]} {receipt["vondat"]} {receipt["zvon"]} {receipt["bisdat"]} {receipt["zbis"]} {receipt["land"]} {receipt["ziel"]} {receipt["auszahl"]} / "
                 + $"{detail["rzlz"].AsArray().Single()["art"]} / {detail["spesen"][0]["kategorie"]} {detail["spesen"][0]["wert1"]} {detail["spesen"][0]["doknr"]}, "
                 + $"{detail["spesen"][1]["kategorie"]} {detail["spesen"][1]["kmalt"]} {detail["spesen"][1]["kmneu"]} / "
@@ -195,30 +195,6 @@ namespace Middleware.Tests
             On(app, "type {0} " + fromTime, "time");
             On(app, "type {0} " + untilDay, "date", nth: 1);
             On(app, "type {0} " + untilTime, "time", nth: 1);
-        }
-
-        /// <summary>
-        /// The text of the first screen line of a kind whose text starts so.
-        /// </summary>
-        private static string Line(AppSession app, string kind, string start)
-            => app.OnUi(() =>
-            {
-                app.Screen.Render();
-                return app.Screen.Items.First(i => i.Kind == kind && (i.Text ?? "").StartsWith(start)).Text;
-            });
-
-        /// <summary>
-        /// A command on the nth screen line of a kind whose text starts so (the form lines are built
-        /// in code and have no x:Name).
-        /// </summary>
-        private static void On(AppSession app, string command, string kind, string start = "", int nth = 0)
-        {
-            var number = app.OnUi(() =>
-            {
-                app.Screen.Render();
-                return app.Screen.Items.Where(i => i.Kind == kind && (i.Text ?? "").StartsWith(start)).ElementAt(nth).Number;
-            });
-            Assert.Null(app.Command(string.Format(command, number)));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Headless;
 using Xunit;
@@ -37,6 +38,30 @@ namespace Middleware.Tests
         {
             app.Command("menu");
             app.Tap(entry);
+        }
+
+        /// <summary>
+        /// The text of the first screen line of a kind whose text starts so.
+        /// </summary>
+        protected static string Line(AppSession app, string kind, string start)
+            => app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.First(i => i.Kind == kind && (i.Text ?? "").StartsWith(start)).Text;
+            });
+
+        /// <summary>
+        /// A command on the nth screen line of a kind whose text starts so (the lines the pages build
+        /// in code have no x:Name).
+        /// </summary>
+        protected static void On(AppSession app, string command, string kind, string start = "", int nth = 0)
+        {
+            var number = app.OnUi(() =>
+            {
+                app.Screen.Render();
+                return app.Screen.Items.Where(i => i.Kind == kind && (i.Text ?? "").StartsWith(start)).ElementAt(nth).Number;
+            });
+            Assert.Null(app.Command(string.Format(command, number)));
         }
     }
 }
