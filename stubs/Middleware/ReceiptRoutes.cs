@@ -26,7 +26,7 @@ namespace Middleware
             }));
 
             // A line's picture as the image bytes it was sent as.
-            app.MapGet("documents/expenseFile", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
+            app.MapGet("documents/expenseFile", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
                 lock (state)
                 {
