@@ -27,7 +27,7 @@ namespace Middleware
             // The days of the month with bookings, and those whose pair lacks its leave.
             app.MapGet("time/MyTimesInfoOfMonth", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
             {
-                var first = new DateTime(Number(r, "year"), Number(r, "month"), 1);
+                var first = new DateTime(Wire.Number(r, "year"), Wire.Number(r, "month"), 1);
                 var pairs = Of(user, p => p.Day.Year == first.Year && p.Day.Month == first.Month);
                 var profile = user["profile"];
                 return Wire.Json(new JsonObject
@@ -46,7 +46,7 @@ namespace Middleware
             // The day's pairs, what is wrong with them, and the day's worked, target and balance time.
             app.MapGet("time/MyTimesOfDay", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
             {
-                var day = new DateTime(Number(r, "year"), Number(r, "month"), Number(r, "day"));
+                var day = new DateTime(Wire.Number(r, "year"), Wire.Number(r, "month"), Wire.Number(r, "day"));
                 var pairs = Of(user, p => p.Day == day).OrderBy(p => TimeRoutes.When(p.Pair)).ToList();
                 var worked = pairs.Sum(p => Minutes(p.Pair));
                 var target = day.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday ? 0 : (int?)state.Seed["dailyTargetMinutes"] ?? 480;
@@ -100,7 +100,7 @@ namespace Middleware
                         var problem = Check(user, data, pair);
                         if (problem != null)
                         {
-                            return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = problem });
+                            return Wire.Refusal(problem);
                         }
                         if (pair == null)
                         {
@@ -255,11 +255,6 @@ namespace Middleware
         private static bool ParseTime(string text, out TimeSpan time)
         {
             return TimeSpan.TryParseExact(text?.Trim(), new[] { "h\\:mm", "hh\\:mm" }, CultureInfo.InvariantCulture, out time);
-        }
-
-        private static int Number(HttpRequest request, string name)
-        {
-            return int.TryParse(Wire.Query(request, name), out var number) ? number : 0;
         }
 
         private static bool IsYes(string text)

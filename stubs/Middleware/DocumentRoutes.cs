@@ -21,8 +21,8 @@ namespace Middleware
             // The monthly payslips, newest first; year 0 and count 0 mean all of them.
             app.MapGet("documents/paySlipHistory", (HttpRequest r) => Wire.ForUser(state, r, null, user =>
             {
-                var year = Number(r, "year");
-                var count = Number(r, "count");
+                var year = Wire.Number(r, "year");
+                var count = Wire.Number(r, "count");
                 var payslips = BoardRoutes.List(user, "payslips").Where(p => year == 0 || (int)p["year"] == year)
                     .OrderByDescending(p => (int)p["year"] * 100 + (int)p["month"]).Take(count > 0 ? count : int.MaxValue)
                     .Select(p => (JsonNode)new JsonObject
@@ -35,15 +35,15 @@ namespace Middleware
 
             app.MapGet("documents/payslipByMonthAndYear", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
-                var (month, year) = (Number(r, "month"), Number(r, "year"));
+                var (month, year) = (Wire.Number(r, "month"), Wire.Number(r, "year"));
                 var payslip = BoardRoutes.List(user, "payslips").FirstOrDefault(p => (int)p["month"] == month && (int)p["year"] == year);
                 if (payslip == null)
                 {
-                    return Refusal($"Für {month:00}/{year} liegt kein Nettozettel vor.");
+                    return Wire.Refusal($"Für {month:00}/{year} liegt kein Nettozettel vor.");
                 }
                 if ((string)payslip["pwd"] == "yes" && !state.CheckProof(user, Wire.Query(r, "pwd")))
                 {
-                    return Refusal(WrongPassword);
+                    return Wire.Refusal(WrongPassword);
                 }
                 var pay = Lines(payslip["pay"]);
                 var lines = Header(user).Append($"Abrechnungsmonat {month:00}/{year}, erstellt am {payslip["erstellt"]}").Append("")
@@ -70,14 +70,14 @@ namespace Middleware
 
             app.MapGet("documents/annualPaySlip", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
-                var annual = BoardRoutes.List(user, "annualPayslips").FirstOrDefault(a => (int)a["Zaehler"] == Number(r, "count"));
+                var annual = BoardRoutes.List(user, "annualPayslips").FirstOrDefault(a => (int)a["Zaehler"] == Wire.Number(r, "count"));
                 if (annual == null)
                 {
-                    return Refusal("Dieser Jahreslohnzettel liegt nicht vor.");
+                    return Wire.Refusal("Dieser Jahreslohnzettel liegt nicht vor.");
                 }
                 if ((bool)annual["Passwort_erforderlich"] && !state.CheckProof(user, Wire.Query(r, "pwd")))
                 {
-                    return Refusal(WrongPassword);
+                    return Wire.Refusal(WrongPassword);
                 }
                 var sent = (string)annual["Uebermittelt_Finanzamt"];
                 var lines = Header(user).Append($"Zeitraum {annual["Zeitraum_von"]} bis {annual["Zeitraum_bis"]}")
@@ -99,10 +99,10 @@ namespace Middleware
 
             app.MapGet("documents/a1Certificate", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
             {
-                var certificate = BoardRoutes.List(user, "a1Certificates").FirstOrDefault(c => (int)c["doknr"] == Number(r, "documentNr"));
+                var certificate = BoardRoutes.List(user, "a1Certificates").FirstOrDefault(c => (int)c["doknr"] == Wire.Number(r, "documentNr"));
                 if (certificate == null)
                 {
-                    return Refusal("Diese Bescheinigung liegt nicht vor.");
+                    return Wire.Refusal("Diese Bescheinigung liegt nicht vor.");
                 }
                 var issued = DateTime.ParseExact((string)certificate["datum"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                 var lines = Header(user).Append($"Entsendung nach {certificate["ziel"]}, {certificate["land"]}")
@@ -128,19 +128,6 @@ namespace Middleware
                     ["status"] = "ok", ["reflink_Uebersicht"] = $"{portal}?ref={referrer}", ["Ausschreibungen"] = new JsonArray(ads.ToArray())
                 });
             }));
-        }
-
-        /// <summary>
-        /// The app's document error: JSON holding the word it looks for, and the message it shows.
-        /// </summary>
-        private static IResult Refusal(string message)
-        {
-            return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = message });
-        }
-
-        private static int Number(HttpRequest request, string name)
-        {
-            return int.TryParse(Wire.Query(request, name), out var value) ? value : 0;
         }
 
         private static IEnumerable<string> Header(JsonObject user)

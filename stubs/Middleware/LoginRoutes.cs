@@ -72,7 +72,7 @@ namespace Middleware
                 var user = state.Users.FirstOrDefault(u => oldToken != null && (string)u["firebaseId"] == oldToken);
                 if (user == null)
                 {
-                    return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = "Unbekannter Token" });
+                    return Wire.Refusal("Unbekannter Token");
                 }
                 user["firebaseId"] = (string)body["newToken"];
                 return Wire.Json(new JsonObject { ["status"] = "ok", ["message"] = "Token aktualisiert" });

@@ -34,7 +34,7 @@ namespace Middleware
                     var value = (string)document?["value"] ?? "";
                     var data = value.IndexOf("base64,", StringComparison.Ordinal);
                     return data < 0
-                        ? Wire.Json(new JsonObject { ["status"] = "error", ["message"] = $"Das Dokument {Wire.Query(r, "documentNr")} ist nicht vorhanden." })
+                        ? Wire.Refusal($"Das Dokument {Wire.Query(r, "documentNr")} ist nicht vorhanden.")
                         : Results.Bytes(Convert.FromBase64String(value.Substring(data + 7)), value.Substring(5, value.IndexOf(';') - 5));
                 }
             }));

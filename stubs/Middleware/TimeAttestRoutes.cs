@@ -42,7 +42,7 @@ namespace Middleware
             app.MapGet("documents/TimeAttestRequestFile", (HttpRequest r) => Wire.ForUserFile(state, r, user =>
                 int.TryParse(Wire.Query(r, "month"), out var month) && int.TryParse(Wire.Query(r, "year"), out var year) && month is >= 1 and <= 12
                     ? Attest(state, user, new DateTime(year, month, 1), "")
-                    : Refusal("Der Zeitnachweis braucht Monat und Jahr.")));
+                    : Wire.Refusal("Der Zeitnachweis braucht Monat und Jahr.")));
 
             // Archives the open month's attest as forwarded for approval.
             app.MapPost("time/ForwardTimeAttestForMonth", async (HttpRequest r) =>
@@ -54,7 +54,7 @@ namespace Middleware
                     {
                         if (OpenMonth(user) is not DateTime month)
                         {
-                            return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = "Es ist kein Zeitnachweis zum Weiterleiten offen." });
+                            return Wire.Refusal("Es ist kein Zeitnachweis zum Weiterleiten offen.");
                         }
                         var archive = user["timeAttests"] as JsonArray ?? new JsonArray();
                         user["timeAttests"] = archive;
@@ -84,7 +84,7 @@ namespace Middleware
             {
                 var attest = BoardRoutes.List(user, "timeAttests").FirstOrDefault(a => a["doknr"].ToString() == Wire.Query(r, "doknr"));
                 return attest == null
-                    ? Refusal("Diesen Zeitnachweis gibt es nicht.")
+                    ? Wire.Refusal("Diesen Zeitnachweis gibt es nicht.")
                     : Attest(state, user, new DateTime((int)attest["jahr"], (int)attest["monat"], 1), $", Version {attest["Version"]} ({attest["Status"]})");
             }));
         }
@@ -124,14 +124,6 @@ namespace Middleware
         private static string Period(DateTime month)
         {
             return month.ToString("MM'/'yyyy", CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// The app's document error: JSON holding the word it looks for, and the message it shows.
-        /// </summary>
-        private static IResult Refusal(string message)
-        {
-            return Wire.Json(new JsonObject { ["status"] = "error", ["message"] = message });
         }
     }
 }

@@ -77,6 +77,23 @@ namespace Middleware
         }
 
         /// <summary>
+        /// A query value as a number; missing or not a number is 0.
+        /// </summary>
+        public static int Number(HttpRequest request, string name)
+        {
+            return int.TryParse(Query(request, name), out var value) ? value : 0;
+        }
+
+        /// <summary>
+        /// A refusal in the status model ({"status":"error","message":...}); the file calls show its
+        /// message, as the word "error" marks the body as no document.
+        /// </summary>
+        public static IResult Refusal(string message)
+        {
+            return Json(new JsonObject { ["status"] = "error", ["message"] = message });
+        }
+
+        /// <summary>
         /// Runs the answer for the session's user, or answers 403 when the session is not live.
         /// </summary>
         public static IResult ForUser(MiddlewareState state, HttpRequest request, JsonObject body, Func<JsonObject, IResult> answer)
