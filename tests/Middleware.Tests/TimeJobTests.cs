@@ -59,6 +59,8 @@ namespace Middleware.Tests
             var subtitle = app.Find<Label>("ActivityRecordingSubTitle");
 
             app.Tap("ActivityRecordingStack");
+            app.Tap("Leistungserfassung starten");
+            Assert.Equal("Pflichtfeld nicht ausgefüllt", Line(app, "label", "Pflichtfeld"));
             Pick(app, "Projekt", "Messe München");
             Pick(app, "Kostenstelle", "Vertrieb");
             app.Tap("Leistungserfassung starten");

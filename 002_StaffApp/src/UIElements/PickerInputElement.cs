@@ -26,7 +26,8 @@ namespace StaffApp.UIElements
         private readonly Picker picker;
 
         /// <summary>
-        /// The label stands above the picker, which lists the pick list entries by their label.
+        /// The label stands above the picker, which lists the pick list entries by their label; the
+        /// required marker stands below.
         /// </summary>
         public PickerInputElement()
         {
@@ -34,6 +35,7 @@ namespace StaffApp.UIElements
             picker.SelectedIndexChanged += OnIndexChanged;
             bsy.Children.Add(label);
             bsy.Children.Add(picker);
+            bsy.Children.Add(requiredMarker);
         }
 
         private void SetLoading(bool value)
