@@ -77,10 +77,16 @@ namespace StaffApp
 
         void RemoveTimeInput()
         {
-            // The pickers are removed only when both exist and are both attached. The labels and
-            // hint are removed together with them.
+            // The to-date comes back, as for a type without times. The pickers are removed only
+            // when both exist and are both attached; they are no longer required and hold no time,
+            // and the labels and hint are removed together with them.
+            toDatePicker.IsVisible = true;
             if (fromTimePicker != null && toTimePicker != null && fromTimeStackLayout.Children.Contains(fromTimePicker) && toTimeStackLayout.Children.Contains(toTimePicker))
             {
+                fromTimePicker.Required = false;
+                toTimePicker.Required = false;
+                fromTimePicker.Time = TimeSpan.Zero;
+                toTimePicker.Time = TimeSpan.Zero;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     fromTimeStackLayout.Children.Remove(fromTimePicker);

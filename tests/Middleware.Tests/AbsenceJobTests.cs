@@ -41,6 +41,7 @@ namespace Middleware.Tests
             Create(app, "Abwesenheitsantrag");
             On(app, "type {0} 2027-03-01", "date");
             On(app, "type {0} 2027-03-05", "date", nth: 1);
+            app.Pick("AbsenceTypePicker", "Arztbesuch");
             app.Pick("AbsenceTypePicker", "Urlaub");
             On(app, "type {0} hub", "entry");
             app.Tap("Karl Huber / 1 / 1001");
