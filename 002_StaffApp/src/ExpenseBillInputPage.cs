@@ -511,8 +511,9 @@ namespace StaffApp
                 {
                     DisplayElement arrayElement = pair.Value.FirstOrDefault(x => x.Matches(element));
                     // The category and expense type selectors are skipped, so refilling the
-                    // subfields leaves them as they are.
-                    if (arrayElement != null && "spesen" != arrayElement.Name && "spesa" != arrayElement.Name && "kategorie" != arrayElement.Name)
+                    // subfields leaves them as they are; a subfield list's read-only expense type
+                    // takes its saved value.
+                    if (arrayElement != null && "spesen" != arrayElement.Name && !("spesa" == arrayElement.Name && arrayElement is InputElement) && "kategorie" != arrayElement.Name)
                     {
                         string value = element.Value;
                         if (arrayElement is InputElement presentWorkaround && presentWorkaround.Name == "waehrung")
@@ -909,8 +910,8 @@ namespace StaffApp
                             {
                                 double taxValue = 0;
                                 // Each tax rate maps to one value from the receipt: 20 to value1,
-                                // 10 to value2, 13 to value3 and 19 to value4. Any other rate sets
-                                // the field to 0.
+                                // 10 to value2, 13 to value3 and 19 to value5 (value4 is the 0 % amount).
+                                // Any other rate sets the field to 0.
                                 if (numericInput.Tax == 20)
                                 {
                                     taxValue = receipt.ReceiptValues.value1;
@@ -925,7 +926,7 @@ namespace StaffApp
                                 }
                                 else if (numericInput.Tax == 19)
                                 {
-                                    taxValue = receipt.ReceiptValues.value4;
+                                    taxValue = receipt.ReceiptValues.value5;
                                 }
 
                                 numericInput.NumericValue = taxValue;

@@ -17,8 +17,8 @@ namespace Middleware.Tests
     /// </summary>
     public sealed class RefundJobTests : StaffAppTests, IDisposable
     {
-        // A cash register's receipt code: 24,00 at 20 % and 11,00 at 10 %.
-        private const string ReceiptCode = "_R1-AT1_DEMO-CASH-BOX817_83469_2026-12-14T10:22:47_24,00_11,00_0,00_0,00_0,00_zFSbBw==_6ea5ab5e_q1dQ6wXa";
+        // A cash register's receipt code: 24,00 at 20 %, 11,00 at 10 %, 4,44 at 0 % and 7,77 at 19 %.
+        private const string ReceiptCode = "_R1-AT1_DEMO-CASH-BOX817_83469_2026-12-14T10:22:47_24,00_11,00_0,00_4,44_7,77_zFSbBw==_6ea5ab5e_q1dQ6wXa";
 
         private readonly string photos = Directory.CreateTempSubdirectory("refund-tests-").FullName;
         private readonly byte[] photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
@@ -54,7 +54,7 @@ namespace Middleware.Tests
             On(app, "pick {0} P-100 Messe München", "picker", "\"Projekt\"");
             app.Tap("Speichern");
 
-            Assert.Contains("Belegspesen | EUR 32,33 | Hotel Astoria", app.Render());
+            Assert.Contains("Belegspesen | EUR 39,51 | Hotel Astoria", app.Render());
             var draft = server.State.User(Anna)["drafts"].AsArray().Single();
             Assert.Equal("data:image/jpg;base64," + Convert.ToBase64String(photo), (string)draft["pictures"][0][0]["value"]);
             app.Back();
@@ -66,9 +66,27 @@ namespace Middleware.Tests
             Assert.Empty(server.State.User(Anna)["drafts"].AsArray());
             var receipt = server.State.User(Anna)["receipts"].AsArray().Single(b => (string)b["belnr"] == "1001");
             var line = receipt["detail"]["spesen"][0];
-            Assert.Equal("1001 Spesen G 32,33 Kundenbesuch Wien P-100 / beleg 24,00 11,00 USD 4",
-                $"{receipt["belnr"]} {receipt["typ"]} {receipt["rstatus"]} {receipt["auszahl"]} {receipt["zweck"]} {receipt["projekt"]} / {line["kategorie"]} {line["wert1"]} {line["wert2"]} {line["waehrung"]} {line["doknr"]}");
+            Assert.Equal("1001 Spesen G 39,51 Kundenbesuch Wien P-100 / beleg 24,00 11,00 7,77 USD 4",
+                $"{receipt["belnr"]} {receipt["typ"]} {receipt["rstatus"]} {receipt["auszahl"]} {receipt["zweck"]} {receipt["projekt"]} / {line["kategorie"]} {line["wert1"]} {line["wert2"]} {line["wert4"]} {line["waehrung"]} {line["doknr"]}");
             Assert.Equal((string)draft["pictures"][0][0]["value"], (string)server.State.User(Anna)["documents"].AsArray().Single(d => (string)d["belnr"] == "1001")["value"]);
+        }
+
+        [Fact]
+        public void A_meal_bill_opened_again_and_saved_keeps_its_expense_type()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            app.Tap("CreateButton");
+            app.Answer("Spesenbeleg");
+            On(app, "pick {0} Verpflegung", "picker", "\"Category\"");
+            On(app, "pick {0} Verpflegung über 8 Std.", "picker", "\"Spesenart\"");
+            app.Tap("Speichern");
+            app.Back();
+            app.Tap(Line(app, "item", "Spesenbeleg | EUR 14,00"));
+            app.Tap(Line(app, "item", "VMA8"));
+            app.Tap("Speichern");
+
+            Assert.Equal("VMA8 | EUR 14,00", Line(app, "item", ""));
         }
 
         [Theory]
@@ -145,9 +163,9 @@ namespace Middleware.Tests
             Assert.Empty(server.State.User(Anna)["drafts"].AsArray());
             var receipt = server.State.User(Anna)["receipts"].AsArray().Single(b => (string)b["belnr"] == "1001");
             var detail = receipt["detail"];
-            Assert.Equal("Reise 01.03.2027 08:00 02.03.2027 18:00 AT Wien 9,60 / RZ / maut 9,60 4, kmbuch 45210 45650 / yes yes no",
+            Assert.Equal("Reise 01.03.2027 08:00 02.03.2027 18:00 AT Wien 9,60 / RZ / maut 9,60 4 01.03.2027, kmbuch 45210 45650 / yes yes no",
                 $"{receipt["typ"]} {receipt["vondat"]} {receipt["zvon"]} {receipt["bisdat"]} {receipt["zbis"]} {receipt["land"]} {receipt["ziel"]} {receipt["auszahl"]} / "
-                + $"{detail["rzlz"].AsArray().Single()["art"]} / {detail["spesen"][0]["kategorie"]} {detail["spesen"][0]["wert1"]} {detail["spesen"][0]["doknr"]}, "
+                + $"{detail["rzlz"].AsArray().Single()["art"]} / {detail["spesen"][0]["kategorie"]} {detail["spesen"][0]["wert1"]} {detail["spesen"][0]["doknr"]} {detail["spesen"][0]["datum"]}, "
                 + $"{detail["spesen"][1]["kategorie"]} {detail["spesen"][1]["kmalt"]} {detail["spesen"][1]["kmneu"]} / "
                 + $"{detail["kuerz"][0]["kuerzfs"]} {detail["kuerz"][0]["kuerzmi"]} {detail["kuerz"][0]["kuerzab"]}");
         }
