@@ -226,7 +226,10 @@ namespace Middleware
             {
                 return 0;
             }
-            return (int)(until - from).TotalMinutes + (until <= from ? 24 * 60 : 0);
+            // The pair's own dates decide whether the leave is on the next day: a leave booked on a
+            // later day (zbisdat) or a pair marked folgetag.
+            var nextDay = IsYes((string)pair["folgetag"]) || ((string)pair["zbisdat"] ?? "") is var date && date != "" && date != (string)pair["datum"];
+            return (int)(until - from).TotalMinutes + (nextDay ? 24 * 60 : 0);
         }
 
         private static JsonArray Days(IEnumerable<(JsonObject Pair, DateTime Day)> pairs)

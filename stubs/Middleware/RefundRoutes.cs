@@ -217,9 +217,18 @@ namespace Middleware
                 header["rzbisdat"] = header["bisdat"]?.ToString();
                 header["rzbis"] = header["zbis"]?.ToString();
             }
+            var mealTypes = (state.Seed["fields"]?["categories"] as JsonArray ?? new JsonArray()).SelectMany(c => c["eingabefelder"].AsArray()).FirstOrDefault(f => (string)f["name"] == "spesa");
             foreach (var bill in bills)
             {
                 bill["land"] ??= (string)bill["countryCodeInternalField"] ?? header["land"]?.ToString();
+                // A travel's bill carries its date as the section's; a meal bill's type is named by
+                // the label of the seed's pick-list.
+                bill["datum"] ??= (string)bill["fromDateInternalField"];
+                var mealType = (mealTypes?["values"] as JsonArray)?.Select(v => (string)v).ToList().IndexOf((string)bill["spesa"]) ?? -1;
+                if (mealType >= 0)
+                {
+                    bill["spesa_besch"] ??= (string)mealTypes["labels"][mealType];
+                }
             }
             header["auszahl"] = total.ToString("N2", German);
             header["fehler"] = false;
