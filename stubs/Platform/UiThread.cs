@@ -15,7 +15,8 @@ namespace Headless
 {
     /// <summary>
     /// The main thread of the headless platform. It counts the app's running async void methods (event
-    /// handlers), so <see cref="WaitIdle"/> knows when a tap has been handled completely. A method that
+    /// handlers, and the loads the app starts off this thread), so <see cref="WaitIdle"/> knows when a tap
+    /// has been handled completely. A method that
     /// polls with Task.Delay (the app's waits for a page to close) waits for the user between its passes,
     /// once each such method has made a pass since the last other callback (so it has seen what changed). So
     /// does an async void method that awaits a TaskCompletionSource, which a page completes (the planning's start
@@ -33,6 +34,7 @@ namespace Headless
         private int running;
         private int polls;
         private long work;
+        private readonly int firstTask = new Task(() => { }).Id;
 
         static UiThread()
         {
@@ -61,7 +63,7 @@ namespace Headless
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
         public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0 && Volatile.Read(ref polls) >= 0
-            && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser() + Volatile.Read(ref polls) + AwaitingPages();
+            && Volatile.Read(ref asyncVoidInFlight) <= WaitingForUser() + Volatile.Read(ref polls) + AwaitingPages() && !LoadingElsewhere();
 
         public override void Post(SendOrPostCallback d, object state)
         {
@@ -268,6 +270,28 @@ namespace Headless
             return running.Where(t => t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
                     && machine.GetType().Namespace != "Xamarin.Forms" && Builder(machine) == this)
                 .Select(AwaitedSource).Count(t => t != null && !answers.Contains(t));
+        }
+
+        /// <summary>
+        /// True while an async void method of the app that started off this thread, since this thread began, runs,
+        /// other than one parked on Task.Delay or on a page: a load that the app starts in a new Task (002's lists
+        /// of receipts and balances), whose rows reach the page through the main thread when it ends.
+        /// </summary>
+        private bool LoadingElsewhere()
+        {
+            if (!(ActiveTasks?.GetValue(null) is Dictionary<int, Task> active))
+            {
+                return false;
+            }
+            Task[] running;
+            lock (active)
+            {
+                running = active.Values.ToArray();
+            }
+            return running.Any(t => t.Id > firstTask && !t.IsCompleted && t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
+                && !new[] { "Xamarin.", "Xunit", "System", "Microsoft", "Headless" }.Any((machine.GetType().Namespace ?? "").StartsWith)
+                && machine.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == typeof(AsyncVoidMethodBuilder))
+                && Builder(machine) == null && !WaitsOnDelay(t) && AwaitedSource(t) == null);
         }
 
         /// <summary>The context an async void method's builder started on (this thread for the app's own), or null.</summary>

@@ -24,7 +24,6 @@ namespace Middleware.Tests
             LogIn(app, Anna, AnnaPassword);
             Menu(app, "Meine Reisen/Spesenbelege");
 
-            Assert.True(app.WaitUntil(() => Items(app).Count > 0));
             Assert.Equal(new[]
             {
                 "Kundenschulung Wien | EUR 96,00 | Offen | 17.11.2025", "Kundentermin Augsburg | EUR 32,50 | Offen | 12.11.2025",
