@@ -482,9 +482,6 @@ namespace StaffApp.Core.ViewModels.Questions
                 await PushAsync(view);
                 await WaitForClose(view, 300);
 
-                // After the dialog closes, every line's ProductGuid is overwritten with the
-                // ProductGuid of the edited line.
-                _internalInvoiceLines.ForEach(x => x.ProductGuid = ((InvoiceLineItem)invoiceLineModel).ProductGuid);
                 RefreshInvoiceLines();
             }
             catch (Exception exception)
