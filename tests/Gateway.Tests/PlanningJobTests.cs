@@ -91,6 +91,15 @@ namespace Gateway.Tests
             app.Tap("Shop |  -  | Gent");
             Assert.NotNull(app.FindText("Kerkstraat 12"));
             Assert.Null(app.FindText("Industrieweg 7"));
+
+            // The detail's bar follows its registration after each upload, as in one column.
+            TapLine(app, "Starten");
+            app.Answer("Ja");
+            app.Tap("Ja");
+            app.Tap("(fab_done.png)");
+            app.Tap("Pauze");
+            app.Tap("Hervatten");
+            Assert.NotNull(app.FindText("Pauze"));
         }
 
         [Fact]

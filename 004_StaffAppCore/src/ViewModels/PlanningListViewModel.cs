@@ -482,16 +482,16 @@ namespace StaffApp.Core.ViewModels
 						{
 							SelectedModel = PlanningList.FirstOrDefault();
 						}
+
+						// The details beside the list follow the reloaded row of their planning,
+						// whose registration is the stored one.
+						if (_appState is { Layout: LayoutEnum.TwoColumn } && DetailViewModel?.Planning.ReferenceGuid == SelectedModel?.Model.ReferenceGuid)
+						{
+							UpdateDetailViewModel(SelectedModel);
+						}
 					});
 				});
 			});
-
-			// This runs right after the loads are started, not after they finish, so it still sees
-			// the selection from before the reload.
-			if (_appState is { Layout: LayoutEnum.TwoColumn })
-			{
-				UpdateDetailViewModel(SelectedModel);
-			}
 		}
 
 		private PlanningListItemViewModel CreateItemViewModel(
