@@ -60,7 +60,8 @@ namespace Gateway.Tests
                 Server.Received.Select(r => (string)r["Kind"]).Where(k => k != "DayRegistration"));
             var end = Sent("EndPlanning");
             Assert.Equal(new[] { "Floor was wet", "dirty" }, end["feedbackItems"].AsArray().Select(f => f.Text("Value")).Take(2));
-            Assert.Equal(new[] { "Floor cleaner 3.0", "Microfibre cloth 1.0" }, end["invoiceLines"].AsArray().Select(l => $"{l.Text("Description")} {l.Text("Amount")}"));
+            Assert.Equal(new[] { "Floor cleaner 3.0 d2e3f4a5-dddd-48d9-f00d-000000000001", "Microfibre cloth 1.0 d2e3f4a5-dddd-48d9-f00d-000000000003" },
+                end["invoiceLines"].AsArray().Select(l => $"{l.Text("Description")} {l.Text("Amount")} {l.Text("ProductGuid")}"));
             Assert.EndsWith(";An Janssens", Sent("UploadSignature").Text("Value"));
         }
 
@@ -102,11 +103,20 @@ namespace Gateway.Tests
                     app.Tap("Window cleaning");
                     app.Tap("Contant betaald");
                     app.Tap("(fab_done.png)");
+                    // The stop's tag is not scanned: the planning runs on with the answers, which
+                    // its pause uploads and its resume and stop do not send again.
+                    app.Answer("Cancel");
+                    app.Back();
+                    app.Tap("Pauze");
+                    app.Tap("Hervatten");
+                    app.Tap("Stop");
+                    app.Answer("Nee");
                     app.Answer(Tag);
                     app.Tap("(fab_done.png)");
                     Assert.NotNull(app.FindText("Geregistreerde tijd"));
                 }
 
+                Assert.Single(Server.Received, r => (string)r["Kind"] == "UploadFeedbackPhoto");
                 Assert.Equal("Piet Smet", Sent("StartPlanning")["feedbackItems"][0].Text("Value"));
                 using (var photo = SKBitmap.Decode(Convert.FromBase64String(Sent("UploadFeedbackPhoto").Text("Value"))))
                 {

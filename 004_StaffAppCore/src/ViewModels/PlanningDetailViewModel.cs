@@ -414,6 +414,17 @@ namespace StaffApp.Core.ViewModels
 						pauseResume.IsSynced = storedPauseResume.IsSynced;
 					}
 				}
+				// Photos and signatures are paired by question, identifier and answer, so an
+				// uploaded answer is not sent again.
+				var storedComplexItems = storedExecution.StartExecution.ComplexFeedbackItems.Concat(storedExecution.StopExecution.ComplexFeedbackItems).ToList();
+				foreach (var complexItem in Registration.StartExecution.ComplexFeedbackItems.Concat(Registration.StopExecution.ComplexFeedbackItems))
+				{
+					var storedComplexItem = storedComplexItems.FirstOrDefault(fbi => fbi.FeedbackItemGuid == complexItem.FeedbackItemGuid && fbi.UniqueIdentifier == complexItem.UniqueIdentifier && fbi.Value == complexItem.Value);
+					if (storedComplexItem != null)
+					{
+						complexItem.IsSynced = storedComplexItem.IsSynced;
+					}
+				}
 			}
 			await _executionStore.Update(Registration, x => string.Join(";", x.PlanningGuids)); //Add/update
 		}
