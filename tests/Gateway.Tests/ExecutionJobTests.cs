@@ -91,6 +91,8 @@ namespace Gateway.Tests
                     app.Answer("Ja");
                     app.Tap("Neem of kies een foto");
                     app.Answer("Uit de galerij");
+                    app.Tap("Neem of kies een foto");
+                    app.Answer("Neem een foto");
                     app.Tap("(fab_next_o.png)");
                     app.Tap("inside");
                     app.Tap("frames");
@@ -116,7 +118,7 @@ namespace Gateway.Tests
                     Assert.NotNull(app.FindText("Geregistreerde tijd"));
                 }
 
-                Assert.Single(Server.Received, r => (string)r["Kind"] == "UploadFeedbackPhoto");
+                Assert.Equal(2, Server.Received.Count(r => (string)r["Kind"] == "UploadFeedbackPhoto"));
                 Assert.Equal("Piet Smet", Sent("StartPlanning")["feedbackItems"][0].Text("Value"));
                 using (var photo = SKBitmap.Decode(Convert.FromBase64String(Sent("UploadFeedbackPhoto").Text("Value"))))
                 {
