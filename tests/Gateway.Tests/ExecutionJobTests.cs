@@ -44,6 +44,7 @@ namespace Gateway.Tests
             app.Tap("dirty");
             app.Tap("(fab_next_o.png)");
             app.Tap("Product toevoegen");
+            On(app, "pick", "\"Kies labels\"", "picker", "Material");
             app.Tap("Microfibre cloth");
             app.Tap("Floor cleaner");
             app.Type("Amount", "3");

@@ -72,8 +72,12 @@ namespace Syncfusion.XForms.ComboBox
             {
                 _chosen.Add(item);
             }
-            _picker.SelectedIndex = -1;
-            SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(new List<object>(_chosen)));
+            // The picker's own change ends first: a handler may replace the items it picks from.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                _picker.SelectedIndex = -1;
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(new List<object>(_chosen)));
+            });
         }
     }
 }
