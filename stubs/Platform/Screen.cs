@@ -192,8 +192,9 @@ namespace Headless
                     input.Focus();
                     return null;
                 case RefreshView refresh:
-                    // The pull: the view starts refreshing, which runs its command.
-                    refresh.IsRefreshing = true;
+                    // The pull: the view starts refreshing, which runs its command; set as a renderer
+                    // sets it, so a one-way binding of the app's stays.
+                    ((IElementController)refresh).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
                     return null;
                 case View view when Descendants(view).OfType<Button>().FirstOrDefault(IsShown) is Button inner:
                     // A button in a tappable row (a list row) takes the touch, as on a phone.
@@ -458,6 +459,11 @@ namespace Headless
                 var view = ItemView(collection, listItem);
                 var selected = collection.SelectedItem == listItem || (collection.SelectedItems?.Contains(listItem) ?? false);
                 Add((Element)view ?? collection, "item", (view != null ? TextOf(view) : listItem?.ToString()) + (selected ? " (selected)" : ""), collection, -1, -1, listItem);
+                // The fields a row holds (a resource's times) get lines of their own, so that they can be typed into.
+                foreach (var field in view == null ? Enumerable.Empty<Element>() : Descendants(view).Where(e => e is InputView || e is Picker || e is DatePicker || e is TimePicker))
+                {
+                    RenderView(field);
+                }
             }
         }
 
