@@ -305,6 +305,11 @@ namespace StaffApp.Gateway
                 fields.Remove(field.Key);
                 planning[field.Key] = field.Value;
             }
+            // The texts the list shows and searches are empty where the task names none.
+            foreach (var text in new[] { "CustomerName", "TaskDescription", "LocationName" })
+            {
+                planning[text] ??= "";
+            }
 
             Array("Plannings").Add(planning);
             return guid;
