@@ -58,7 +58,7 @@ namespace StaffApp.Core.Views
 			Grid.SetColumn(listStack, 0);
 
 			var refreshView = new RefreshView();
-			refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing", BindingMode.TwoWay);
+			refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing", BindingMode.OneWay);
 			refreshView.SetBinding(RefreshView.CommandProperty, "LoadHrRequestsCommand");
 
 			HRMenuView = new CollectionView
