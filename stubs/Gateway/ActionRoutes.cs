@@ -1,6 +1,7 @@
 // Stand-in for the mobile gateway that 004 (StaffApp.Core) calls: the routes of 004's bound
 // Services.IActionService (online actions of the worker) and the document files their answers link to.
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -32,7 +33,7 @@ namespace StaffApp.Gateway
                 Accept(state, a, "HrVariaMail", body, "Subject", "Message")));
 
             api.MapPost("/Action/SendCommercialQuestion", (HttpRequest r, JsonNode body) => tokens.Answer(r, a =>
-                Accept(state, a, "CommercialQuestion", body, "CustomerName", "TaskDescription")));
+                Accept(state, a, "CommercialQuestion", body, "CustomerName")));
 
             api.MapGet("/Action/GetList/{type}/{filter?}", (HttpRequest r, string type, string filter) =>
                 tokens.Answer(r, a => Results.Json(state.Options(type, filter))));
@@ -78,13 +79,13 @@ namespace StaffApp.Gateway
         }
 
         /// <summary>
-        /// Records a mail-like request when both of its fields are filled; the app takes "OK" as sent.
+        /// Records a mail-like request when the fields its form requires are filled; the app takes "OK" as sent.
         /// </summary>
-        private static IResult Accept(GatewayState state, JsonObject account, string kind, JsonNode body, string first, string second)
+        private static IResult Accept(GatewayState state, JsonObject account, string kind, JsonNode body, params string[] required)
         {
-            if (string.IsNullOrWhiteSpace(body.Text(first)) || string.IsNullOrWhiteSpace(body.Text(second)))
+            if (required.Any(field => string.IsNullOrWhiteSpace(body.Text(field))))
             {
-                return Results.Text($"{first} and {second} are required");
+                return Results.Text($"{string.Join(" and ", required)} required");
             }
 
             state.Record(kind, account, body);
