@@ -101,6 +101,7 @@ namespace Gateway.Tests
                     app.Tap("Registratie toevoegen");
                     app.Tap("Voertuig");
                     app.Tap("Van 1-ABC-123");
+                    On(app, "type", "", "time", "06:00");
                     app.Tap("(fab_next_o.png)");
                     app.Tap("Product toevoegen");
                     app.Tap("Window cleaning");
@@ -128,6 +129,7 @@ namespace Gateway.Tests
                 var end = Sent("EndPlanning");
                 Assert.Contains(end["feedbackItems"].AsArray(), f => f.Text("Value") == "inside;frames");
                 Assert.Contains(end["resources"].AsArray(), r => r.Text("Name") == "Van 1-ABC-123" && r.Text("IsAdded") == "true");
+                Assert.Equal(new TimeSpan(6, 0, 0), end["resources"][0].Date("WorkStartTime")?.ToLocalTime().TimeOfDay);
                 Assert.Equal("Ramen wassen", end["invoiceLines"][0].Text("Description"));
                 Assert.Equal(Server.Planning(BuildingB).Text("WorkEndTime"), end.Text("WorkEndTime"));
 

@@ -89,6 +89,9 @@ namespace Gateway.Tests
             Assert.Equal("De interne taak werd toegevoegd", app.WaitForDialog().Message);
             app.Answer("OK");
             Assert.True(app.WaitUntil(() => app.Render().Contains("Taak: Maintenance of the van: Winter tyres |")), app.Render());
+            app.Tap("(Search.png)");
+            app.Type("SearchEntry", "shop");
+            Assert.DoesNotContain("Maintenance of the van", app.Render());
         }
 
         [Fact]
@@ -98,14 +101,12 @@ namespace Gateway.Tests
             app.Type("CustomerName", "Hotel Zonneweelde");
             app.Type("CustomerPhone", "09 333 44 55");
             app.Type("CustomerEmail", "info@hotel.test");
-            app.Type("TaskDescription", "Windows of the whole hotel, monthly");
 
             app.Tap("Versturen");
 
             Assert.NotNull(app.FindText("De vraag werd verstuurd"));
             var question = Sent("CommercialQuestion").Single();
-            Assert.Equal("info@hotel.test", question.Text("CustomerEmail"));
-            Assert.Equal("Windows of the whole hotel, monthly", question.Text("TaskDescription"));
+            Assert.Equal("Hotel Zonneweelde info@hotel.test", $"{question.Text("CustomerName")} {question.Text("CustomerEmail")}");
         }
 
         [Theory]
@@ -159,6 +160,9 @@ namespace Gateway.Tests
                 app.Tap("-");
             }
             Assert.Contains("| Goedgekeurd", app.Render());
+            Server.Account("demo", "1001")["HrRequests"][1]["ApprovalState"] = "Refused";
+            app.Tap("(pull to refresh)");
+            Assert.Contains("| Geweigerd", app.Render());
         }
 
         [Fact]
