@@ -43,8 +43,7 @@ namespace Middleware
                 {
                     return Wire.Text(StatusCodes.Status404NotFound, $"Unbekannte Spesenart {expenseType}");
                 }
-                var typeField = Definitions(state, "categories").AsArray().SelectMany(c => c["eingabefelder"].AsArray())
-                    .FirstOrDefault(f => (string)f["name"] == "spesa");
+                var typeField = ExpenseTypeField(state);
                 var type = new JsonObject
                 {
                     ["name"] = "spesa", ["label"] = (string)typeField?["label"], ["type"] = "character",
@@ -112,6 +111,12 @@ namespace Middleware
         }
 
         private static JsonNode Definitions(MiddlewareState state, string name) => state.Seed["fields"]?[name];
+
+        /// <summary>
+        /// The categories' expense type field ("spesa"), a pick-list of the types' values and labels.
+        /// </summary>
+        public static JsonNode ExpenseTypeField(MiddlewareState state)
+            => Definitions(state, "categories").AsArray().SelectMany(c => c["eingabefelder"].AsArray()).FirstOrDefault(f => (string)f["name"] == "spesa");
 
         /// <summary>
         /// True when the category names no such list or the list holds the value.

@@ -217,7 +217,7 @@ namespace Middleware
                 header["rzbisdat"] = header["bisdat"]?.ToString();
                 header["rzbis"] = header["zbis"]?.ToString();
             }
-            var mealTypes = (state.Seed["fields"]?["categories"] as JsonArray ?? new JsonArray()).SelectMany(c => c["eingabefelder"].AsArray()).FirstOrDefault(f => (string)f["name"] == "spesa");
+            var mealTypes = FieldRoutes.ExpenseTypeField(state);
             foreach (var bill in bills)
             {
                 bill["land"] ??= (string)bill["countryCodeInternalField"] ?? header["land"]?.ToString();

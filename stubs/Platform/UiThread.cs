@@ -256,18 +256,8 @@ namespace Headless
         /// </summary>
         private int AwaitingPages()
         {
-            var active = ActiveTasks?.GetValue(null) as Dictionary<int, Task>;
-            if (active == null)
-            {
-                return 0;
-            }
-            Task[] running;
-            lock (active)
-            {
-                running = active.Values.ToArray();
-            }
             var answers = DialogAnswers().ToList();
-            return running.Where(t => t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
+            return RunningAsyncMethods().Where(t => t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
                     && machine.GetType().Namespace != "Xamarin.Forms" && Builder(machine) == this)
                 .Select(AwaitedSource).Count(t => t != null && !answers.Contains(t));
         }
@@ -279,19 +269,23 @@ namespace Headless
         /// </summary>
         private bool LoadingElsewhere()
         {
-            if (!(ActiveTasks?.GetValue(null) is Dictionary<int, Task> active))
-            {
-                return false;
-            }
-            Task[] running;
-            lock (active)
-            {
-                running = active.Values.ToArray();
-            }
-            return running.Any(t => t.Id > firstTask && !t.IsCompleted && t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
+            return RunningAsyncMethods().Any(t => t.Id > firstTask && !t.IsCompleted && t.GetType().GetField("StateMachine", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(t) is object machine
                 && !new[] { "Xamarin.", "Xunit", "System", "Microsoft", "Headless" }.Any((machine.GetType().Namespace ?? "").StartsWith)
                 && machine.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == typeof(AsyncVoidMethodBuilder))
                 && Builder(machine) == null && !WaitsOnDelay(t) && AwaitedSource(t) == null);
+        }
+
+        /// <summary>The async methods the runtime lists as running (see the static constructor).</summary>
+        private static Task[] RunningAsyncMethods()
+        {
+            if (!(ActiveTasks?.GetValue(null) is Dictionary<int, Task> active))
+            {
+                return Array.Empty<Task>();
+            }
+            lock (active)
+            {
+                return active.Values.ToArray();
+            }
         }
 
         /// <summary>The context an async void method's builder started on (this thread for the app's own), or null.</summary>
