@@ -212,7 +212,7 @@ namespace Headless
             }
         }
 
-        /// <summary>Types into a text field (focus, text, leave the field), or sets a date, time or number.</summary>
+        /// <summary>Types into a text field (focus, text, leave the field), or sets a date or time as its dialog does.</summary>
         public string Type(Element element, string text)
         {
             switch (element)
@@ -234,18 +234,28 @@ namespace Headless
                     {
                         return $"\"{text}\" is no date";
                     }
-                    datePicker.Date = date;
-                    return null;
+                    return InDialog(datePicker, () => datePicker.Date = date);
                 case TimePicker timePicker:
                     if (!TimeSpan.TryParse(text, CultureInfo.CurrentCulture, out var time))
                     {
                         return $"\"{text}\" is no time";
                     }
-                    timePicker.Time = time;
-                    return null;
+                    return InDialog(timePicker, () => timePicker.Time = time);
                 default:
                     return "that is no field to type into";
             }
+        }
+
+        /// <summary>
+        /// Sets a date or time picker as its dialog on a phone does: the picker is focused while the dialog
+        /// is open and loses the focus once the value is set (a list row's picker too, which no renderer enabled).
+        /// </summary>
+        private static string InDialog(VisualElement picker, Action set)
+        {
+            ((IVisualElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            set();
+            ((IVisualElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            return null;
         }
 
         /// <summary>Chooses an entry of a picker by its text or its 1-based number.</summary>
@@ -377,10 +387,18 @@ namespace Headless
                     Add(imageButton, "button", (imageButton.Source as FileImageSource)?.File ?? "(image)");
                     return;
                 case Image image when image.Source is StreamImageSource picture && !Gestures(image).Any():
-                    // A picture the app loaded (a photo, a receipt's document): its size.
-                    using (var stream = picture.Stream(System.Threading.CancellationToken.None).Result)
+                    // A picture the app loaded (a photo, a receipt's document): its size. One whose stream
+                    // fails shows nothing and goes to the log, as a phone's image loader does.
+                    try
                     {
-                        Add(image, "picture", $"({stream.Length} bytes)");
+                        using (var stream = picture.Stream(System.Threading.CancellationToken.None).Result)
+                        {
+                            Add(image, "picture", $"({stream.Length} bytes)");
+                        }
+                    }
+                    catch (AggregateException e)
+                    {
+                        Xamarin.Forms.Internals.Log.Warning("Image Loading", $"Image failed to load: {e.InnerException}");
                     }
                     return;
                 case Switch toggle:

@@ -101,7 +101,11 @@ namespace Gateway.Tests
                     app.Tap("Registratie toevoegen");
                     app.Tap("Voertuig");
                     app.Tap("Van 1-ABC-123");
-                    On(app, "type", "", "time", "06:00");
+                    // The first resource's end, then its start: the row's total follows each, as after a phone's dialog.
+                    var row = app.OnUi(() => { app.Screen.Render(); return app.Screen.Items.First(i => i.Text.StartsWith("Jan Peeters")).Number; });
+                    Assert.Null(app.Command($"type {row + 2} 14:30"));
+                    Assert.Null(app.Command($"type {row + 1} 06:00"));
+                    Assert.Contains("Jan Peeters | Gewerkt |  -  | Pauze | Totaal | 08:30", app.Render());
                     app.Tap("(fab_next_o.png)");
                     app.Tap("Product toevoegen");
                     app.Tap("Window cleaning");

@@ -53,6 +53,14 @@ namespace Middleware.Tests
                 return Convert.ToBase64String(bytes.ToArray());
             });
             Assert.EndsWith("base64," + shown, (string)Document(2)["value"]);
+
+            // A line without a document shows its fields and no picture.
+            app.Back();
+            app.Back();
+            app.Tap("Schulung Nürnberg | EUR 12,00 | Abgerechnet | 03.09.2025");
+            app.Tap("Belegspesen | EUR 12,00 | Parkhaus Messe");
+            Assert.NotNull(app.FindText("Parkhaus Messe"));
+            Assert.DoesNotContain("picture:", app.Render());
         }
 
         [Fact]
