@@ -45,9 +45,9 @@ namespace Middleware
                 lock (state)
                 {
                     var receipt = Receipt(user, Wire.Query(r, "billNr"));
-                    return Wire.Json(receipt == null
-                        ? Status("error", $"Der Beleg {Wire.Query(r, "billNr")} ist in NORTAFEN nicht mehr vorhanden.")
-                        : new JsonObject { ["locked"] = (bool)receipt["locked"], ["status"] = "ok", ["message"] = "" });
+                    return receipt == null
+                        ? Wire.Refusal($"Der Beleg {Wire.Query(r, "billNr")} ist in NORTAFEN nicht mehr vorhanden.")
+                        : Wire.Json(new JsonObject { ["locked"] = (bool)receipt["locked"], ["status"] = "ok", ["message"] = "" });
                 }
             }));
 
@@ -66,7 +66,7 @@ namespace Middleware
                         var receipt = Receipt(user, (string)body["billNr"]);
                         if (receipt == null)
                         {
-                            return Wire.Json(Status("error", $"Der Beleg {body["billNr"]} ist nicht vorhanden."));
+                            return Wire.Refusal($"Der Beleg {body["billNr"]} ist nicht vorhanden.");
                         }
                         user["receipts"].AsArray().Remove(receipt);
                         foreach (var document in BoardRoutes.List(user, "documents").Where(d => (string)d["belnr"] == (string)receipt["belnr"]))
@@ -102,7 +102,7 @@ namespace Middleware
                     var receipt = Receipt(user, (string)body["billNr"]);
                     if (receipt == null || (bool)receipt["locked"])
                     {
-                        return Wire.Json(Status("error", receipt == null ? $"Der Beleg {body["billNr"]} ist nicht vorhanden." : $"Der Beleg {receipt["belnr"]} ist bereits gesperrt."));
+                        return Wire.Refusal(receipt == null ? $"Der Beleg {body["billNr"]} ist nicht vorhanden." : $"Der Beleg {receipt["belnr"]} ist bereits gesperrt.");
                     }
                     var fields = state.Seed["fields"];
                     var travel = (string)receipt["typ"] == "Reise";
@@ -159,7 +159,7 @@ namespace Middleware
                     var receipt = Receipt(user, (string)body["billNr"]);
                     if (receipt == null)
                     {
-                        return Wire.Json(Status("error", $"Der Beleg {body["billNr"]} ist nicht vorhanden."));
+                        return Wire.Refusal($"Der Beleg {body["billNr"]} ist nicht vorhanden.");
                     }
                     receipt["locked"] = false;
                     foreach (var draft in BoardRoutes.List(user, "drafts").Where(d => (string)d["id"] == (string)receipt["belnr"]))
