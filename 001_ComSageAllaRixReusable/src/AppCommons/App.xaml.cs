@@ -354,13 +354,14 @@ namespace Com.Sage.AllaRix.Reusable.AppCommons
                     // When the OS theme changed while the app was in the background, the landing
                     // page is rebuilt so it picks up the new colours. Change has already swapped
                     // the resources through the RequestedThemeChanged handler.
-                    if(Current.RequestedTheme != activeTheme) 
+                    if(Device.RuntimePlatform == Device.iOS && Current.RequestedTheme != activeTheme) 
                     {
                         activeTheme = Current.RequestedTheme;
                         MainPage = SessionHandling.Instance.LoggedInLandingPage();
+                        navigationPage = (MainPage as MasterDetailPage)?.Detail as NavigationPage;
                     }
-                    // The biometric check still uses the NavigationPage of the page that was
-                    // showing before any rebuild above.
+                    // The biometric check uses the NavigationPage of the page that is showing
+                    // after any rebuild above.
                     Biometrics.AuthenticateIfNeeded(navigationPage, CallRefreshOnRefreshingPages);
 
                 }
