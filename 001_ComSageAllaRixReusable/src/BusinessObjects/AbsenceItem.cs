@@ -59,11 +59,12 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
                 }
                 if (PreCountedDays != null)
                 {
-                    if (PreCountedDays.Contains(","))
+                    string days = PreCountedDays;
+                    if (days.Contains(","))
                     {
-                        PreCountedDays = PreCountedDays.Split(',')[0];
+                        days = days.Split(',')[0];
                     }
-                    return PreCountedDays + (PreCountedDays == "1" ? " " + Reusable.Localization.Language.GetTextById(69, "Tag") : " " + Reusable.Localization.Language.GetTextById(70, "Tage"));
+                    return days + (days == "1" ? " " + Reusable.Localization.Language.GetTextById(69, "Tag") : " " + Reusable.Localization.Language.GetTextById(70, "Tage"));
                 }
                 return DateFormater.GetDifferanceInDays(DateFrom, DateTo);
             }
