@@ -102,8 +102,8 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
         public static string CombineDateInfos(DateTime? fromDate, DateTime? toDate)
         {
             string result;
-            // Two nulls compare equal here, so null/null takes this branch and gives " - ".
-            if (fromDate?.Year == toDate?.Year && fromDate?.Month == toDate?.Month && fromDate?.Day == toDate?.Day)
+            // Two nulls compare equal, so null/null is sent to the other branch and gives " - ".
+            if (fromDate != null && fromDate?.Year == toDate?.Year && fromDate?.Month == toDate?.Month && fromDate?.Day == toDate?.Day)
             {
                 // Same day: 5. Mär. 08:00 - 17:00; on other days only the dates are joined, times
                 // dropped.
