@@ -186,9 +186,12 @@ namespace Com.Sage.AllaRix.Reusable.Communication
         /// </summary>
         public static async Task<HttpStatusCode> PostToMiddleware(string url, object body, bool handlePossibleSessionExpiration = true)
         {
-            var (_, responseCode) = await PostToMiddleware<object>(url, body, handlePossibleSessionExpiration);
+            var (_, responseCode) = await PostToMiddleware<object>(url, body, false);
 
-            HandlePossibleSessionExpiration(responseCode);
+            if (handlePossibleSessionExpiration)
+            {
+                HandlePossibleSessionExpiration(responseCode);
+            }
 
             return responseCode;
         }
