@@ -10,7 +10,7 @@ namespace Com.Sage.AllaRix.Reusable.Converter
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            switch (value.ToString())
+            switch (value?.ToString())
             {
                 case "":
                 case null:
