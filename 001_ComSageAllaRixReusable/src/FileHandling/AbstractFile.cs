@@ -38,7 +38,7 @@ namespace Com.Sage.AllaRix.Reusable.FileHandling
 
         public string[] ReadLines()
         {
-            return File.ReadAllLines(FullFilenameAndPath);
+            return File.ReadAllLines(FullFilenameAndPath, System.Text.Encoding.GetEncoding("iso-8859-1"));
         }
 
         public string ReadText()
