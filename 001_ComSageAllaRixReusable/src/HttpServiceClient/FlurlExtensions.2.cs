@@ -23,7 +23,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 timeoutsec = 20000;
             }
 
-            return baseUri.WithTimeout(timeoutsec);
+            return baseUri.WithTimeout(TimeSpan.FromMilliseconds(timeoutsec));
         }
 
         /// <summary>
