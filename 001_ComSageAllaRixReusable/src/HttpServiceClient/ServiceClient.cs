@@ -94,7 +94,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
 
             // A successful JSON reply can still report an error in its body, so the body fields
             // are checked before the status is trusted.
-            if (respObj.IsSuccessStatusCode && respObj.Content.Headers.ContentType.MediaType.ToLower().Equals("application/json"))
+            if (respObj.IsSuccessStatusCode && "application/json".Equals(respObj.Content.Headers.ContentType?.MediaType?.ToLower()))
             {
 #pragma warning disable IDE0018 // Variable-Deklaration inlinen
                 (response, statusCode) = await flurlReq.GetJson<TModel>();
@@ -128,7 +128,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
             else
             {
                 // Reached for every non-2xx status and for 2xx replies that are not JSON.
-                if (respObj.Content.Headers.ContentType.MediaType.ToLower().Equals("application/json"))
+                if ("application/json".Equals(respObj.Content.Headers.ContentType?.MediaType?.ToLower()))
                 {
                     (response, _) = await flurlReq.GetJson<TModel>();
                 }
@@ -136,7 +136,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 {
                     // A plain-text body is copied into ErrorMessage when the model has that
                     // property.
-                    string responseString = await flurlReq.GetStringAsync();
+                    string responseString = await respObj.Content.ReadAsStringAsync();
                     if (response.GetType().GetProperty("ErrorMessage") != null)
                         (response as ErrorResponseModel).ErrorMessage = responseString;
                 }
@@ -233,7 +233,8 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 Logger.Debug($"{httpMethod} {uri} {uriparams} <ENTRANCE>");
             }
 
-            var resp = await CreateRequest(uri, header, uriparams, TimeOutMs).GetBytesAsync();
+            var respMsg = await CreateRequest(uri, header, uriparams, TimeOutMs).GetAsync();
+            var resp = await respMsg.Content.ReadAsByteArrayAsync();
 
             // The length check guards the indexing. A body that starts with '{' and ends with '}'
             // is handled as a JSON error reply instead of file content.
@@ -263,6 +264,10 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 {
                     responseStatus = HttpStatusCode.InternalServerError;
                 }
+            }
+            else if (!respMsg.IsSuccessStatusCode)
+            {
+                responseStatus = respMsg.StatusCode;
             }
 
             if (Debugger.IsAttached)
@@ -332,7 +337,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
 
             // Same error-field rules as Get: ErrorMessage or XhrError gives 500, ErrorCode 5 gives
             // 403, other non-zero codes give 500.
-            if (response.IsSuccessStatusCode && response.Content.Headers.ContentType.MediaType.ToLower().Equals("application/json"))
+            if (response.IsSuccessStatusCode && "application/json".Equals(response.Content.Headers.ContentType?.MediaType?.ToLower()))
             {
                 retModel = await responseAsync.ReceiveJson<TModel>();
 
@@ -359,7 +364,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
             }
             else
             {
-                if (response.Content.Headers.ContentType.MediaType.ToLower().Equals("application/json"))
+                if ("application/json".Equals(response.Content.Headers.ContentType?.MediaType?.ToLower()))
                 {
                     retModel = await responseAsync.ReceiveJson<TModel>();
                 }
