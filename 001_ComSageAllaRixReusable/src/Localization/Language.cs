@@ -60,10 +60,11 @@ namespace Com.Sage.AllaRix.Reusable.Localization
             };
 
             var result = await MiddlewareRequest.GetFromMiddleware<TranslationList>("label/labels", uriParams);
+            var translations = result.Item1?.Translations;
 
             // Entries are overwritten by id, so reloading replaces texts but drops parameter
             // values already set for them; ids not in the new list keep their old text.
-            foreach (var translation in result.Item1.Translations)
+            foreach (var translation in translations ?? new List<Translation>())
             {
                 knownTextes[translation.Id] = new TranslationText { OriginalText = translation.Text };
             }
