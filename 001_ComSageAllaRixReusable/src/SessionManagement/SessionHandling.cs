@@ -93,11 +93,10 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
                 LoginPage.ErrorTextId = ErrorTextId;
             }
 
-            // Pops down to the root page of the login navigation. PopAsync is not awaited, so the
-            // count may not have dropped before the next check.
-            while (NavigationPageForLogin.Navigation.NavigationStack.Count > 1)
+            // Pops down to the root page of the login navigation in a single call.
+            if (NavigationPageForLogin.Navigation.NavigationStack.Count > 1)
             {
-                NavigationPageForLogin.Navigation.PopAsync();
+                NavigationPageForLogin.Navigation.PopToRootAsync();
             }
 
             // Swapping MainPage must happen on the UI thread; the check avoids resetting the page
@@ -305,10 +304,11 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
                 // everything else the manager one.
                 string appLogout = (LoggedOnUser.UserSession != null && LoggedOnUser.UserSession.StartsWith("EMP") ? "logoutEmpApp" : "logoutManApp");
 
+                string samlUrl = SamlURL;
+
                 //delete data from file
                 SecureStorage.Remove("user");
-                // SamlURL is cleared before the check below, so that check always sees an empty
-                // string and the SAML logout is not reached from here.
+                // SamlURL is cleared here; the copy taken above is used for the SAML logout below.
                 SecureStorage.Remove("SamlURL");
 
                 SamlURL = "";
@@ -316,11 +316,11 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
                 // in-memory user is still available for that request.
                 LogOutNoUserFileDelete(sendLogout);
 
-                if (!string.IsNullOrEmpty(SamlURL))
+                if (!string.IsNullOrEmpty(samlUrl))
                 {
                     if (sendLogout)
                     {
-                        LogOutFromSAML(SamlURL, appLogout, userEMail, null, (ex, id) =>
+                        LogOutFromSAML(samlUrl, appLogout, userEMail, null, (ex, id) =>
                         {
                             if (!(ex is SamlLogOutResponseException))
                             {
@@ -337,7 +337,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
 
         /// <summary>
         /// Blocks on the HTTP call via Result. Only a non-OK status is reported through the error
-        /// callback with text id 108; network exceptions propagate to the caller.
+        /// callback with text id 108; network exceptions are only logged.
         /// </summary>
         private void LogOutFromSAML(string samlUrl, string logOutUrlForAppType, string userEMail, Action success, Action<Exception, int> error)
         {
@@ -371,6 +371,10 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
             {
                 Logger.Error(ex.Message);
                 error(ex, 108);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.Message);
             }
         }
 
