@@ -75,7 +75,8 @@ namespace StaffApp
 				};
 				StackLayout stackLayout1 = new StackLayout()
 				{
-					BackgroundColor = AppCommons.App.HeaderBackground
+					BackgroundColor = AppCommons.App.HeaderBackground,
+					Orientation = StackOrientation.Horizontal
 				};
 				stackLayout5.Children.Add(stackLayout0);
 				stackLayout5.Children.Add(stackLayout1);
