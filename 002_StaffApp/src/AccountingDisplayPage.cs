@@ -139,14 +139,14 @@ namespace StaffApp
             // the catch of CreateFields.
             var value = Data.GetJsonProperty(propertyName);
             // Booleans are shown as the localized Ja or Nein texts; any other non-string value
-            // uses ToString, which throws for a missing property.
+            // uses ToString, and a missing property leaves the value empty.
             element.Value = value is string s
                 ? s
                 : value is bool bValue
                 ? bValue
                     ? Language.GetTextById(407, "Ja")
                     : Language.GetTextById(408, "Nein")
-                : value.ToString();
+                : value?.ToString();
             if (!string.IsNullOrEmpty(element.Value))
             {
                 try
@@ -156,9 +156,9 @@ namespace StaffApp
                     // "_besch" is appended, so "kst" reads "kst_besch".
                     var lastIndex = element.Name.LastIndexOf("_");
                     element.DisplayValue =
-                        lastIndex > 0
+                        (lastIndex > 0
                         ? (string)Data.GetJsonProperty(propertyName.Remove(lastIndex))
-                        : (string)Data.GetJsonProperty(propertyName + "_besch");
+                        : (string)Data.GetJsonProperty(propertyName + "_besch")) ?? element.Value;
                 }
                 catch
                 {
