@@ -340,11 +340,12 @@ namespace StaffApp
                             BillNumber = item.RefundId
                         });
 
-                    // The exception escapes this async void handler, because no try/catch
-                    // surrounds this branch.
+                    // A non-OK status is passed to the default exception handler and the claim is
+                    // not opened.
                     if (!(responseStatus == HttpStatusCode.OK))
                     {
-                        throw new Exception(string.Format("Failed middleware post request {0} [{1}]", middlewarePath, responseStatus));
+                        DefaultExceptionHandler(new Exception(string.Format("Failed middleware post request {0} [{1}]", middlewarePath, responseStatus)));
+                        return;
                     }
 
                     // if the refundItem is deleted in Nortafen, the refundItem must be deleted in MobileApp
