@@ -133,6 +133,7 @@ namespace StaffApp
                 catch (Exception ex)
                 {
                     Logger.Error(ex);
+                    monthsLoaded.Remove(displayedMonth);
                     Action callback = null;
                     // Any XHRErrorException except code 999 logs the user out once the message is
                     // confirmed. Code 999 and all other exceptions only show the message.
@@ -196,9 +197,10 @@ namespace StaffApp
                     stopwatch.Stop();
                     GetInformationOfDisplayedMonth();
                 }
-                // Returning true keeps this timer firing every second. Each call to this method
-                // starts another timer, and all of them share the one stopwatch.
-                return true;
+                // The timer keeps firing every second while the stopwatch runs and ends once it
+                // has stopped. Each call to this method starts another timer, and all of them
+                // share the one stopwatch.
+                return stopwatch.IsRunning;
             });
         }
 
@@ -580,6 +582,7 @@ namespace StaffApp
                 Logger.Error(ex);
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    absoluteLayout.Children.Remove(loadingOverlay);
                     MessageDisplay.DisplayMessageIfNoOtherMessageIsShowing(this, CreateConnectionErrorMessage(ex));
                 });
             }
