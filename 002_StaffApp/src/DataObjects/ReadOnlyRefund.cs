@@ -237,6 +237,7 @@ namespace StaffApp.DataObjects
 		{
 			Title = Language.GetTextById(50, "Spesenbeleg");
 			Subtitle = null;
+			headingTexts.Clear();
 
 			if (AccountingData != null)
 			{
@@ -244,7 +245,7 @@ namespace StaffApp.DataObjects
 				if (!string.IsNullOrEmpty(purpose))
 				{
 					Title = purpose;
-					// headingTexts is never cleared, so each refresh appends more entries.
+					// headingTexts is cleared first, so each refresh rebuilds the entries.
 					headingTexts.Add(Title);
 				}
 
