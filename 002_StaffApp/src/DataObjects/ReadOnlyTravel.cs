@@ -372,14 +372,13 @@ namespace StaffApp.DataObjects
         }
 
         /// <summary>
-        /// Requires travelSectionsData and retrenchmentData to be non-null, because their Count is
-        /// read without a check.
+        /// A null travelSectionsData or retrenchmentData counts as 0 in the row titles.
         /// </summary>
         private void RefreshDisplayListElements()
         {
             // Update count params
-            Language.UpdateParameterForTranslation(318, 1, travelSectionsData.Count.ToString()); // Reiseabschnitte
-            Language.UpdateParameterForTranslation(319, 1, retrenchmentData.Count.ToString()); // Kürzungen
+            Language.UpdateParameterForTranslation(318, 1, (travelSectionsData?.Count ?? 0).ToString()); // Reiseabschnitte
+            Language.UpdateParameterForTranslation(319, 1, (retrenchmentData?.Count ?? 0).ToString()); // Kürzungen
 
             // This local list shadows the field. The field is replaced only at the end, after
             // sorting, so the old rows stay in place until the new list is complete.
