@@ -371,9 +371,8 @@ namespace StaffApp.DataObjects
 
                     // Intervals are half-open. An entry may start exactly where another ends, or
                     // end exactly where another starts, e.g. 08:00-10:00 and 10:00-12:00 are
-                    // allowed. Only a strict overlap of a begin or an end makes the entry invalid.
-                    if ((valuesBegin.Ticks >= compareTimespan.Item1.Ticks && valuesBegin.Ticks < compareTimespan.Item2.Ticks) 
-                        || (valuesEnd.Ticks > compareTimespan.Item1.Ticks && valuesEnd.Ticks <= compareTimespan.Item2.Ticks))
+                    // allowed. Any strict overlap, including enclosing another entry, makes the entry invalid.
+                    if (valuesBegin.Ticks < compareTimespan.Item2.Ticks && valuesEnd.Ticks > compareTimespan.Item1.Ticks)
                     {
                         isValid = false;
                     }
@@ -1144,9 +1143,15 @@ namespace StaffApp.DataObjects
                         deleteItem.Clicked += (sender, args) => { deleteItem.IsEnabled = false; Delete(chosen); };
                         chosen.ToolbarItems.Add(deleteItem);
                     }
-                    // The new page is appended rather than placed at the index. This matches the
-                    // index only when the entry is the next one.
-                    kmBookEntries.Add(chosen);
+                    // A loaded entry's placeholder slot gets the page. Otherwise the page is appended.
+                    if (index >= 0 && index < kmBookEntries.Count)
+                    {
+                        kmBookEntries[index] = chosen;
+                    }
+                    else
+                    {
+                        kmBookEntries.Add(chosen);
+                    }
                     // Without stored data the page opens empty.
                     await chosen.Init("reise", (kmBookData.Count > 0 && index < kmBookData.Count) ? kmBookData[index] : null, HandlePageLoadingError);
                 }
@@ -1181,7 +1186,7 @@ namespace StaffApp.DataObjects
             // Each entry type gets its own index counter starting at 0. This matches the position
             // in its own data list, not in the display list.
             int i = -1;
-            if (modelData.DriveTimes != null)
+            if (SessionHandling.Instance.TravelSettings.TripTimesStatus != "hidden" && modelData.DriveTimes != null)
             {
                 foreach (var driveTimeDaten in modelData.DriveTimes)
                 {
@@ -1211,7 +1216,7 @@ namespace StaffApp.DataObjects
                 i = -1;
             }
 
-            if (modelData.ExpenseBills != null)
+            if (SessionHandling.Instance.TravelSettings.ExpensesStatus != "hidden" && modelData.ExpenseBills != null)
             {
                 foreach (var expenseBillData in modelData.ExpenseBills)
                 {
@@ -1433,7 +1438,8 @@ namespace StaffApp.DataObjects
 
         private List<StandardListElement> SortListElements(List<StandardListElement> listElements)
         {
-            listElements.Sort(delegate (StandardListElement x, StandardListElement y)
+            // The two header rows stay in front. Only the entries after them are sorted.
+            listElements.Sort(2, listElements.Count - 2, Comparer<StandardListElement>.Create(delegate (StandardListElement x, StandardListElement y)
             {
                 if (x is TypedListElement t1 && y is TypedListElement t2)
                 {
@@ -1447,7 +1453,7 @@ namespace StaffApp.DataObjects
                 }
                 // The two header rows are not typed and compare equal to everything.
                 return 0;
-            });
+            }));
             return listElements;
         }
 
@@ -3037,7 +3043,7 @@ namespace StaffApp.DataObjects
                 }
                 // Before the next section's start is moved, its expenses are re-keyed from the old
                 // start to the new one. Afterwards they no longer match the old date and time.
-                UpdateDateTimeOfExpenses(targetDate.Value, sourceDate.Value, targetTime.Value, sourceTime.Value, countryCodeModel.Value, true, true);
+                UpdateDateTimeOfExpenses(targetDate.Value, sourceDate.Value, targetTime.Value, sourceTime.Value, countryCodeModel?.Value ?? SessionHandling.Instance?.LoggedOnUser?.TripCountry, true, true);
             }
 
             if (targetDate != null)
