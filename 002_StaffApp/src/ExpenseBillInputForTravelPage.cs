@@ -201,6 +201,10 @@ namespace StaffApp
                 subFieldsDictionary["country"] = SectionData[travelSectionPicker.SelectedIndex].Country;
                 sectionChosen = true;
                 ContinueIsVisible = true;
+                if (headerIsVisible)
+                {
+                    RefreshTravelSectionInfo();
+                }
 
                 try
                 {
