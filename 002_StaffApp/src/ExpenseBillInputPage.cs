@@ -280,7 +280,7 @@ namespace StaffApp
                     new ExpenseFieldsOfCategoryUriParameterModel
                     {
                         Session = SessionHandling.Instance.LoggedOnUser.UserSession,
-                        Country = country
+                        Country = this.Country
                     },
                     true);
 
@@ -986,7 +986,7 @@ namespace StaffApp
                         {
                             try
                             {
-                                double.TryParse(responseModel.ConversionRate, NumberStyles.Number, deCulture, out double convRate);
+                                double convRate = double.Parse(responseModel.ConversionRate, NumberStyles.Number, deCulture);
                                 conversionRate = convRate;
 
                                 if (conversionRateField != null)
