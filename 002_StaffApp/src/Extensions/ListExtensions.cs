@@ -40,9 +40,8 @@ namespace StaffApp.Extensions
 
             foreach (var item in firstList)
             {
-                // A duplicate name with a non-null value makes Dictionary.Add throw an
-                // ArgumentException.
-                if (item.Name != null && item.Value != null)
+                // For a duplicate name, the first occurrence wins.
+                if (item.Name != null && item.Value != null && !firstDict.ContainsKey(item.Name))
                     firstDict.Add(item.Name, item.Value);
             }
 
