@@ -70,8 +70,8 @@ namespace StaffApp.Models.Absence
         {
             // Only a 5- or 6-character time is used. Anything else, including empty, falls back to
             // midnight.
-            DateTime? dtFrom = (TimeFrom.Length == 5 || TimeFrom.Length == 6) ? ToDoItemFactory.ParseStringToDate(DateFrom, TimeFrom) : ToDoItemFactory.ParseStringToDate(DateFrom, "00:00");
-            DateTime? dtTo = (TimeTo.Length == 5 || TimeTo.Length == 6) ? ToDoItemFactory.ParseStringToDate(DateTo, TimeTo) : ToDoItemFactory.ParseStringToDate(DateTo, "00:00");
+            DateTime? dtFrom = (TimeFrom?.Length == 5 || TimeFrom?.Length == 6) ? ToDoItemFactory.ParseStringToDate(DateFrom, TimeFrom) : ToDoItemFactory.ParseStringToDate(DateFrom, "00:00");
+            DateTime? dtTo = (TimeTo?.Length == 5 || TimeTo?.Length == 6) ? ToDoItemFactory.ParseStringToDate(DateTo, TimeTo) : ToDoItemFactory.ParseStringToDate(DateTo, "00:00");
 
             AbsenceItem absItem = new AbsenceItem
             {
