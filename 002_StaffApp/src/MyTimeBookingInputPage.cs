@@ -75,14 +75,15 @@ namespace StaffApp
             
             this.selectedDay = selectedDay;
 
-            // An empty rowId is treated like a new entry, but RowID keeps any earlier value in
-            // that case.
+            // An empty rowId is treated like a new entry, which clears any earlier ids.
             if (!string.IsNullOrEmpty(rowId))
             {
                 RowID = rowId;
             }
             else
             {
+                RowID = null;
+                genID = null;
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Title = Language.GetTextById(313, "Neue Zeitbuchung"));
             }
 
@@ -307,8 +308,16 @@ namespace StaffApp
                 }
                 else if (defaultValueProperties.ContainsKey(prop.Name))
                 {
-                    // Throws if the field list from the server did not contain this key, because
-                    // the dictionary entry would still be null.
+                    // A key the field list from the server did not contain gets a hidden text
+                    // element so its value is still sent back on save.
+                    if (defaultValueProperties[prop.Name] == null)
+                    {
+                        defaultValueProperties[prop.Name] = new TextDisplayElement
+                        {
+                            Name = prop.Name
+                        };
+                    }
+
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(() => defaultValueProperties[prop.Name].Value = value);
                 }
             }
