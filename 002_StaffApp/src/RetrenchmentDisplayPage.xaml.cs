@@ -86,7 +86,7 @@ namespace StaffApp
             dinnerLabel.Text = dinnerCheckbox.Text;
             dinnerCheckbox.Toggled = data.Dinner;
             dinnerImage.Source = dinnerCheckbox.ImageSource;
-            dinnerCountry.Text = data.LunchCountryDescription;
+            dinnerCountry.Text = data.DinnerCountryDescription;
         }
 
         private async Task<FieldsOfRetrenchmentResponseModel> LoadNORTAFENSettings()
@@ -202,7 +202,7 @@ namespace StaffApp
                             dinnerTitle.Text = field.Label;
                         });
 
-                        if (field.Hidden != "yes" ||
+                        if (field.Hidden != "yes" &&
                             field.Readonly != "yes")
                             Device.BeginInvokeOnMainThread(() => dinnerLayout.IsVisible = true);
                         break;
