@@ -494,14 +494,20 @@ namespace StaffApp
                         // "kuerzfs" to describe the entry.
                         breakfastLabelText = field.Label;
                         // The meal row only becomes visible when the server marks the field
-                        // neither hidden nor read-only. A field default of "yes" then toggles the
-                        // meal on once.
+                        // neither hidden nor read-only. A field default of "yes" then toggles a new
+                        // entry's meal on once; saved values keep their meals.
                         if (field.Hidden != "yes" && field.Readonly != "yes")
                         {
                             Device.BeginInvokeOnMainThread(() => breakfastLayout.IsVisible = true);
                             if (field.Initial == "yes")
                             {
-                                Device.BeginInvokeOnMainThread(() => ToggleBreakfast(null, null));
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    if (originalValues == null && !breakfastCheckbox.Toggled)
+                                    {
+                                        ToggleBreakfast(null, null);
+                                    }
+                                });
                             }
                         }
                         break;
@@ -517,7 +523,13 @@ namespace StaffApp
                             Device.BeginInvokeOnMainThread(() => lunchLayout.IsVisible = true);
                             if (field.Initial == "yes")
                             {
-                                Device.BeginInvokeOnMainThread(() => ToggleLunch(null, null));
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    if (originalValues == null && !lunchCheckbox.Toggled)
+                                    {
+                                        ToggleLunch(null, null);
+                                    }
+                                });
                             }
                         }
                         break;
@@ -533,7 +545,13 @@ namespace StaffApp
                             Device.BeginInvokeOnMainThread(() => dinnerLayout.IsVisible = true);
                             if (field.Initial == "yes")
                             {
-                                Device.BeginInvokeOnMainThread(() => ToggleDinner(null, null));
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    if (originalValues == null && !dinnerCheckbox.Toggled)
+                                    {
+                                        ToggleDinner(null, null);
+                                    }
+                                });
                             }
                         }
                         break;
@@ -546,6 +564,7 @@ namespace StaffApp
                         // only exclude "yes".
                         if ("no" == field.Hidden && "no" == field.Readonly)
                         {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 breakfastCountry.LabelText = field.Label;
@@ -567,6 +586,7 @@ namespace StaffApp
                     case "landmi":
                         if ("no" == field.Hidden && "no" == field.Readonly)
                         {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 lunchCountry.LabelText = field.Label;
@@ -583,6 +603,7 @@ namespace StaffApp
                     case "landab":
                         if ("no" == field.Hidden && "no" == field.Readonly)
                         {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 dinnerCountry.LabelText = field.Label;
