@@ -13,8 +13,8 @@ namespace StaffApp.TimeBooking
     public abstract class GetRequest<T> : BaseRequest<T>
     {
         /// <summary>
-        /// Being async void, the caller cannot await this call, and an exception thrown by the
-        /// middleware call is not routed to handleException.
+        /// Being async void, the caller cannot await this call; an exception thrown by the
+        /// middleware call is routed to handleException.
         /// </summary>
         protected override async void ExecuteImpl(
             string endpoint,
@@ -22,7 +22,17 @@ namespace StaffApp.TimeBooking
             Action<JObject> onResponse,
             Action<Exception> handleException)
         {
-            var (responseModel, responseStatus) = await MiddlewareRequest.GetFromMiddleware<JObject>(endpoint, parameters);
+            JObject responseModel;
+            HttpStatusCode responseStatus;
+            try
+            {
+                (responseModel, responseStatus) = await MiddlewareRequest.GetFromMiddleware<JObject>(endpoint, parameters);
+            }
+            catch (Exception ex)
+            {
+                handleException.Invoke(ex);
+                return;
+            }
             if (responseStatus == HttpStatusCode.OK)
             {
                 onResponse.Invoke(responseModel);
