@@ -239,13 +239,21 @@ namespace StaffApp.TimeBooking.View
         {
             try
             {
-                // Best accuracy with a 5-second timeout; when it runs out the error lands in the
-                // general catch and shows its message.
+                // Best accuracy with a 5-second timeout; when it runs out or no fix is found the
+                // result is null and the buttons stay disabled.
                 Location loc = await Geolocation.GetLocationAsync(new GeolocationRequest()
                 {
                     DesiredAccuracy = GeolocationAccuracy.Best,
                     Timeout = TimeSpan.FromSeconds(5)
                 });
+
+                if (loc == null)
+                {
+                    ButtonApprove.IsEnabled = false;
+                    ButtonShowOnMap.IsEnabled = false;
+                    ShowInfoLocationServicesDisabled(page);
+                    return;
+                }
 
                 // Setting GPSLocation is what re-enables Approve; Open cleared it first so a
                 // position from an earlier opening never carries over.
