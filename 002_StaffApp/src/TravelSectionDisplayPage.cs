@@ -69,9 +69,9 @@ namespace StaffApp
                 {
                     var element = UIElements.DisplayElementFactory.GetDisplayElement(f, false, true);
                     var value = Data.GetJsonProperty<TravelSectionModel>(f.Name) as object;
-                    // Booleans are shown as localized yes or no text. A null property value throws
-                    // here and ends the loop.
-                    element.Value = value is string stringValue ? stringValue : value is bool boolValue ? (boolValue ? Language.GetTextById(407, "Ja") : Language.GetTextById(408, "Nein")) : value.ToString();
+                    // Booleans are shown as localized yes or no text. A null property value leaves
+                    // the value empty.
+                    element.Value = value is string stringValue ? stringValue : value is bool boolValue ? (boolValue ? Language.GetTextById(407, "Ja") : Language.GetTextById(408, "Nein")) : value?.ToString();
 
                     switch (f.Name)
                     {
