@@ -70,8 +70,7 @@ namespace StaffApp.UIElements
 
         public override bool Required  
         {
-            // Required is read back from the helper text, so it stays true after setting false,
-            // which only hides that text.
+            // Required is read back from the helper text, which setting false clears and hides.
             get => !String.IsNullOrEmpty(datePicker.HelperText?.Text);
             set 
             {
@@ -82,7 +81,7 @@ namespace StaffApp.UIElements
                     datePicker.HelperText.IsVisible = true;
 
                     // if there is no date yet, make it pre-filled
-                    if (datePicker.InternalDatePicker.NullableDate == null)
+                    if (datePicker.InternalDatePicker.NullableDate == null && IsPrefilledWhenRequired)
                     { 
                         // Prefills today only when empty, so an existing date survives switching
                         // Required on.
@@ -92,6 +91,8 @@ namespace StaffApp.UIElements
                 }
                 else 
                 {
+                    datePicker.HelperText.TextId = -1;
+                    datePicker.HelperText.Text = "";
                     datePicker.HelperText.IsVisible = false;
                 }
             }
