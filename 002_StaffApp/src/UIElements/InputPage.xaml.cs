@@ -200,6 +200,15 @@ namespace StaffApp.UIElements
 				{
 					previousPage.PopAsync();
 				}
+				else
+				{
+					Device.BeginInvokeOnMainThread(() =>
+					{
+						page.InputPanelIsEnabled = true;
+						page.ContinueIsEnabled = true;
+						page.Aux1IsEnabled = true;
+					});
+				}
 			}
 		};
 
@@ -423,18 +432,17 @@ namespace StaffApp.UIElements
 
 		public void DeflateElements(string listIdentifier)
 		{
-			// The count is taken before removal. If this was the only shown list, or nothing was
-			// shown, the whole panel is cleared; that also removes controls added directly and
-			// elements from other lists.
-			int numListsBefore = shownLists.Count();
+			// If no list remains shown after removal, the whole panel is cleared; that also
+			// removes controls added directly. Elements still used by another shown list stay.
 			shownLists.RemoveAll(x => listIdentifier == x);
 			if (listIdentifier != null)
 			{
 				if (displayElementLists.ContainsKey(listIdentifier))
 				{
-					if (numListsBefore > 1)
+					if (shownLists.Count() > 0)
 					{
-						Device.BeginInvokeOnMainThread(() => DeflateElements(new List<DisplayElement>(displayElementLists[listIdentifier])));
+						List<DisplayElement> toRemove = displayElementLists[listIdentifier].Where(e => !shownLists.Any(l => displayElementLists[l].Contains(e))).ToList();
+						Device.BeginInvokeOnMainThread(() => DeflateElements(toRemove));
 					}
 					else
 					{
