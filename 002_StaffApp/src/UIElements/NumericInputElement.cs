@@ -147,6 +147,7 @@ namespace StaffApp.UIElements
                     }
                     else
                     {
+                        numericValue = 0;
                         return 0;
                     }
 
