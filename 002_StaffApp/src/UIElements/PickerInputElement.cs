@@ -176,7 +176,7 @@ namespace StaffApp.UIElements
                 var oldValue = Value;
                 picker.ItemsSource = value;
 
-                if (Value == "") //if the item wasn't set before
+                if (string.IsNullOrEmpty(Value)) //if the item wasn't set before
                 {
                     Value = oldValue;
                 }
