@@ -328,6 +328,7 @@ namespace StaffApp.UIElements
 					}
 					catch (Exception e)
 					{
+						Device.BeginInvokeOnMainThread(PickListFinishLoading);
 						PickListUrlHandler.OnFetchPicklistFromURLError?.Invoke(e);
 					}
 				}
@@ -358,7 +359,8 @@ namespace StaffApp.UIElements
 				{
 					// A value rejected by the previous filter is applied again, now against the
 					// new filter.
-					Device.BeginInvokeOnMainThread(() => Value = filteredValue);
+					var valueToApply = filteredValue;
+					Device.BeginInvokeOnMainThread(() => Value = valueToApply);
 					filteredValue = null;
 				}
 			}
