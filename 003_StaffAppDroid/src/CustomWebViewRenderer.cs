@@ -16,7 +16,7 @@ namespace StaffApp.Droid
         {
         }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
             if (e.NewElement == null) return;
