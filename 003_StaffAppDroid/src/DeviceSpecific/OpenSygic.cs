@@ -13,6 +13,7 @@ namespace StaffApp.Droid.DeviceSpecific
         public void OpenOnDevice(string uri)
         {
             var intent = new Intent(Intent.ActionView, Uri.Parse(uri));
+            intent.AddFlags(ActivityFlags.NewTask);
             CrossCurrentActivity.Current.AppContext.StartActivity(intent);
         }
     }
