@@ -40,7 +40,10 @@ namespace StaffApp.Core.Custom
 			// If CheckedItems is null or not an IList, only the row's image toggles and nothing is
 			// written back.
 			if (!(this.CheckedItems is IList checkedItems))
+			{
+				((CollectionView) sender).SelectedItem = null;
 				return;
+			}
 
 			if (checkBoxItem.IsChecked)
 				checkedItems.Add(checkBoxItem.Item);
