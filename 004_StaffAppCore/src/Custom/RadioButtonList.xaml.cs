@@ -54,6 +54,7 @@ namespace StaffApp.Core.Custom
 				// is marked, even if the current SelectedItem equals one of the new items.
 				var firstItem = source.FirstOrDefault();
 				control.SelectedItem = firstItem?.Item;
+				selectedItemChanged(control, null, control.SelectedItem);
 			}
 
 			// Adds one unit per row on top of RowHeight. With the default 40 and 3 rows the list
