@@ -55,6 +55,12 @@ namespace StaffApp.Core.Custom
             // not run the handler again.
             self.ItemsSource = (List<string>)newValue;
 
+            self.Children.Clear();
+            self.selectedItem = "";
+
+            if (self.ItemsSource == null)
+                return;
+
             // Each string becomes a row: a 20x20 image, then a label, with 20 units of space
             // below.
             foreach (var item in self.ItemsSource)
