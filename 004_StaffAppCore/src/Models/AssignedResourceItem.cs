@@ -21,9 +21,9 @@ namespace StaffApp.Core.Models
             // with no time anywhere the current time is used.
             WorkStartTimeTime = (ResourceRegistration.WorkStartTime ?? executionRegistration?.StartExecution?.WorkStartTime ?? DateTime.Now).TimeOfDay;
             WorkEndTimeTime = (ResourceRegistration.WorkEndTime ?? executionRegistration?.StopExecution?.WorkEndTime ?? DateTime.Now).TimeOfDay;
-            // A null executionRegistration is tolerated above but not here, so the resource must
-            // carry its own pause total when none is passed.
-            WorkPauseTotalTime = ResourceRegistration.WorkPauseTotalTime ?? executionRegistration.WorkPauseTotalTime;
+            // A null executionRegistration is tolerated here as well; with no pause total on
+            // either registration, no pause is assumed.
+            WorkPauseTotalTime = ResourceRegistration.WorkPauseTotalTime ?? executionRegistration?.WorkPauseTotalTime ?? TimeSpan.Zero;
 
             // Runs once so WorkedTime is filled before the first binding, clamping the initial
             // values as it goes.
