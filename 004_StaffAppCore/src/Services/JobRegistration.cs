@@ -80,7 +80,7 @@ namespace StaffApp.Core.Services
         }
 
         /// <summary>
-        /// The copy keeps name, topic and scheduler flag but not Arguments, and the original job is
+        /// The copy keeps name, topic, arguments and scheduler flag, and the original job is
         /// left unchanged. Returns null when the original is gone.
         /// </summary>
         public async Task<JobDetail> RecreateJob(int delayInMilliseconds)
@@ -100,6 +100,7 @@ namespace StaffApp.Core.Services
                 State = JobState.Created,
                 Name = jobDetail.Name,
                 Topic = jobDetail.Topic,
+                Arguments = jobDetail.Arguments,
                 ScheduledAfter = DateTime.UtcNow.AddMilliseconds(delayInMilliseconds)
             };
 
