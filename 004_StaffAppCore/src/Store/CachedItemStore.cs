@@ -70,11 +70,12 @@ namespace StaffApp.Core.Store
         }
 
         /// <summary>
-        /// Only the backing store is cleared; the cached item stays and is still returned by Load.
+        /// The backing store and the cached item are both cleared, so Load reads from the store again.
         /// </summary>
         public void Delete()
         {
             _entityStore.Delete();
+            _cache = null;
         }
 
         private TEntity Clone(TEntity cache) => (TEntity)cache?.Clone();
