@@ -56,6 +56,7 @@ namespace StaffApp.Core.Store
         }
         public void Delete()
         {
+            _cache = null;
             _entityStore.Delete();
         }
 
