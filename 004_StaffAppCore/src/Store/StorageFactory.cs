@@ -30,8 +30,8 @@ namespace StaffApp.Core.Store
         }
 
         /// <summary>
-        /// The returned task is already completed while the app state reset still runs in the load
-        /// callback, so awaiting it does not wait for that reset.
+        /// The returned task completes after the app state reset in the load callback has been
+        /// stored.
         /// </summary>
         public Task ResetAllStores()
         {
@@ -46,10 +46,13 @@ namespace StaffApp.Core.Store
 
             //reset app state
             var appStateStore = GetItemStore<AppState>(true);
+            var resetCompletion = new TaskCompletionSource<bool>();
             // The cached store is used so that the reset login state is what the rest of the app
             // reads.
-            appStateStore.Load((appState) =>
+            appStateStore.Load(async (appState) =>
             {
+                try
+                {
                 // This callback dereferences appState directly, so a null state from a failed load
                 // throws here.
                 appState.LastKnownLoginState.AuthenticationToken = "";
@@ -60,13 +63,20 @@ namespace StaffApp.Core.Store
 				appState.LastKnownLoginState.Token = new TokenInfo();
                 appState.LastKnownLoginState.MustRefreshLocalizations = true;
 
-                appStateStore.SaveChangesAsync(appState);
+                var saveTask = appStateStore.SaveChanges(appState);
                 // Subscribers on "AppState" receive the reset state at the same time as the save
                 // begins.
                 MessagingCenter.Send(new AppStateMessage { State = appState }, "AppState");
+                await saveTask;
+                resetCompletion.TrySetResult(true);
+                }
+                catch (System.Exception ex)
+                {
+                    resetCompletion.TrySetException(ex);
+                }
             });
 
-            return Task.CompletedTask;
+            return resetCompletion.Task;
         }
 
         /// <summary>
