@@ -257,8 +257,8 @@ namespace StaffApp.Core.ViewModels
                 }
                 else
                 {
-                    // A false result from the service is treated as an unknown API error;
-                    // IsLoading stays true on this path.
+                    // A false result from the service is treated as an unknown API error.
+                    IsLoading = false;
                     errorMessage = Localizations["Exception_Api_UnknownError"];
                 }
             }
