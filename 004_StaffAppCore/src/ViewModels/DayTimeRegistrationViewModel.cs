@@ -140,7 +140,7 @@ namespace StaffApp.Core.ViewModels
         {
             _appLog.LogEvent("StartDayTime");
             // Disabled before the await to block a second tap from creating a duplicate
-            // registration; this method never re-enables it.
+            // registration; re-enabled once the start has completed.
             StartRegistrationButtonIsEnabled = false;
             // Keeps an open registration for today if one was loaded, so start does not overwrite
             // its start time.
@@ -151,6 +151,7 @@ namespace StaffApp.Core.ViewModels
             await _dayRegistrationStore.Update(DayTimeModel, x => x.StartRegistration);
             TimeManager.StartRegistration();
             await UpdateTimeRegistration();
+            StartRegistrationButtonIsEnabled = true;
         }
 
         private async void PauseRegistration()
