@@ -394,6 +394,7 @@ namespace StaffApp.Core.ViewModels.ExtraTask
             }
             catch (Exception ex)
             {
+                IsLoading = false;
                 Log.Error(ex, "AddCustomer");
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "Type", GetType().FullName } });
                 await DisplayAlert(Localizations["Error_Title"], Localizations["Error_ErrorWhileProcessingYourRequestPleaseTryAgain_Text"], Localizations["OK_Text"]);
