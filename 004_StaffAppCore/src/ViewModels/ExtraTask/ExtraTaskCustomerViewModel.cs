@@ -150,6 +150,8 @@ namespace StaffApp.Core.ViewModels.ExtraTask
             if (before != null)
                 return;
 
+            try
+            {
             // SelectedCustomer is read after the await. It must still hold the pick, so it is
             // cleared only at the end of the method.
             List<OptionList> locs = await _optionListService.GetList("Location", SelectedCustomer.Key);
@@ -188,6 +190,17 @@ namespace StaffApp.Core.ViewModels.ExtraTask
             // Resetting the selection lets the same customer be picked again after navigating
             // back.
             SelectedCustomer = null;
+            }
+            catch (Exception e)
+            {
+                Log.Error(e, nameof(OnSelectedCustomerChanged));
+                Crashes.TrackError(e, new Dictionary<string, string>
+                {
+                    { "Type", GetType().FullName }
+                });
+                SelectedCustomer = null;
+                await DisplayAlert(Localizations["Error_Title"], Localizations["Error_ErrorWhileProcessingYourRequestPleaseTryAgain_Text"], Localizations["OK_Text"]);
+            }
         }
 
         protected async void OnCustomerSearchTextChanged()
