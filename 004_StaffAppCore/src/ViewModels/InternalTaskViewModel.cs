@@ -136,7 +136,7 @@ namespace StaffApp.Core.ViewModels
             {
                 IsLoading = true;
 
-                // A type without a reference GUID sends nothing and leaves IsLoading set. A null
+                // A type without a reference GUID sends nothing and shows the error message. A null
                 // SelectedTaskType throws here and lands in the catch block.
                 if (!string.IsNullOrEmpty(SelectedTaskType.ReferenceGuid))
                 {
@@ -146,16 +146,19 @@ namespace StaffApp.Core.ViewModels
                         Remark = InternalTaskRemark
                     });
 
-                    // A false result shows no message and leaves the user on the page with
-                    // IsLoading still true.
+                    // A false result shows the error message and leaves the user on the page.
                     if (result)
                     {
                         await DisplayAlert(Localizations["IntTask_Success_Text"],
                             Localizations["IntTask_TaskAdded_Text"], Localizations["OK_Text"], " ");
 
                         await Navigation.PopToRootAsync();
+                        return;
                     }
                 }
+
+                IsLoading = false;
+                await DisplayAlert(Localizations["Error_Title"], Localizations["Error_ErrorWhileProcessingYourRequestPleaseTryAgain_Text"], Localizations["OK_Text"]);
             }
             catch (Exception e)
             {
