@@ -222,7 +222,7 @@ namespace StaffApp.Core.ViewModels
 
             // Keeps the menu in sync with state changes sent elsewhere, such as skip-intro or
             // sign-out.
-            MessagingCenter.Instance.Subscribe<AppStateMessage>(this, "AppState", msg => { AppState = msg.State; });
+            MessagingCenter.Instance.Subscribe<AppStateMessage>(this, "AppState", msg => { Device.BeginInvokeOnMainThread(() => { AppState = msg.State; }); });
         }
 
         private async void SendState()
