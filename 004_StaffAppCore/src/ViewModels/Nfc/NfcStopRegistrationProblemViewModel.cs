@@ -65,8 +65,8 @@ namespace StaffApp.Core.ViewModels.Nfc
       // value is not range-checked.
       LocationCheckRegistrationProblem problem = (LocationCheckRegistrationProblem)Convert.ToInt32(problemCode);
       await _nfcTagActions.RegisterProblem(problem);
-      // SetResult throws if the flow was already completed.
-      _nfcTagScanningTaskCompletionSource.SetResult(problem);
+      // An already completed flow keeps its first result.
+      _nfcTagScanningTaskCompletionSource.TrySetResult(problem);
     }
   }
 }
