@@ -134,7 +134,7 @@ namespace StaffApp.Core.ViewModels.Questions.Helpers
         private void OnLabelSelectionChanged(SelectionChangedEventArgs eventArgs)
         {
             if (eventArgs.Value == null)
-                _categoryFilter = null;
+                _selectedLabelIds = null;
 
             // The multi-select box passes its selection as a List of objects; any other value
             // gives an empty id list, which clears label filtering.
