@@ -200,11 +200,11 @@ namespace StaffApp.Core.ViewModels.Questions
 
         /// <summary>
         /// Names only need to be unique within this view model: the counter makes two pictures
-        /// taken in the same second differ, e.g. "05/03/24 9:07:12" followed by 0 then 1.
+        /// taken in the same second differ, e.g. "05-03-24 9-07-12" followed by 0 then 1.
         /// </summary>
         private string GenerateName()
         {
-            return $"{DateTime.Now:dd/MM/yy H:mm:ss}{this._index++}.jpg";
+            return $"{DateTime.Now:dd-MM-yy H-mm-ss}{this._index++}.jpg";
         }
 
         private async Task FromGallery()
