@@ -99,6 +99,7 @@ namespace StaffApp.Core.ViewModels.Questions
         var feedBackitems = _feedbackItems.Where(x => x.FieldType != FeedbackItemFieldType.InvoicingProposal).ToArray();
         TotalQuestions = feedBackitems.Length;
         _feedbackItems = feedBackitems;
+        firstModel = _feedbackItems.ElementAtOrDefault(_currentIndex) ?? firstModel;
       }
 
       Title = firstModel.Location == FeedbackItemLocation.Start
