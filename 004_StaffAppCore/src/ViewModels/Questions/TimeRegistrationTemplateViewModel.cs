@@ -81,13 +81,13 @@ namespace StaffApp.Core.ViewModels.Questions
             // plannings.
             if (registration.StopExecution.Resources.Any())
             {
+                _planningGuid = registration.PlanningGuids.FirstOrDefault();
                 AssignedResources = registration.StopExecution.Resources.Select(r => new AssignedResourceItem(r, registration)).ToObservableCollection();
             }
             else
             {
                 var store = UnityConfig.Container.Resolve<IStorageFactory>().GetListStore<Planning>(false);
-                // Only set on this branch, so members added later get a null PlanningGuid when
-                // registrations already existed. First throws if PlanningGuids is empty.
+                // Members added later get this PlanningGuid. First throws if PlanningGuids is empty.
                 _planningGuid = registration.PlanningGuids.First();
                 // AssignedResources stays null until this callback runs, so AddResource before
                 // then throws and shows the error alert.
