@@ -88,6 +88,8 @@ namespace StaffApp.UIElements
                 }
                 else
                 {
+                    this.timePicker.HelperText.TextId = -1;
+                    this.timePicker.HelperText.Text = "";
                     this.timePicker.HelperText.IsVisible = false;
                 }
             }
