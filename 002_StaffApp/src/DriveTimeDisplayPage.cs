@@ -129,9 +129,9 @@ namespace StaffApp
                         // its description from "x"; a plain name "x" reads it from "x_besch". An
                         // underscore at index 0 counts as no suffix.
                         var underscoreIndex = element.Name.LastIndexOf("_");
-                        element.DisplayValue = underscoreIndex > 0
+                        element.DisplayValue = (underscoreIndex > 0
                             ? (string) Data.GetJsonProperty<DriveTimeModel>(element.Name.Remove(underscoreIndex))
-                            : (string) Data.GetJsonProperty<DriveTimeModel>(element.Name + "_besch");
+                            : (string) Data.GetJsonProperty<DriveTimeModel>(element.Name + "_besch")) ?? element.Value;
                     } catch
                     {
                         // If the description is missing or is not a string, the raw value is shown

@@ -218,7 +218,7 @@ namespace StaffApp
                     // from the name cut at the last underscore. For example, "land_code" reads
                     // "land". Other names read the property name plus "_besch".
                     int index = element.Name.LastIndexOf("_");
-                    element.DisplayValue = index > 0 ? (string)Data.GetJsonProperty(propertyName.Remove(index)) : (string)Data.GetJsonProperty(propertyName + "_besch");
+                    element.DisplayValue = (index > 0 ? (string)Data.GetJsonProperty(propertyName.Remove(index)) : (string)Data.GetJsonProperty(propertyName + "_besch")) ?? element.Value;
                 }
                 catch
                 {

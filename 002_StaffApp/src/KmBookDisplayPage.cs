@@ -116,7 +116,7 @@ namespace StaffApp
 						// is read from the name without its last suffix, e.g. "art_id" reads
 						// "art"; otherwise from the name plus "_besch".
 						int lastIndex = element.Name.LastIndexOf("_");
-						element.DisplayValue = lastIndex > 0 ? (string)Data.GetJsonProperty(propertyName.Remove(lastIndex)) : (string)Data.GetJsonProperty(propertyName + "_besch");
+						element.DisplayValue = (lastIndex > 0 ? (string)Data.GetJsonProperty(propertyName.Remove(lastIndex)) : (string)Data.GetJsonProperty(propertyName + "_besch")) ?? element.Value;
 					}
 					catch
 					{

@@ -95,7 +95,7 @@ namespace StaffApp
                                 // description from the property named by the part before the last
                                 // underscore; any other name looks for name + "_besch".
                                 var descIndex = element.Name.LastIndexOf("_");
-                                element.DisplayValue = descIndex > 0 ? (string)Data.GetJsonProperty<TravelSectionModel>(name.Remove(descIndex)) : (string)Data.GetJsonProperty<TravelSectionModel>(name + "_besch");
+                                element.DisplayValue = (descIndex > 0 ? (string)Data.GetJsonProperty<TravelSectionModel>(name.Remove(descIndex)) : (string)Data.GetJsonProperty<TravelSectionModel>(name + "_besch")) ?? element.Value;
                             }
                             catch
                             {
