@@ -81,6 +81,7 @@ namespace StaffApp.DataObjects
         /// </summary>
         protected override void RefreshHeadingTexts()
         {
+            headingTexts.Clear();
             if (travelSectionsData != null && travelSectionsData.Count > 0)
             {
                 //get travel section heading from destinations
@@ -517,7 +518,7 @@ namespace StaffApp.DataObjects
 
         public override void FillData(RefundModel item)
         {
-            travelSectionsData = item.TravelSections;
+            travelSectionsData = item.TravelSections ?? new List<TravelSectionModel>();
             // The ?. makes the Count null when the list is null, so the loop adds no slots and
             // nothing fails.
             for (int i = 0; i < item.TravelSections?.Count; ++i)
@@ -529,7 +530,7 @@ namespace StaffApp.DataObjects
             {
                 driveTimePages.Add(null);
             }
-            retrenchmentData = item.Retrenchments;
+            retrenchmentData = item.Retrenchments ?? new List<RetrenchmentModel>();
             for (int i = 0; i < item.Retrenchments?.Count; ++i)
             {
                 retrenchmentPages.Add(null);
@@ -567,14 +568,15 @@ namespace StaffApp.DataObjects
         /// </summary>
         private List<StandardListElement> SortListElements(List<StandardListElement> listElements)
         {
-            listElements.Sort(delegate (StandardListElement x, StandardListElement y)
+            // The two header rows stay in front. Only the entries after them are sorted.
+            listElements.Sort(2, listElements.Count - 2, Comparer<StandardListElement>.Create(delegate (StandardListElement x, StandardListElement y)
             {
                 if (x is TypedListElement firstElem && y is TypedListElement secondElem)
                 {
                     return (firstElem.TimeStamp == 0 || firstElem.TimeStamp == 0) ? 0 : secondElem.TimeStamp.CompareTo(firstElem.TimeStamp);
                 }
                 return 0;
-            });
+            }));
             return listElements;
         }
     }
