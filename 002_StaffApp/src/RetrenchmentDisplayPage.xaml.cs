@@ -212,6 +212,8 @@ namespace StaffApp
                         // only test against "yes".
                         if ("no" == field.Hidden &&
                             "no" == field.Readonly)
+                        {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 breakfastCountryLabel.Text = field.Label;
@@ -228,10 +230,13 @@ namespace StaffApp
                                 // of 75 to 50 when country columns are present.
                                 dateLayout.Margin = new Thickness(10,0,0,50);
                             });
+                        }
                         break;
                     case "landmi":
                         if ("no" == field.Hidden &&
                             "no" == field.Readonly)
+                        {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 lunchCountryLabel.Text = field.Label;
@@ -243,10 +248,13 @@ namespace StaffApp
                                 isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
+                        }
                         break;
                     case "landab":
                         if ("no" == field.Hidden &&
                             "no" == field.Readonly)
+                        {
+                            isCountryVisible = true;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 dinnerCountryLabel.Text = field.Label;
@@ -258,6 +266,7 @@ namespace StaffApp
                                 isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
+                        }
                         break;
                 }
 
