@@ -97,10 +97,9 @@ namespace Com.Sage.AllaRix.Reusable.BusinessObjects
 		/// </summary>
 		private static ToDoItem CreateAbsenceItem(ToDoItemDTO dto)
 		{
-			// BeginTime and EndTime must not be null here, because their length is read before any
-			// check.
-			var dateFrom = dto.BeginTime.Length == 5 || dto.BeginTime.Length == 6 ? ParseStringToDate(dto.BeginDate, dto.BeginTime) : ParseStringToDate(dto.BeginDate);
-			var dateTo = dto.EndTime.Length == 5 || dto.EndTime.Length == 6 ? ParseStringToDate(dto.EndDate, dto.EndTime) : ParseStringToDate(dto.EndDate);
+			// A null BeginTime or EndTime counts as no time.
+			var dateFrom = dto.BeginTime?.Length == 5 || dto.BeginTime?.Length == 6 ? ParseStringToDate(dto.BeginDate, dto.BeginTime) : ParseStringToDate(dto.BeginDate);
+			var dateTo = dto.EndTime?.Length == 5 || dto.EndTime?.Length == 6 ? ParseStringToDate(dto.EndDate, dto.EndTime) : ParseStringToDate(dto.EndDate);
 
 			var returnItem = new AbsenceItem()
 			{
