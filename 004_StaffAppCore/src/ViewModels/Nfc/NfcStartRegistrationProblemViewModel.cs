@@ -58,9 +58,8 @@ namespace StaffApp.Core.ViewModels.Nfc
       // cast without checking.
       LocationCheckRegistrationProblem problem = (LocationCheckRegistrationProblem)Convert.ToInt32(problemCode);
       await _nfcTagActions.RegisterProblem(problem);
-      // SetResult throws if the source is already completed, so a second problem choice after
-      // success fails here.
-      _nfcTagScanningTaskCompletionSource.SetResult(problem);
+      // An already completed flow keeps its first result.
+      _nfcTagScanningTaskCompletionSource.TrySetResult(problem);
     }
   }
 }
