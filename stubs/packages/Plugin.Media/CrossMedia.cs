@@ -47,9 +47,7 @@ namespace Plugin.Media
                 }
                 var folder = Path.Combine(Path.GetTempPath(), "camera", options?.Directory ?? "");
                 Directory.CreateDirectory(folder);
-                // A name that holds what no file name can (004 names its photos "dd/MM/yy H:mm:ss0.jpg")
-                // is kept with those characters as "_", so that the photo can be written.
-                var taken = Path.Combine(folder, string.IsNullOrEmpty(options?.Name) ? Path.GetFileName(photo) : string.Join("_", options.Name.Split(Path.GetInvalidFileNameChars())));
+                var taken = Path.Combine(folder, string.IsNullOrEmpty(options?.Name) ? Path.GetFileName(photo) : options.Name);
                 File.Copy(photo, taken, true);
                 return Task.FromResult(new MediaFile(taken));
             }
