@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Headless;
+using StaffApp;
 using Xamarin.Forms;
 using Xunit;
 
@@ -64,6 +66,20 @@ namespace Middleware.Tests
         }
 
         [Fact]
+        public void A_receipt_whose_accounting_lacks_a_shown_field_still_shows_its_accounting()
+        {
+            Receipt("919")["detail"]["kontierung"].AsObject().Remove("projekt");
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Menu(app, "Meine Reisen/Spesenbelege");
+            app.Tap("Montage Zürich | EUR 31,87 | In Genehmigung | 06.10.2025");
+            On(app, "tap {0}", "toolbar", "(edit_white.png)");
+
+            Assert.Null(app.Dialog?.Message);
+            Assert.NotNull(app.FindText("Montage Zürich"));
+        }
+
+        [Fact]
         public void An_open_receipt_is_checked_out_from_the_dashboard_edited_and_forwarded_as_its_update()
         {
             var picture = (string)Document(1)["value"];
@@ -89,6 +105,24 @@ namespace Middleware.Tests
             var line = receipt["detail"]["spesen"][0];
             Assert.Equal("G false 35,00 / Taxi Hauptbahnhof 21,00", $"{receipt["rstatus"]} {receipt["locked"]} {receipt["auszahl"]} / {line["besch"]} {line["wert4"]}");
             Assert.Equal(picture, (string)Document((int)line["doknr"])["value"]);
+        }
+
+        [Fact]
+        public void A_checked_out_draft_opened_after_the_server_dropped_the_session_logs_the_app_out()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            app.Tap(Augsburg);
+            app.Tap("Belegspesen | EUR 18,50 | Taxi Hauptbahnhof");
+            On(app, "type {0} 21,00", "entry", "\"Betrag 19 %\"");
+            app.Tap("Speichern");
+            app.Back();
+            server.State.CloseSession(app.OnUi(() => SessionHandling.Instance.LoggedOnUser.UserSession));
+
+            app.Tap("Kundentermin Augsburg | EUR 35,00 | 12.11.2025 | Offen");
+
+            Assert.True(app.WaitUntil(() => app.CurrentPage is LoginMethodPage));
+            Assert.Contains(app.OnUi(() => app.Platform.OpenDialogs.Select(d => d.Title).ToList()), t => t == "Session ungültig");
         }
 
         [Theory]

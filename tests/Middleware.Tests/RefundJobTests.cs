@@ -171,6 +171,64 @@ namespace Middleware.Tests
         }
 
         [Theory]
+        [InlineData(false, "yes yes no")]
+        [InlineData(true, "no yes no")]
+        public void A_saved_retrenchment_opened_again_and_saved_keeps_its_meals(bool untickBreakfast, string meals)
+        {
+            using (var first = Start())
+            {
+                LogIn(first, Anna, AnnaPassword);
+                first.Tap("CreateButton");
+                first.Answer("Reise");
+                Times(first, "2027-03-01 08:00", "2027-03-02 18:00");
+                On(first, "type {0} Wien", "entry", "\"Ziel\"");
+                first.Tap("Kontierung");
+                On(first, "type {0} Kundenschulung Wien", "entry", "\"Reisezweck\"");
+                first.Tap("Speichern");
+                Create(first, "Kürzung");
+                if (untickBreakfast)
+                {
+                    first.Tap("Frühstück");
+                }
+                first.Tap("Mittagessen");
+                first.Tap("Speichern");
+            }
+            // The field reply is cached per session: in a new one the saved retrenchment opens before it.
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            app.Tap(Line(app, "item", "Reise | Wien"));
+            app.Tap("Kürzungen");
+            app.Tap(Line(app, "item", "01.03.2027"));
+            app.Tap("Speichern");
+            app.Back();
+            On(app, "tap {0}", "toolbar", "(send_white.png)");
+            app.Answer("OK");
+
+            var kuerz = server.State.User(Anna)["receipts"].AsArray().Single(b => (string)b["belnr"] == "1001")["detail"]["kuerz"][0];
+            Assert.Equal(meals, $"{kuerz["kuerzfs"]} {kuerz["kuerzmi"]} {kuerz["kuerzab"]}");
+        }
+
+        [Fact]
+        public void A_drive_time_enclosing_another_is_refused_as_an_overlap()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            app.Tap("CreateButton");
+            app.Answer("Reise");
+            Times(app, "2027-03-01 08:00", "2027-03-02 18:00");
+            On(app, "type {0} Wien", "entry", "\"Ziel\"");
+            app.Tap("Speichern");
+            Create(app, "Lenk- / Reisezeiten");
+            Times(app, "2027-03-01 09:00", "2027-03-01 10:00");
+            app.Tap("Speichern");
+            Create(app, "Lenk- / Reisezeiten");
+            Times(app, "2027-03-01 08:30", "2027-03-01 10:30");
+            app.Tap("Speichern");
+
+            Assert.Equal("Es gibt Überschneidungen von Lenk- / Reisezeitspannen. Bitte passen Sie die Eingaben an.", app.Dialog?.Message);
+        }
+
+        [Theory]
         [InlineData("show", "Reiseabschnitt, Kontierung", "Reiseabschnitt, Lenk- / Reisezeiten, Spesenbeleg, Kilometerbuch, Kürzung, Abbrechen")]
         [InlineData("hidden", "Reiseabschnitt", "Reiseabschnitt, Abbrechen")]
         public void The_travel_settings_show_or_hide_the_accounting_tab_and_what_a_travel_can_get(string setting, string tabs, string entries)
