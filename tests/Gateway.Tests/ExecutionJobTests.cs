@@ -152,6 +152,59 @@ namespace Gateway.Tests
             }
         }
 
+        [Fact]
+        public void A_resource_added_on_a_second_pass_through_the_stop_questions_is_uploaded_with_its_planning()
+        {
+            using var app = StartAs("jan", "jan-2024", "51.05,3.72");
+            app.Tap("Building B |  -  | Mariakerke");
+            On(app, "tap", "Starten");
+            app.Answer(Tag);
+            app.Tap("(fab_done.png)");
+            app.Answer("Nee");
+            // The first pass through the stop questions stores the resources; the stop's tag is not scanned.
+            app.Tap("Stop");
+            app.Answer("Ja");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("inside");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("(fab_done.png)");
+            app.Answer("Cancel");
+            app.Back();
+            app.Tap("Stop");
+            app.Answer("Ja");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("Registratie toevoegen");
+            app.Tap("Voertuig");
+            app.Tap("Van 1-ABC-123");
+            app.Tap("(fab_next_o.png)");
+            app.Tap("(fab_done.png)");
+            app.Answer(Tag);
+            app.Tap("(fab_done.png)");
+
+            Assert.Contains(Sent("EndPlanning")["resources"].AsArray(), r => r.Text("Name") == "Van 1-ABC-123" && r.Text("PlanningGuid") == BuildingB);
+        }
+
+        [Fact]
+        public void With_the_customers_prices_hidden_the_stop_skips_the_invoice_and_asks_the_first_question()
+        {
+            // Prices are hidden for companies, and the window cleaning's invoice comes first among its stop questions.
+            var seed = Server.Planning(BuildingB).Root;
+            seed["GlobalConfiguration"].AsArray().Add(new JsonObject { ["Controller"] = "ResourceAppSettings", ["Name"] = "HidePrices", ["Value"] = "Company" });
+            seed["FeedbackItems"].AsArray().Single(f => f.Text("Label") == "Invoice")["SortIndex"] = -1;
+            using var app = StartAs("jan", "jan-2024", "51.05,3.72");
+            app.Tap("Building B |  -  | Mariakerke");
+            On(app, "tap", "Starten");
+            app.Answer(Tag);
+            app.Tap("(fab_done.png)");
+            app.Answer("Nee");
+            app.Tap("Stop");
+            app.Answer("Ja");
+
+            Assert.NotNull(app.FindText("Photo of the result"));
+        }
+
         /// <summary>
         /// The location check before the start questions: GPS against the tolerance of 0.5 km, NFC with the
         /// site's tag, NFC falling back to GPS when the tag can't be reached, and none.
@@ -228,6 +281,23 @@ namespace Gateway.Tests
             {
                 Directory.Delete(data, true);
             }
+        }
+
+        [Fact]
+        public void A_failed_upload_is_recreated_for_a_retry_of_its_own_registration()
+        {
+            // Shop is planned without check-in and out: its start holds no location, on which the upload fails.
+            Server.Planning(Shop)["HasCheckInAndOut"] = false;
+            using var app = StartAs("jan", "jan-2024", "51.05,3.72");
+            app.Tap("Shop |  -  | Gent");
+            On(app, "tap", "Starten");
+            app.Answer("Nee");
+            app.Back();
+            app.Command("menu");
+            app.Tap("Synchronisatie");
+            var uploads = app.Render().Split('\n').Where(l => l.Contains("| ExecutionUpload |")).ToList();
+            Assert.Contains(uploads, l => l.Contains("item: Failed"));
+            Assert.All(uploads, l => Assert.Contains($"( | {Shop} | )", l));
         }
 
         private static AppSession StartAs(string user, string password, string location, string data = null)

@@ -128,6 +128,34 @@ namespace Gateway.Tests
         }
 
         [Fact]
+        public void Internal_task_and_commercial_question_with_the_gateway_away_show_the_error_and_keep_the_form()
+        {
+            using var app = StartLoggedIn();
+            app.Command("menu");
+            app.Tap("(Plus.png)");
+            app.Answer("Interne taak");
+            app.Pick("InternalTaskList", "Maintenance of the van");
+            Dispose();
+            app.Tap("Toevoegen aan planning");
+            Assert.Equal("Je aanvraag kon niet verwerkt worden, probeer opnieuw", app.WaitForDialog().Message);
+            app.Answer("OK");
+            Assert.NotNull(app.FindText("Toevoegen aan planning"));
+            StartGateway();
+            app.Back();
+
+            app.Tap("(Plus.png)");
+            app.Answer("Commerciele vraag");
+            app.Type("CustomerName", "Hotel Zonneweelde");
+            app.Type("CustomerPhone", "09 333 44 55");
+            app.Type("CustomerEmail", "info@hotel.test");
+            Dispose();
+            app.Tap("Versturen");
+            Assert.NotNull(app.FindText("Er is een onbekende fout opgetreden"));
+            Assert.DoesNotContain("(disabled)", app.Render());
+            StartGateway();
+        }
+
+        [Fact]
         public void Vacation_request_over_the_days_left_is_refused_with_the_gateways_count_and_one_within_them_listed_in_its_year()
         {
             using var app = StartLoggedIn();
