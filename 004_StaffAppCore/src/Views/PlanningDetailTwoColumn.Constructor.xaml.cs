@@ -6,11 +6,11 @@ namespace StaffApp.Core.Views
     public partial class PlanningDetailTwoColumn : ContentView
     {
         /// <summary>
-        /// Row view for one planned employee; layout and bindings live in the XAML.
+        /// The planning's detail with this view's own bar below it; layout and bindings live in the XAML.
         /// </summary>
         public PlanningDetailTwoColumn()
         {
-            // Builds the XAML-compiled grid; the commands are bound through Employees_Container.
+            // Builds the XAML-compiled layout; the bar's commands are bound through bottomButtonBar.
             // The bars of a registration not started, running and paused, which the bar's triggers pick.
             Resources.Add("NotStarted", new ControlTemplate(LoadDataTemplate));
             Resources.Add("Running", new ControlTemplate(LoadTimeInfoTemplate));

@@ -8,7 +8,7 @@ namespace StaffApp.Core.Views
     public partial class PlanningList : ContentView
     {
         /// <summary>
-        /// Row layout and bindings live in the XAML; this constructor only loads it.
+        /// The view is built in code (InitializeComponent in PlanningList.xaml.cs); this constructor only calls it.
         /// </summary>
         public PlanningList()
         {
