@@ -28,15 +28,15 @@ namespace StaffApp.Core.Views
             var planningGridCellRow2 = new RowDefinition { Height = GridLength.Auto};
             planningGridCell.RowDefinitions.Add(planningGridCellRow2);
 
-            var boxView = new BoxView();
-            Grid.SetColumn(boxView, 0);
-            Grid.SetRow(boxView, 0);
+            var statusStrip = new BoxView();
+            Grid.SetColumn(statusStrip, 0);
+            Grid.SetRow(statusStrip, 0);
             // Spans both rows so the colour strip runs the full row height, including the divider
             // row.
-            Grid.SetRowSpan(boxView, 2);
-            boxView.SetBinding(BoxView.BackgroundColorProperty, new Binding("FinishedStatusColor") { Mode = BindingMode.OneWay });
+            Grid.SetRowSpan(statusStrip, 2);
+            statusStrip.SetBinding(BoxView.BackgroundColorProperty, new Binding("FinishedStatusColor") { Mode = BindingMode.OneWay });
 
-            planningGridCell.Children.Add(boxView);
+            planningGridCell.Children.Add(statusStrip);
 
             var stackLayout = new StackLayout() {
                 Orientation = StackOrientation.Horizontal,
@@ -54,34 +54,34 @@ namespace StaffApp.Core.Views
 
             // FromRgba with ints takes values from 0 to 255. An alpha of 222 gives about 87%
             // opacity here, and 99 gives about 39% on the secondary labels.
-            var label = new Label() { Margin = new Thickness(15, 0, 0, 0), FontSize = 16, VerticalOptions = LayoutOptions.CenterAndExpand, FontAttributes = FontAttributes.Bold, TextColor = Color.FromRgba(0, 0, 0, 222), HorizontalOptions = LayoutOptions.Start };
-            label.SetBinding(Label.TextProperty, new Binding("LocationName"));
-            stackLayout.Children.Add(label);
+            var locationNameLabel = new Label() { Margin = new Thickness(15, 0, 0, 0), FontSize = 16, VerticalOptions = LayoutOptions.CenterAndExpand, FontAttributes = FontAttributes.Bold, TextColor = Color.FromRgba(0, 0, 0, 222), HorizontalOptions = LayoutOptions.Start };
+            locationNameLabel.SetBinding(Label.TextProperty, new Binding("LocationName"));
+            stackLayout.Children.Add(locationNameLabel);
 
-            var label1 = new Label() { FontSize = 14, VerticalOptions = LayoutOptions.CenterAndExpand, TextColor = Color.FromRgba(0, 0, 0, 99), HorizontalOptions = LayoutOptions.Start, Text = " - ", HorizontalTextAlignment = TextAlignment.Start, };
-            stackLayout.Children.Add(label1);
+            var separatorLabel = new Label() { FontSize = 14, VerticalOptions = LayoutOptions.CenterAndExpand, TextColor = Color.FromRgba(0, 0, 0, 99), HorizontalOptions = LayoutOptions.Start, Text = " - ", HorizontalTextAlignment = TextAlignment.Start, };
+            stackLayout.Children.Add(separatorLabel);
 
             // StartAndExpand lets the city label take the leftover width, which pushes the status
             // icons and the arrow to the right edge.
-            var label2 = new Label() { FontSize = 14, VerticalOptions = LayoutOptions.CenterAndExpand, TextColor = Color.FromRgba(0, 0, 0, 99), HorizontalOptions = LayoutOptions.StartAndExpand, HorizontalTextAlignment = TextAlignment.Start };
-            label2.SetBinding(Label.TextProperty, new Binding("LocationCity"));
-            stackLayout.Children.Add(label2);
+            var cityLabel = new Label() { FontSize = 14, VerticalOptions = LayoutOptions.CenterAndExpand, TextColor = Color.FromRgba(0, 0, 0, 99), HorizontalOptions = LayoutOptions.StartAndExpand, HorizontalTextAlignment = TextAlignment.Start };
+            cityLabel.SetBinding(Label.TextProperty, new Binding("LocationCity"));
+            stackLayout.Children.Add(cityLabel);
 
-            var image = new Image { Source = ImageSource.FromFile("timer_blue.png"), VerticalOptions = LayoutOptions.Center };
+            var inProgressIcon = new Image { Source = ImageSource.FromFile("timer_blue.png"), VerticalOptions = LayoutOptions.Center };
             // When hidden, the icon takes no space in the stack, so the arrow stays at the right
             // edge.
-            image.SetBinding(Image.IsVisibleProperty, new Binding("IsInProgress"));
-            image.IsOpaque = true;
-            image.WidthRequest = 12;
-            image.Margin = new Thickness(0, 0, 12, 0);
-            stackLayout.Children.Add(image);
+            inProgressIcon.SetBinding(Image.IsVisibleProperty, new Binding("IsInProgress"));
+            inProgressIcon.IsOpaque = true;
+            inProgressIcon.WidthRequest = 12;
+            inProgressIcon.Margin = new Thickness(0, 0, 12, 0);
+            stackLayout.Children.Add(inProgressIcon);
 
-            var image1 = new Image { Source = ImageSource.FromFile("SyncProblem2.png"), VerticalOptions = LayoutOptions.Center };
-            image1.SetBinding(Image.IsVisibleProperty, new Binding("IsNotSynced"));
-            image1.IsOpaque = true;
-            image1.WidthRequest = 12;
-            image1.Margin = new Thickness(0, 0, 12, 0);
-            stackLayout.Children.Add(image1);
+            var notSyncedIcon = new Image { Source = ImageSource.FromFile("SyncProblem2.png"), VerticalOptions = LayoutOptions.Center };
+            notSyncedIcon.SetBinding(Image.IsVisibleProperty, new Binding("IsNotSynced"));
+            notSyncedIcon.IsOpaque = true;
+            notSyncedIcon.WidthRequest = 12;
+            notSyncedIcon.Margin = new Thickness(0, 0, 12, 0);
+            stackLayout.Children.Add(notSyncedIcon);
 
             var imageArrow = new Image() { Source = ImageSource.FromFile("ArrowLeft.png"), WidthRequest = 10, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.End };
             stackLayout.Children.Add(imageArrow);
@@ -90,16 +90,16 @@ namespace StaffApp.Core.Views
 
             // Added after the strip, so where the two overlap in column 0, the divider is drawn on
             // top.
-            var boxView2 = new BoxView {
+            var divider = new BoxView {
                 HeightRequest = 1, BackgroundColor = Color.FromRgba(0xF7, 0xF7, 0xF7, 0xFF),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0)
             };
-            Grid.SetColumn(boxView2, 0);
-            Grid.SetColumnSpan(boxView2, 3);
-            Grid.SetRow(boxView2, 1);
+            Grid.SetColumn(divider, 0);
+            Grid.SetColumnSpan(divider, 3);
+            Grid.SetRow(divider, 1);
 
-            planningGridCell.Children.Add(boxView2);
+            planningGridCell.Children.Add(divider);
             return planningGridCell;
         }
     }
