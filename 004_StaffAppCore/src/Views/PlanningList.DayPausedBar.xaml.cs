@@ -25,41 +25,41 @@ namespace StaffApp.Core.Views
 					HeightRequest = 60.0
 				};
 
-				var label = new Label();
-				label.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				var spacerLabel = new Label();
+				spacerLabel.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
 				// Empty fixed-width label acts as an 18-unit left indent.
-				label.WidthRequest = 18.0;
-				stackLayout.Children.Add(label);
+				spacerLabel.WidthRequest = 18.0;
+				stackLayout.Children.Add(spacerLabel);
 
-				var label2 = new Label();
-				label2.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				var captionLabel = new Label();
+				captionLabel.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
 				// Bindings use the found bar as source, so texts and commands come from the bar's
 				// context, not the row's item. A null source leaves them to the row's context.
-				label2.SetBinding(Label.TextProperty, new Binding("BindingContext.Localizations[Planning_Elapsed_Time]", source: dayRegistrationBar));
-				label2.FontAttributes = FontAttributes.Bold;
-				stackLayout.Children.Add(label2);
+				captionLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.Localizations[Planning_Elapsed_Time]", source: dayRegistrationBar));
+				captionLabel.FontAttributes = FontAttributes.Bold;
+				stackLayout.Children.Add(captionLabel);
 
-				var label3 = new Label();
-				label3.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
-				label3.Text = ": ";
-				label3.FontAttributes = FontAttributes.Bold;
-				stackLayout.Children.Add(label3);
+				var separatorLabel = new Label();
+				separatorLabel.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				separatorLabel.Text = ": ";
+				separatorLabel.FontAttributes = FontAttributes.Bold;
+				stackLayout.Children.Add(separatorLabel);
 
-				var label4 = new Label();
-				label4.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
-				label4.SetBinding(Label.TextProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.TimeManager.FormattedElapsedTime", source: dayRegistrationBar));
+				var elapsedTimeLabel = new Label();
+				elapsedTimeLabel.SetDynamicResource(VisualElement.StyleProperty, "TimeInfoStyle");
+				elapsedTimeLabel.SetBinding(Label.TextProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.TimeManager.FormattedElapsedTime", source: dayRegistrationBar));
 				// Elapsed time takes the remaining width, pushing the 85-wide button to the right
 				// edge.
-				label4.HorizontalOptions = LayoutOptions.FillAndExpand;
-				stackLayout.Children.Add(label4);
+				elapsedTimeLabel.HorizontalOptions = LayoutOptions.FillAndExpand;
+				stackLayout.Children.Add(elapsedTimeLabel);
 
-				var button = new Button();
-				button.SetDynamicResource(VisualElement.StyleProperty, "ActionButtonStyle");
-				button.SetBinding(Button.TextProperty, new Binding("BindingContext.Localizations[Planning_Restart_Button]", source: dayRegistrationBar));
-				button.BackgroundColor = new Color(0.0, 0.5882353186607361, 0.5333333611488342, 1.0);
-				button.SetBinding(Button.CommandProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.ResumeRegistrationCommand", source: dayRegistrationBar));
-				button.WidthRequest = 85.0;
-				stackLayout.Children.Add(button);
+				var restartButton = new Button();
+				restartButton.SetDynamicResource(VisualElement.StyleProperty, "ActionButtonStyle");
+				restartButton.SetBinding(Button.TextProperty, new Binding("BindingContext.Localizations[Planning_Restart_Button]", source: dayRegistrationBar));
+				restartButton.BackgroundColor = new Color(0.0, 0.5882353186607361, 0.5333333611488342, 1.0);
+				restartButton.SetBinding(Button.CommandProperty, new Binding("BindingContext.DayTimeRegistrationViewModel.ResumeRegistrationCommand", source: dayRegistrationBar));
+				restartButton.WidthRequest = 85.0;
+				stackLayout.Children.Add(restartButton);
 
 				return stackLayout;
 			}
