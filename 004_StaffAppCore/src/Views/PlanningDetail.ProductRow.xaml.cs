@@ -9,7 +9,7 @@ namespace StaffApp.Core.Views
         /// <summary>
         /// Builds a product row: picture, name and attachment button.
         /// </summary>
-        private sealed partial class av
+        private sealed partial class ProductTemplate
         {
             internal object LoadDataTemplate()
             {
