@@ -18,15 +18,15 @@ namespace StaffApp.Core.Views
         /// <summary>
         /// Used as the header colour until HeaderColor is set through the property setter.
         /// </summary>
-        private Color _stretchColor = Color.DarkGoldenrod;
+        private Color _headerColor = Color.DarkGoldenrod;
         [Xamarin.Forms.TypeConverter(typeof(ColorTypeConverter))]
         public Color HeaderColor
         {
             // The setter writes both the bindable property and the backing field, but the getter
             // returns only the field, so a value applied by a binding or style through SetValue is
             // not reflected by this getter.
-            set { base.SetValue(HeaderColorProperty, value); _stretchColor = value; }
-            get { return _stretchColor; }
+            set { base.SetValue(HeaderColorProperty, value); _headerColor = value; }
+            get { return _headerColor; }
         }
 
         private StackLayout CreateTimeInfoTemplateContent()
