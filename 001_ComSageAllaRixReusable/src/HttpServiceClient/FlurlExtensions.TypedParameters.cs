@@ -17,13 +17,13 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
         /// </summary>
         public static IFlurlRequest SetSAGEDefaults(this string baseUri, int customTimeout = 0)
         {
-            int timeoutsec = customTimeout;
-            if (timeoutsec == 0)
+            int timeoutMs = customTimeout;
+            if (timeoutMs == 0)
             {
-                timeoutsec = 20000;
+                timeoutMs = 20000;
             }
 
-            return baseUri.WithTimeout(TimeSpan.FromMilliseconds(timeoutsec));
+            return baseUri.WithTimeout(TimeSpan.FromMilliseconds(timeoutMs));
         }
 
         /// <summary>
