@@ -5,7 +5,7 @@ namespace StaffApp.Core.Views
 {
     public partial class PlanningDetail : ContentView, INotifyPropertyChanged
     {
-        private object LoadElapsedTimeBar()
+        private object LoadPausedBar()
         {
             var layout = new StackLayout
             {

@@ -9,7 +9,7 @@ namespace StaffApp.Core.Views
         /// formatted time, then pause and stop buttons, laid out left to right in the order they
         /// are added.
         /// </summary>
-        private object LoadElapsedTimeTemplate()
+        private object LoadRunningBar()
         {
             var layout = new StackLayout
             {

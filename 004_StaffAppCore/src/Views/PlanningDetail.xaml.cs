@@ -12,8 +12,8 @@ namespace StaffApp.Core.Views
             // Builds the details above the three buttons; the buttons' bindings read state from
             // bottomButtonBar's BindingContext, not this view's.
             // The bars of a running, paused and finished registration, which the bar's triggers pick.
-            Resources.Add("Running", new ControlTemplate(LoadElapsedTimeTemplate));
-            Resources.Add("Paused", new ControlTemplate(LoadElapsedTimeBar));
+            Resources.Add("Running", new ControlTemplate(LoadRunningBar));
+            Resources.Add("Paused", new ControlTemplate(LoadPausedBar));
             Resources.Add("Finished", new ControlTemplate(CreateTimeInfoTemplateContent));
             InitializeComponent();
             BindableLayout.SetItemTemplate(ImportantDocuments_Container, CreateImportantDocumentTemplate());

@@ -14,7 +14,7 @@ namespace StaffApp.Core.Views
             // The bars of a registration not started, running and paused, which the bar's triggers pick.
             Resources.Add("NotStarted", new ControlTemplate(LoadDataTemplate));
             Resources.Add("Running", new ControlTemplate(LoadTimeInfoTemplate));
-            Resources.Add("Paused", new ControlTemplate(CreateElapsedTimeView));
+            Resources.Add("Paused", new ControlTemplate(LoadPausedBar));
             InitializeComponent();
             // The bar below the detail is this view's own.
             ((View)Detail.FindByName("bottomButtonBar")).IsVisible = false;

@@ -5,7 +5,7 @@ namespace StaffApp.Core.Views
 {
 	public partial class PlanningDetailTwoColumn : ContentView
 	{
-		private View CreateElapsedTimeView()
+		private View LoadPausedBar()
 		{
 			var layout = new StackLayout
 			{
