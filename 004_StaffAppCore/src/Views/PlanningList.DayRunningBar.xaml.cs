@@ -16,11 +16,11 @@ namespace StaffApp.Core.Views
         /// Builds the template for the day registration bar: elapsed time with pause and stop buttons.
         /// </summary>
         /// <returns>The <see cref="T:Xamarin.Forms.DataTemplate"/> to use.</returns>
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateDayRunningBarTemplate()
         {
             // The factory runs once per realized cell, so each call builds a fresh set of views;
             // sharing instances across calls would make them belong to several parents.
-            var areaTimelineTemplate = new DataTemplate(() =>
+            var dayRunningBarTemplate = new DataTemplate(() =>
             {
                 var stackLayout = new StackLayout() { Orientation = StackOrientation.Horizontal, Padding = new Thickness(0), Spacing = 0, HeightRequest = 60 };
 
@@ -77,7 +77,7 @@ namespace StaffApp.Core.Views
                 return stackLayout;
             });
 
-            return areaTimelineTemplate;
+            return dayRunningBarTemplate;
         }
     }
 }

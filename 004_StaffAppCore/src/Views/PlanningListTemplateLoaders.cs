@@ -42,7 +42,7 @@ namespace StaffApp.Core.Views
             internal object[] parentValues;
             internal PlanningList root;
 
-            internal object LoadDataTemplate() => root.LoadDataTemplate().CreateContent();
+            internal object LoadDataTemplate() => root.CreateDayRunningBarTemplate().CreateContent();
         }
 
         private sealed class GroupHeaderTemplateLoader
