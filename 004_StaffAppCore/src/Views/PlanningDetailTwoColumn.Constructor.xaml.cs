@@ -12,8 +12,8 @@ namespace StaffApp.Core.Views
         {
             // Builds the XAML-compiled layout; the bar's commands are bound through bottomButtonBar.
             // The bars of a registration not started, running and paused, which the bar's triggers pick.
-            Resources.Add("NotStarted", new ControlTemplate(LoadDataTemplate));
-            Resources.Add("Running", new ControlTemplate(LoadTimeInfoTemplate));
+            Resources.Add("NotStarted", new ControlTemplate(LoadNotStartedBar));
+            Resources.Add("Running", new ControlTemplate(LoadRunningBar));
             Resources.Add("Paused", new ControlTemplate(LoadPausedBar));
             InitializeComponent();
             // The bar below the detail is this view's own.

@@ -8,7 +8,7 @@ namespace StaffApp.Core.Views {
         /// Bindings use bottomButtonBar as source, so they follow that bar's BindingContext rather
         /// than the layout's own.
         /// </summary>
-        private object LoadTimeInfoTemplate() {
+        private object LoadRunningBar() {
             StackLayout layout = new StackLayout();
             // Gives the layout its own name scope, keeping names inside the template apart from
             // the page's scope.

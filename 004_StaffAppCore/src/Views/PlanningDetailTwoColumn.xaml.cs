@@ -15,7 +15,7 @@ namespace StaffApp.Core.Views
         /// Builds the three-column bottom bar. The columns share the width equally, so each button
         /// takes a third.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadNotStartedBar()
         {
             var grid = new Grid
             {
