@@ -30,7 +30,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
         /// InstanceNotSetException rather than returning null.
         /// </summary>
         private static SessionHandling instance = null;
-        private static readonly object lockiMclocklock = new object();
+        private static readonly object instanceLock = new object();
 
         public Func<Page> LoggedInLandingPage;
 
@@ -60,7 +60,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
             get
             {
                 // for Thread securtiy
-                lock (lockiMclocklock)
+                lock (instanceLock)
                 {
                     // The lock guards only the null check and assignment; the returned object
                     // itself is shared without locking.
@@ -74,7 +74,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement {
             }
             set
             {
-                lock (lockiMclocklock)
+                lock (instanceLock)
                 {
                     instance = value;
                 }
