@@ -111,7 +111,7 @@ namespace StaffApp.UIElements
         public DateInputElement(string format = NORTAFENDateFormat)
 		{
             datePicker.InternalDatePicker.TextColor = Com.Sage.AllaRix.Reusable.AppCommons.App.AccentedText;
-            bsy.Children.Add(datePicker);
+            elementLayout.Children.Add(datePicker);
             this.format = format;
             datePicker.InternalDatePicker.Format = format;
             datePicker.InternalDatePicker.NullDateString = "...";
@@ -177,12 +177,12 @@ namespace StaffApp.UIElements
                 errorMarker.Text = ErrorText;
                 // Adds without checking for presence, so the marker can be added more than once if
                 // this runs repeatedly while an error is shown.
-                bsy.Children.Add(errorMarker);
+                elementLayout.Children.Add(errorMarker);
                 datePicker.HelperText.IsVisible = false;
             }
             else 
             {
-                bsy.Children.Remove(errorMarker);
+                elementLayout.Children.Remove(errorMarker);
                 datePicker.HelperText.IsVisible = true;
             }
         }

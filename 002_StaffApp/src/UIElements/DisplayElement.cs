@@ -9,13 +9,13 @@ namespace StaffApp.UIElements
 	/// </summary>
 	public abstract class DisplayElement : ContentView
 	{
-        protected readonly StackLayout bsy = new StackLayout();
+        protected readonly StackLayout elementLayout = new StackLayout();
         /// <summary>
-        /// The element's controls stand in bsy, which is its content.
+        /// The element's controls stand in elementLayout, which is its content.
         /// </summary>
         protected DisplayElement()
         {
-            Content = bsy;
+            Content = elementLayout;
         }
 
 		public bool HasTax;

@@ -90,16 +90,16 @@ namespace StaffApp.UIElements
                 errorMarker.Text = ErrorText;
                 // The markers swap places only if the other one is present in the layout, so
                 // repeated checks do not add duplicates.
-                if (bsy.Children.Remove(requiredMarker))
+                if (elementLayout.Children.Remove(requiredMarker))
                 {
-                    bsy.Children.Add(errorMarker);
+                    elementLayout.Children.Add(errorMarker);
                 }
             }
             else
             {
-                if (bsy.Children.Remove(errorMarker))
+                if (elementLayout.Children.Remove(errorMarker))
                 {
-                    bsy.Children.Add(requiredMarker);
+                    elementLayout.Children.Add(requiredMarker);
                 }
             }
         }

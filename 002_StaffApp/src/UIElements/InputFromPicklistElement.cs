@@ -68,16 +68,16 @@ namespace StaffApp.UIElements
             if (ErrorAfterCheck)
             {
                 errorMarker.Text = ErrorText;
-                if (bsy.Children.Remove(requiredMarker))
+                if (elementLayout.Children.Remove(requiredMarker))
                 {
-                    bsy.Children.Add(errorMarker);
+                    elementLayout.Children.Add(errorMarker);
                 }
             }
             else
             {
-                if (bsy.Children.Remove(errorMarker))
+                if (elementLayout.Children.Remove(errorMarker))
                 {
-                    bsy.Children.Add(requiredMarker);
+                    elementLayout.Children.Add(requiredMarker);
                 }
             }
         }

@@ -129,9 +129,9 @@ namespace StaffApp.UIElements
             }
 
             // Order sets the visual stack: label, editor, then the required marker.
-            bsy.Children.Add(label);
-            bsy.Children.Add(editor);
-            bsy.Children.Add(requiredMarker);
+            elementLayout.Children.Add(label);
+            elementLayout.Children.Add(editor);
+            elementLayout.Children.Add(requiredMarker);
         }
     }
 }

@@ -33,9 +33,9 @@ namespace StaffApp.UIElements
         {
             picker = new Picker { ItemDisplayBinding = new Binding(nameof(PickListEntry.Label)) };
             picker.SelectedIndexChanged += OnIndexChanged;
-            bsy.Children.Add(label);
-            bsy.Children.Add(picker);
-            bsy.Children.Add(requiredMarker);
+            elementLayout.Children.Add(label);
+            elementLayout.Children.Add(picker);
+            elementLayout.Children.Add(requiredMarker);
         }
 
         private void SetLoading(bool value)
@@ -352,14 +352,14 @@ namespace StaffApp.UIElements
                 {
                     // Guarded against adding the marker twice, since a layout child may appear
                     // only once.
-                    if (!bsy.Children.Contains(requiredMarker))
+                    if (!elementLayout.Children.Contains(requiredMarker))
                     {
-                        bsy.Children.Add(requiredMarker);
+                        elementLayout.Children.Add(requiredMarker);
                     }
                 }
                 else
                 {
-                    bsy.Children.Remove(requiredMarker);
+                    elementLayout.Children.Remove(requiredMarker);
                 }
             }
         }

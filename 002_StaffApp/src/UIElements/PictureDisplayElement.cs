@@ -67,7 +67,7 @@ namespace StaffApp.UIElements
         public PictureDisplayElement()
         {
             image = new Xamarin.Forms.Image { HeightRequest = 0 };
-            bsy.Children.Add(image);
+            elementLayout.Children.Add(image);
         }
 
         public override string LabelText {

@@ -75,9 +75,9 @@ namespace StaffApp.UIElements
             button.Clicked += OpenChoosePhotoDialog;
             image = new Xamarin.Forms.Image { HeightRequest = 0 };
             requiredMarker = new Xamarin.Forms.Label { Text = Language.GetTextById(11, "Pflichtfeld"), IsVisible = false };
-            bsy.Children.Add(button);
-            bsy.Children.Add(image);
-            bsy.Children.Add(requiredMarker);
+            elementLayout.Children.Add(button);
+            elementLayout.Children.Add(image);
+            elementLayout.Children.Add(requiredMarker);
         }
 
         public override string LabelText

@@ -85,13 +85,13 @@ namespace StaffApp.UIElements
             // The expense pages read the name of every element they show (UpdateSum).
             Name = "qrcode";
             button.Clicked += OpenQRScanner;
-            bsy.Children.Add(button);
+            elementLayout.Children.Add(button);
             // The note is shown only while the current local date is before showUntil.
             if (DateTime.Now < showUntil)
             {
-                bsy.Children.Add(note);
+                elementLayout.Children.Add(note);
             }
-            bsy.Children.Add(requiredMarker);
+            elementLayout.Children.Add(requiredMarker);
             if (Device.RuntimePlatform == Device.Android)
             {
                 // The negative top margin is applied on Android only, pulling the marker up toward

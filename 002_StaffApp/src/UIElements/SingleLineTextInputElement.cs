@@ -99,9 +99,9 @@ namespace StaffApp.UIElements
 			}
 			// Order gives label above entry above the required marker, which the error display
 			// later swaps in place.
-			bsy.Children.Add(label);
-			bsy.Children.Add(Entry);
-			bsy.Children.Add(requiredMarker);
+			elementLayout.Children.Add(label);
+			elementLayout.Children.Add(Entry);
+			elementLayout.Children.Add(requiredMarker);
 		}
 
 		public override Dictionary<string, string> GetParametersToMatch()

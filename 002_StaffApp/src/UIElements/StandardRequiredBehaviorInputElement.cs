@@ -70,16 +70,16 @@ namespace StaffApp.UIElements
 				errorMarker.Text = ErrorText;
 				// Only one marker is in the layout at a time; the swap happens only when the other
 				// marker was actually present, so repeated calls add nothing twice.
-				if (bsy.Children.Remove(requiredMarker))
+				if (elementLayout.Children.Remove(requiredMarker))
 				{
-					bsy.Children.Add(errorMarker);
+					elementLayout.Children.Add(errorMarker);
 				}
 			}
 			else
 			{
-				if (bsy.Children.Remove(errorMarker))
+				if (elementLayout.Children.Remove(errorMarker))
 				{
-					bsy.Children.Add(requiredMarker);
+					elementLayout.Children.Add(requiredMarker);
 				}
 			}
 		}

@@ -95,8 +95,8 @@ namespace StaffApp.UIElements
             label = new Label() { FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)), TextColor = App.PrimaryText, Margin = new Thickness(5, 0, 0, 0)};
 
             // The order of adding places the description label above the value.
-            bsy.Children.Add(label);
-            bsy.Children.Add(fieldValue);
+            elementLayout.Children.Add(label);
+            elementLayout.Children.Add(fieldValue);
         }
     }
 }

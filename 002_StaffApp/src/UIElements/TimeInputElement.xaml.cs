@@ -139,7 +139,7 @@ namespace StaffApp.UIElements
                 }
             };
 
-            bsy.Children.Add(timePicker);
+            elementLayout.Children.Add(timePicker);
 
             // On Android the error marker is pulled up by 10, matching the offset the other
             // elements use.
@@ -192,14 +192,14 @@ namespace StaffApp.UIElements
                 // The error takes the helper's place: the helper is hidden while the marker is
                 // added below the picker.
                 errorMarker.Text = ErrorText;
-                bsy.Children.Add(this.errorMarker);
+                elementLayout.Children.Add(this.errorMarker);
                 timePicker.HelperText.IsVisible = false;
             }
             else
             {
                 // Clearing the error brings the helper text back as visible. If Required was
                 // switched off, this shows it again.
-                bsy.Children.Remove(this.errorMarker);
+                elementLayout.Children.Remove(this.errorMarker);
                 timePicker.HelperText.IsVisible = true;
             }
         }

@@ -380,9 +380,9 @@ namespace StaffApp.UIElements
 			box.QuerySubmitted += OnQuerySubmitted;
 			box.Focused += SetItemSource;
 			box.Unfocused += OnUnfocus;
-			bsy.Children.Add(label);
-			bsy.Children.Add(box);
-			bsy.Children.Add(requiredMarker);
+			elementLayout.Children.Add(label);
+			elementLayout.Children.Add(box);
+			elementLayout.Children.Add(requiredMarker);
 		}
 
 		private void OnUnfocus(object sender, FocusEventArgs args)
