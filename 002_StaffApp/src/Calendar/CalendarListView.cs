@@ -36,7 +36,7 @@ namespace StaffApp.Calendar
                     TextColor = App.PrimaryText,
                     Opacity = 0.55
                 };
-                Label swrt1 = new Label()
+                Label subtitleLineTwo = new Label()
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     FontSize = 12,
@@ -72,8 +72,8 @@ namespace StaffApp.Calendar
                 subtitle.IsVisible = HasSubtitle;
                 info_to_the_right_subtitle.SetBinding(Label.TextProperty, "InfoToTheRightSubtitle");
                 info_to_the_right_subtitle.IsVisible = HasInfoToTheRightSubtitle;
-                swrt1.SetBinding(Label.TextProperty, "SubtitleLineTwo");
-                swrt1.IsVisible = HasSubtitleLineTwo;
+                subtitleLineTwo.SetBinding(Label.TextProperty, "SubtitleLineTwo");
+                subtitleLineTwo.IsVisible = HasSubtitleLineTwo;
 
                 StackLayout root = new StackLayout
                 {
@@ -125,12 +125,12 @@ namespace StaffApp.Calendar
                 box.Children.Add(center);
                 // With no second line shown, the title row is vertically centred so a single-line
                 // row does not sit at the top of the cell.
-                if (subtitle.IsVisible || swrt1.IsVisible)
+                if (subtitle.IsVisible || subtitleLineTwo.IsVisible)
                 {
                     // Both subtitle rows are added together, so if only one of the two is visible
                     // the other is still added but stays hidden.
                     box.Children.Add(titlebox);
-                    box.Children.Add(swrt1);
+                    box.Children.Add(subtitleLineTwo);
                 }
                 else
                 {
