@@ -60,37 +60,37 @@ namespace StaffApp
 				// Labels fill one horizontal row and values a second row below it, matched by
 				// position rather than by pairing each label with its value. A null list adds
 				// nothing.
-				StackLayout stackLayout5 = new StackLayout()
+				StackLayout additionalInfoLayout = new StackLayout()
 				{
 					BackgroundColor = AppCommons.App.HeaderBackground,
 					HorizontalOptions = LayoutOptions.FillAndExpand,
 					Orientation = StackOrientation.Vertical
 				};
-				StackLayout stackLayout0 = new StackLayout()
+				StackLayout labelRow = new StackLayout()
 				{
 					BackgroundColor = AppCommons.App.HeaderBackground,
 					VerticalOptions = LayoutOptions.FillAndExpand,
 					Orientation = StackOrientation.Horizontal,
 					Margin = new Thickness(0,0,9,0)
 				};
-				StackLayout stackLayout1 = new StackLayout()
+				StackLayout valueRow = new StackLayout()
 				{
 					BackgroundColor = AppCommons.App.HeaderBackground,
 					Orientation = StackOrientation.Horizontal
 				};
-				stackLayout5.Children.Add(stackLayout0);
-				stackLayout5.Children.Add(stackLayout1);
-				infoLayout.Children.Add(stackLayout5);
+				additionalInfoLayout.Children.Add(labelRow);
+				additionalInfoLayout.Children.Add(valueRow);
+				infoLayout.Children.Add(additionalInfoLayout);
 				foreach (AdditonalInfo o in additionalInfos)
 				{
-					stackLayout0.Children.Add(new Label()
+					labelRow.Children.Add(new Label()
 					{
 						Text = o.Label,
 						TextColor = AppCommons.App.PrimaryText,
 						FontSize = 14,
 						Margin = new Thickness(0,0,20,0)
                     });
-					stackLayout1.Children.Add(new Label()
+					valueRow.Children.Add(new Label()
 					{
 						Text = o.Value,
 						TextColor = AppCommons.App.SecondaryText,
