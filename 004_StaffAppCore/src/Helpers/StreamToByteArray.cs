@@ -34,7 +34,7 @@ namespace StaffApp.Core.Helpers
 		/// <summary>
 		/// Base64 turns every 3 bytes into 4 chars, so a 16384-byte file becomes 21848 chars.
 		/// </summary>
-		public static string FileToBase64Stream(this string fileName)
+		public static string FileToBase64String(this string fileName)
 		{
 			using (FileStream fs = File.Open(fileName, FileMode.Open))
 			{

@@ -485,7 +485,7 @@ namespace StaffApp.Core.Services.Jobs
             catch (Exception)
             {
                 _appLog.LogEvent("Resize image failed", string.Join(", ", planningGuids));
-                return picture.FileToBase64Stream();
+                return picture.FileToBase64String();
             }
         }
     }
