@@ -391,7 +391,7 @@ namespace StaffApp
             // loading, prevents a stray callback.
             if (e.SelectedItemIndex != (-1) && !this.IsListLoading)
                 ListItemSelected?.Invoke(e.SelectedItemIndex);
-            ((ListView)StandardListView).SelectedItem = (object)null;
+            StandardListView.SelectedItem = null;
         }
 
 

@@ -92,7 +92,7 @@ namespace StaffApp
                 // Only server errors with a code other than 999 send the user back to login after
                 // the message is confirmed; 999 and all other exceptions leave the session in
                 // place.
-                if ((ex as Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException) is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != 999)
+                if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != 999)
                 {
                     callback = restart;
                 }
