@@ -42,7 +42,7 @@ namespace Com.Sage.AllaRix.Reusable.Localization
             // Below log level 500 the caller's default text is returned as is; at 500 or above it
             // is prefixed with "#id " so untranslated texts show their id, e.g. id 42 with "Save"
             // gives "#42 Save".
-            var defaultText2 = (int)Logger.LogLevel < 500
+            var defaultText2 = Logger.LogLevel < LogLevel.DEBUG
                 ? defaultText
                 : $"#{id} {defaultText}";
 
