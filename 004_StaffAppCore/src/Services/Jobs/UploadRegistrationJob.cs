@@ -261,7 +261,7 @@ namespace StaffApp.Core.Services.Jobs
                 var response = await _backendService.UploadEndPlanning(_authenticationToken, endTimeRegistration);
                 // Only status 200 counts here; other success codes such as 204 leave the stop step
                 // unsynced.
-                registration.StopExecution.IsSynced = (int)response.StatusCode == 200;
+                registration.StopExecution.IsSynced = response.StatusCode == System.Net.HttpStatusCode.OK;
 
                 _appLog.LogEvent("StopRegistrationSynced", string.Join(",", planningGuids));
             }

@@ -91,7 +91,7 @@ namespace StaffApp.Core.ViewModels.ExtraTask
                 // reported to App Center. Other API statuses show no alert.
                 if (e is ApiException apiexception)
                 {
-                    if ((int)apiexception.StatusCode == 400)
+                    if (apiexception.StatusCode == System.Net.HttpStatusCode.BadRequest)
                     {
                         await DisplayAlert(Localizations["Error_Text"], Localizations["ExtTask_CouldNotBeAdded_Text"], Localizations["OK_Text"], " ");
                     }
