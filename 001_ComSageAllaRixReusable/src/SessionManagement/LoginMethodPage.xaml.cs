@@ -324,8 +324,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                     versionErrorCode += 57.ToString();
                 }
                 Language.UpdateParameterForTranslation(201, 1, versionErrorCode);
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Es besteht ein Problem mit Ihrer installierten NORTAFEN Version. Bitte wenden Sie sich an Ihren Systemadministrator. Error Code: {$1}", TextId = 201, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Es besteht ein Problem mit Ihrer installierten NORTAFEN Version. Bitte wenden Sie sich an Ihren Systemadministrator. Error Code: {$1}", TextId = 201, ConfirmText = "OK", ConfirmTextId = 24 };
             }
 
             var isNORTAFENVersionAtLeast = MiddlewareRequest.CheckIfNORTAFENVersionIsAtLeast(SessionHandling.Instance.RequiredNORTAFENVersion);
@@ -343,8 +342,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                 Language.UpdateParameterForTranslation(175, 4, MiddlewareRequest.MiddlewareInfo?.NORTAFENVersion.ToString());
                 Language.UpdateParameterForTranslation(175, 5, MiddlewareRequest.MiddlewareInfo?.ProgressVersion.ToString());
                 Language.UpdateParameterForTranslation(175, 6, MiddlewareRequest.MiddlewareInfo?.MiddlewareVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1}, Progress-Version {$2} und Middleware-Version {$3} benötigt. Aktuell haben Sie NORTAFEN-Version {$4}, Progress-Version {$5} und Middleware-Version {$6}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 175, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1}, Progress-Version {$2} und Middleware-Version {$3} benötigt. Aktuell haben Sie NORTAFEN-Version {$4}, Progress-Version {$5} und Middleware-Version {$6}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 175, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isNORTAFENVersionAtLeast && !isMiddlewareVersionAtLeast)
             {
@@ -352,8 +350,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                 Language.UpdateParameterForTranslation(176, 2, SessionHandling.Instance.RequiredMiddlewareVersion.ToString());
                 Language.UpdateParameterForTranslation(176, 3, MiddlewareRequest.MiddlewareInfo?.NORTAFENVersion.ToString());
                 Language.UpdateParameterForTranslation(176, 4, MiddlewareRequest.MiddlewareInfo?.MiddlewareVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} und Middleware-Version {$2} benötigt. Aktuell haben Sie NORTAFEN-Version {$3} und Middleware-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 176, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} und Middleware-Version {$2} benötigt. Aktuell haben Sie NORTAFEN-Version {$3} und Middleware-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 176, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isProgressVersionAtLeast && !isMiddlewareVersionAtLeast)
             {
@@ -361,8 +358,7 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                 Language.UpdateParameterForTranslation(177, 2, SessionHandling.Instance.RequiredMiddlewareVersion.ToString());
                 Language.UpdateParameterForTranslation(177, 3, MiddlewareRequest.MiddlewareInfo?.ProgressVersion.ToString());
                 Language.UpdateParameterForTranslation(177, 4, MiddlewareRequest.MiddlewareInfo?.MiddlewareVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Progress-Version {$1} und Middleware-Version {$2} benötigt. Aktuell haben Sie Progress-Version {$3} und Middleware-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 177, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Progress-Version {$1} und Middleware-Version {$2} benötigt. Aktuell haben Sie Progress-Version {$3} und Middleware-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 177, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isNORTAFENVersionAtLeast && !isProgressVersionAtLeast)
             {
@@ -370,29 +366,25 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                 Language.UpdateParameterForTranslation(160, 2, SessionHandling.Instance.RequiredProgressVersion.ToString());
                 Language.UpdateParameterForTranslation(160, 3, MiddlewareRequest.MiddlewareInfo?.NORTAFENVersion.ToString());
                 Language.UpdateParameterForTranslation(160, 4, MiddlewareRequest.MiddlewareInfo?.ProgressVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} und Progress-Version {$2} benötigt. Aktuell haben Sie NORTAFEN-Version {$3} und Progress-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 160, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} und Progress-Version {$2} benötigt. Aktuell haben Sie NORTAFEN-Version {$3} und Progress-Version {$4}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 160, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isNORTAFENVersionAtLeast)
             {
                 Language.UpdateParameterForTranslation(165, 1, SessionHandling.Instance.RequiredNORTAFENVersion.ToString());
                 Language.UpdateParameterForTranslation(165, 2, MiddlewareRequest.MiddlewareInfo?.NORTAFENVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} benötigt. Aktuell haben Sie NORTAFEN-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 165, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens NORTAFEN-Version {$1} benötigt. Aktuell haben Sie NORTAFEN-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 165, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isProgressVersionAtLeast)
             {
                 Language.UpdateParameterForTranslation(166, 1, SessionHandling.Instance.RequiredProgressVersion.ToString());
                 Language.UpdateParameterForTranslation(166, 2, MiddlewareRequest.MiddlewareInfo?.ProgressVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Progress-Version {$1} benötigt. Aktuell haben Sie Progress-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 166, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Progress-Version {$1} benötigt. Aktuell haben Sie Progress-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 166, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             if (!isMiddlewareVersionAtLeast)
             {
                 Language.UpdateParameterForTranslation(174, 1, SessionHandling.Instance.RequiredMiddlewareVersion.ToString());
                 Language.UpdateParameterForTranslation(174, 2, MiddlewareRequest.MiddlewareInfo?.MiddlewareVersion.ToString());
-                var checkVersionErrorMessage = new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Middleware-Version {$1} benötigt. Aktuell haben Sie Middleware-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 174, ConfirmText = "OK", ConfirmTextId = 24 };
-                return checkVersionErrorMessage;
+                return new Message { Title = "Fehler", TitleId = 25, Text = "Für den Login wird mindestens Middleware-Version {$1} benötigt. Aktuell haben Sie Middleware-Version {$2}. Bitte wenden Sie sich an Ihren Systemadministrator.", TextId = 174, ConfirmText = "OK", ConfirmTextId = 24 };
             }
             return null;
         }
