@@ -345,14 +345,12 @@ namespace StaffApp.UIElements
 
             // IntegerDigits counts '>' and '9' minus the decimal digits: "->>9,99" has 5 such
             // characters, giving 3. Without a comma, subtracting -1 adds one.
-            var numericInputElement = new NumericInputElement
+            return new NumericInputElement
             {
                 IntegerDigits = format.Count<char>((char x) => x == '>' || x == '9') - decimalDigits,
                 DecimalDigits = decimalDigits,
                 AreNegativeNumbersAllowed = '-' == format[0]
             };
-
-            return numericInputElement;
         }
 
         /// <summary>
@@ -366,14 +364,12 @@ namespace StaffApp.UIElements
         {
             var format = feld.Format;
 
-            var numericInputElement = new NumericInputElement
+            return new NumericInputElement
             {
                 IntegerDigits = format.Count<char>((x) => x == '>' || x == '9'),
                 DecimalDigits = 0,
                 AreNegativeNumbersAllowed = '-' == format[0]
             };
-
-            return numericInputElement;
         }
 
         /// <summary>
@@ -385,11 +381,10 @@ namespace StaffApp.UIElements
         /// </returns>
         private static PictureInputElement CreatePictureInputElement(InputfieldModel feld)
         {
-            var pictureInputElement = new PictureInputElement
+            return new PictureInputElement
             {
                 Name = feld.Name, Value = feld.Value, DefaultValue = feld.DefaultValue
             };
-            return pictureInputElement;
         }
 
         /// <summary>
@@ -452,13 +447,11 @@ namespace StaffApp.UIElements
             var reference = feld.Reference.ToLower();
             var (item1, item2) = ComputePickListBehaviour(reference);
 
-            var pickerInputElement = new PickerInputElement()
+            return new PickerInputElement()
             {
                 PickListURLParameters = item2,
                 PickListURL = item1
             };
-
-            return pickerInputElement;
         }
         
         /// <summary>
@@ -544,7 +537,7 @@ namespace StaffApp.UIElements
                 }
             }            
             
-            var typeAheadInputElement = new TypeAheadInputElement
+            return new TypeAheadInputElement
             {
                 DefaultValue = value,
                 LabelText = model.Label,
@@ -553,8 +546,6 @@ namespace StaffApp.UIElements
                 PickListURLParameters = parameters,
                 PickListURL = "kmbook/Licenceplates"
             };
-
-            return typeAheadInputElement;
         }
 
         /// <summary>
@@ -587,9 +578,7 @@ namespace StaffApp.UIElements
 
             }
 
-            var pickerInputElement = new PickerInputElement { PickList = picklist };
-
-            return pickerInputElement;
+            return new PickerInputElement { PickList = picklist };
         }
 
         /// <summary>
@@ -610,9 +599,7 @@ namespace StaffApp.UIElements
                 boxen.Add(new Checkbox { Text = item, Toggled = false, IsEnabled = !isReadOnly && feld.Readonly != "yes" });
             }
 
-            var checkboxElement = new CheckboxElement { Checkboxes = boxen, LabelText = feld.Label };
-
-            return checkboxElement;
+            return new CheckboxElement { Checkboxes = boxen, LabelText = feld.Label };
         }
 
     }
