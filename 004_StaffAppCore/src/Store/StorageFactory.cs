@@ -87,13 +87,11 @@ namespace StaffApp.Core.Store
         {
             if (!cached && !_container.IsRegistered<ICachedStore<TEntity>>())
             {
-                var store = _container.Resolve<IStore<TEntity>>();
-                return store;
+                return _container.Resolve<IStore<TEntity>>();
             }
             else
             {
-                var cache = _container.Resolve<ICachedStore<TEntity>>();
-                return cache;
+                return _container.Resolve<ICachedStore<TEntity>>();
             }
         }
 
@@ -101,13 +99,11 @@ namespace StaffApp.Core.Store
         {
             if (!cached && !_container.IsRegistered<ICachedStore<List<TEntity>>>())
             {
-                var store = _container.Resolve<IStore<List<TEntity>>>();
-                return store;
+                return _container.Resolve<IStore<List<TEntity>>>();
             }
             else
             {
-                var cache = _container.Resolve<ICachedStore<List<TEntity>>>();
-                return cache;
+                return _container.Resolve<ICachedStore<List<TEntity>>>();
             }
         }
     }

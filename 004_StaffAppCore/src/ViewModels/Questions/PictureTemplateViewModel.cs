@@ -55,9 +55,7 @@ namespace StaffApp.Core.ViewModels.Questions
         {
             // Order of Pictures is kept, so two photos give "pathA;pathB" and an empty list gives
             // an empty string.
-            var value = string.Join(";", Pictures.Select(a => a.Path));
-
-            return value;
+            return string.Join(";", Pictures.Select(a => a.Path));
         }
 
         protected override async Task OnInitializing()
@@ -147,8 +145,7 @@ namespace StaffApp.Core.ViewModels.Questions
             try
             {
                 var imageAsBytes = Convert.FromBase64String(base64stream);
-                var picture = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
-                return picture;
+                return ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
             }
             catch (Exception e)
             {
