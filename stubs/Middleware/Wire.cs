@@ -72,8 +72,7 @@ namespace Middleware
 
         public static string Query(HttpRequest request, string name)
         {
-            string value = request.Query[name];
-            return value;
+            return request.Query[name];
         }
 
         /// <summary>
