@@ -162,7 +162,7 @@ namespace StaffApp
                 // Any XHRErrorException whose ErrorCode is not 999 sends the user back to login
                 // once the message is confirmed; code 999 and every other exception only show the
                 // message.
-                if (e is XHRErrorException ex && ex.ErrorCode != 999)
+                if (e is XHRErrorException ex && ex.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using StaffApp.Models.Accounting;
 using StaffApp.Models.Refund;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
@@ -68,7 +69,7 @@ namespace StaffApp
                 Action callback = null;
                 // Error code 999 keeps the user logged in; any other XHR error logs out and
                 // returns to login once the message is confirmed.
-                if (e is XHRErrorException xhr && xhr.ErrorCode != 999)
+                if (e is XHRErrorException xhr && xhr.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
@@ -83,7 +84,7 @@ namespace StaffApp
                 Action callback = null;
                 // Error code 999 keeps the session; any other XHR error logs out after the message
                 // is confirmed.
-                if (e is XHRErrorException xhr && xhr.ErrorCode != 999)
+                if (e is XHRErrorException xhr && xhr.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -137,7 +137,7 @@ namespace StaffApp
                     Action callback = null;
                     // Any XHRErrorException except code 999 logs the user out once the message is
                     // confirmed. Code 999 and all other exceptions only show the message.
-                    if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != 999)
+                    if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                     {
                         callback = () => SessionHandling.Instance.LogOutAndReturnToLogin();
                     }
@@ -636,7 +636,7 @@ namespace StaffApp
             {
                 Logger.Error(ex);
                 Action callback = null;
-                if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != 999)
+                if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin();
                 }
@@ -1011,7 +1011,7 @@ namespace StaffApp
                     {
                         Logger.Error(ex);
                         Action callback = null;
-                        if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != 999)
+                        if (ex is XHRErrorException && ((XHRErrorException)ex).ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                         {
                             callback = () => SessionHandling.Instance.LogOutAndReturnToLogin();
                         }

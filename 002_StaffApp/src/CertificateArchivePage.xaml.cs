@@ -282,7 +282,7 @@ namespace StaffApp
 
 			// Any XHRErrorException except code 999 logs the user out once the message is
 			// confirmed; code 999 and all other exceptions only show the message.
-			if (ex is XHRErrorException e && e.ErrorCode != 999)
+			if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
 			{
 				callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
 			}

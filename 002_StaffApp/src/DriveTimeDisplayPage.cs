@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Net;
 using System;
 using System.Globalization;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
@@ -60,7 +61,7 @@ namespace StaffApp
                 Action callback = null;
                 // An XHRErrorException with any code other than 999 logs the user out after the
                 // dialog is confirmed; code 999 and other exceptions only show the message.
-                if (ex is XHRErrorException e && e.ErrorCode != 999)
+                if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using Com.Sage.AllaRix.Reusable;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Localization;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -112,7 +113,7 @@ namespace StaffApp
                 Action callback = null;
                 // Any XHRErrorException other than code 999 logs the user out after the message is
                 // confirmed.
-                if (ex is XHRErrorException e && e.ErrorCode != 999)
+                if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () =>
                         SessionHandling.Instance.LogOutAndReturnToLogin(true);

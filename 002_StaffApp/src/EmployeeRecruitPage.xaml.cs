@@ -312,7 +312,7 @@ namespace StaffApp
             Action callback = null;
             // XHR errors other than code 999 log the user out once the message is confirmed; code
             // 999 only shows the message.
-            if (ex is XHRErrorException e && e.ErrorCode != 999) // return to LoginPage
+            if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend) // return to LoginPage
             {
                 callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }

@@ -1,3 +1,4 @@
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
@@ -92,7 +93,7 @@ namespace StaffApp
                 // Only server errors with a code other than 999 send the user back to login after
                 // the message is confirmed; 999 and all other exceptions leave the session in
                 // place.
-                if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != 999)
+                if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = restart;
                 }

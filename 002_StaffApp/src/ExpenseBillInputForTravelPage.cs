@@ -11,6 +11,7 @@ using StaffApp.UIElements;
 using StaffApp.Exceptions;
 
 using Com.Sage.AllaRix.Reusable;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -127,7 +128,7 @@ namespace StaffApp
                 Action callback = null;
                 // Every XHR error except code 999 logs the user out after the message is
                 // confirmed; code 999 and all other exceptions only show the message.
-                if (ex is XHRErrorException e && e.ErrorCode != 999)
+                if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

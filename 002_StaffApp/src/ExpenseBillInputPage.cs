@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -231,7 +232,7 @@ namespace StaffApp
                 Action callback = null;
                 // An XHRErrorException with any code other than 999 logs the user out after the
                 // message is confirmed. Other errors only show the message.
-                if (ex is XHRErrorException e && e.ErrorCode != 999)
+                if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }
@@ -313,7 +314,7 @@ namespace StaffApp
             {
                 Logger.Error(ex);
                 Action callback = null;
-                if (ex is XHRErrorException e && e.ErrorCode != 999)
+                if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -1,3 +1,4 @@
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
@@ -53,7 +54,7 @@ namespace StaffApp
 				Action callback = null;
 				if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e)
 				{
-					if (e.ErrorCode != 999)
+					if (e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
 					{
 						callback = () => Com.Sage.AllaRix.Reusable.SessionManagement.SessionHandling.Instance.LogOutAndReturnToLogin(true);
 					}

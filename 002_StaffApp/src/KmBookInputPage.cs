@@ -1,3 +1,4 @@
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
@@ -62,7 +63,7 @@ namespace StaffApp
 				Action callback = null;
 				if (ex is XHRErrorException e)
 				{
-					if (e.ErrorCode != 999)
+					if (e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
 					{
 						callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
 					}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
@@ -142,7 +143,7 @@ namespace StaffApp
 
                 // Any XHRErrorException other than code 999 logs the user out once the message is
                 // confirmed; code 999 and all other exceptions only show the message.
-                if (e is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException ex && ex.ErrorCode != 999)
+                if (e is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException ex && ex.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => Com.Sage.AllaRix.Reusable.SessionManagement.SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }
@@ -215,7 +216,7 @@ namespace StaffApp
 
                 Action callback = null;
 
-                if (e is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException ex && ex.ErrorCode != 999)
+                if (e is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException ex && ex.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => Com.Sage.AllaRix.Reusable.SessionManagement.SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -414,7 +414,7 @@ namespace StaffApp
 
             // XHR errors other than code 999 log the user out once the dialog is confirmed; code
             // 999 only shows the message.
-            if (ex is XHRErrorException e && e.ErrorCode != 999)
+            if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
             {
                 callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }

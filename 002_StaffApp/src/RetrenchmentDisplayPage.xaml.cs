@@ -1,4 +1,5 @@
 using System;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -118,7 +119,7 @@ namespace StaffApp
                 // code is anything other than 999 also logs the user out and returns to login
                 // after confirmation.
                 Action callback = null;
-                if (e is XHRErrorException xhrError && xhrError.ErrorCode != 999)
+                if (e is XHRErrorException xhrError && xhrError.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () =>
                         SessionHandling.Instance.LogOutAndReturnToLogin(true);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -427,7 +428,7 @@ namespace StaffApp
 
             // Any XHRErrorException with a code other than 999 logs the user out once the message
             // is confirmed. Code 999 and every other exception type only show the message.
-            if (ex is XHRErrorException e && e.ErrorCode != 999)
+            if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
             {
                 callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }

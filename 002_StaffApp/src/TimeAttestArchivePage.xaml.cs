@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Enums;
@@ -250,7 +251,7 @@ namespace StaffApp
             Action callback = null;
             // Any XHRErrorException except code 999 logs the user out and returns to login once
             // the message is confirmed; code 999 and other exceptions only show the message.
-            if (ex is XHRErrorException xhrError && xhrError.ErrorCode != 999)
+            if (ex is XHRErrorException xhrError && xhrError.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
             {
                 callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }

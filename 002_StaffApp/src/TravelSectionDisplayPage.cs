@@ -47,7 +47,7 @@ namespace StaffApp
 
                 // Only XHR errors whose code is not 999 send the user back to login after the
                 // message is confirmed; every other failure just shows the message.
-                if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != 999)
+                if (ex is Com.Sage.AllaRix.Reusable.Exceptions.XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => Com.Sage.AllaRix.Reusable.SessionManagement.SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

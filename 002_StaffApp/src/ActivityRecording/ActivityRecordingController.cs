@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Flurl.Http;
 using Xamarin.Forms;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Com.Sage.AllaRix.Reusable.SessionManagement.Models;
@@ -457,7 +458,7 @@ namespace StaffApp.ActivityRecording
             Logger.Error(ex);
             Action callback = null;
 
-            if (ex is XHRErrorException e && e.ErrorCode != 999)
+            if (ex is XHRErrorException e && e.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
             {
                 callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             }

@@ -564,7 +564,7 @@ namespace StaffApp.DataObjects
                 Action callback = null;
                 // An XHR error with any code other than 999 is treated as a lost session, and
                 // confirming the message logs the user out.
-                if (ex is XHRErrorException xhrErrorException && xhrErrorException.ErrorCode != 999)
+                if (ex is XHRErrorException xhrErrorException && xhrErrorException.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
                 {
                     callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
                 }

@@ -1,3 +1,4 @@
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
@@ -101,7 +102,7 @@ namespace StaffApp.TimeBooking.Controller
         {
             Action callback = null;
             if (e is XHRErrorException xhrException) //This is an XHR error created by our middleware, xhrError ist NICHT von Flurl (HttpException)
-                if (xhrException.ErrorCode != 999) callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
+                if (xhrException.ErrorCode != MiscConstants.xhrErrorJsonOrBackend) callback = () => SessionHandling.Instance.LogOutAndReturnToLogin(true);
             //Display error message
             Device.BeginInvokeOnMainThread(() =>
             {
