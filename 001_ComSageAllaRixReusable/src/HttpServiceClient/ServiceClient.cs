@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.ExtensionMethods;
 using Com.Sage.AllaRix.Reusable.HttpServiceClient.Models;
 using Com.Sage.AllaRix.Reusable.Logging;
@@ -81,8 +82,8 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
             catch (FlurlHttpException fe) // retry once if challenge or web exceptions has ocured (needed for fresh installs)
             {
                 // Retries exactly once after 2000 ms. A second failure propagates to the caller.
-                Logger.Debug($"WARNING: HttpCall retry in {2000}ms because of failed request {uri} with {fe.Message}");
-                await Task.Delay(2000);
+                Logger.Debug($"WARNING: HttpCall retry in {MiscConstants.waitHttpRetryMs}ms because of failed request {uri} with {fe.Message}");
+                await Task.Delay(MiscConstants.waitHttpRetryMs);
                 respObj = await flurlReq.GetAsync();
             }
             catch (Exception e)
@@ -115,7 +116,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 if (response.GetType().GetProperty("ErrorCode") != null &&
                                    (response as ErrorResponseModel).ErrorCode != 0)
                 {
-                    if ((response as ErrorResponseModel).ErrorCode == 5)
+                    if ((response as ErrorResponseModel).ErrorCode == MiscConstants.xhrErrorAccessDenied)
                     {
                         statusCode = HttpStatusCode.Forbidden;
                     }
@@ -252,7 +253,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
 
                 // ErrorCode 5 gives 403. Messages or Message mark the server's usual error result,
                 // which keeps OK. Any other JSON gives 500.
-                if (modelResp.ErrorCode == 5)
+                if (modelResp.ErrorCode == MiscConstants.xhrErrorAccessDenied)
                 {
                     responseStatus = HttpStatusCode.Forbidden;
                 }
@@ -352,7 +353,7 @@ namespace Com.Sage.AllaRix.Reusable.HttpServiceClient
                 if (retModel.GetType().GetProperty("ErrorCode") != null &&
                                    (retModel as ErrorResponseModel).ErrorCode != 0)
                 {
-                    if ((retModel as ErrorResponseModel).ErrorCode == 5)
+                    if ((retModel as ErrorResponseModel).ErrorCode == MiscConstants.xhrErrorAccessDenied)
                     {
                         statusCode = HttpStatusCode.Forbidden;
                     }
