@@ -313,15 +313,15 @@ namespace Com.Sage.AllaRix.Reusable.SessionManagement
                 var versionErrorCode = "";
                 if (MiddlewareRequest.MiddlewareInfo?.NORTAFENVersion == null)
                 {
-                    versionErrorCode += 55.ToString() + " ";
+                    versionErrorCode += ((int)SMBErrorCode.MIDDLEWARE_NORTAFEN_VERSION_NULL).ToString() + " ";
                 }
                 if (MiddlewareRequest.MiddlewareInfo?.ProgressVersion == null)
                 {
-                    versionErrorCode += 56.ToString() + " ";
+                    versionErrorCode += ((int)SMBErrorCode.MIDDLEWARE_PROGRESS_VERSION_NULL).ToString() + " ";
                 }
                 if (MiddlewareRequest.MiddlewareInfo?.MiddlewareVersion == null)
                 {
-                    versionErrorCode += 57.ToString();
+                    versionErrorCode += ((int)SMBErrorCode.MIDDLEWARE_MIDDLEWARE_VERSION_NULL).ToString();
                 }
                 Language.UpdateParameterForTranslation(201, 1, versionErrorCode);
                 return new Message { Title = "Fehler", TitleId = 25, Text = "Es besteht ein Problem mit Ihrer installierten NORTAFEN Version. Bitte wenden Sie sich an Ihren Systemadministrator. Error Code: {$1}", TextId = 201, ConfirmText = "OK", ConfirmTextId = 24 };
