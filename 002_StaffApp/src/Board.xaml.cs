@@ -39,11 +39,11 @@ namespace StaffApp
             {
                 switch (item.Id)
                 {
-                    case 1: // Logout
+                    case BoardMaster.MENU_ID_LOGOUT: // Logout
                         SessionHandling.Instance.LogOutAndReturnToLogin(true);
                         break;
 
-                    case 4: // Absence
+                    case BoardMaster.MENU_ID_ABSENCES: // Absence
                         DetailNavigationPage.PushAsync(new AbsenceListPage());
                         // Clearing the selection lets the same entry be tapped again later, since
                         // ItemSelected only fires when the selected item changes.
@@ -52,7 +52,7 @@ namespace StaffApp
                         IsPresented = false;
                         break;
 
-                    case 5: // Payroll 
+                    case BoardMaster.MENU_ID_PAYSLIPS: // Payroll 
                         // Monthly payslips are added first and so open as the first tab; annual
                         // payslips come second.
                         var paySlipDetail = new TabbedPage()
@@ -85,14 +85,14 @@ namespace StaffApp
                         IsPresented = false;
                         break;
 
-                    case 6: // Sicknotes
+                    case BoardMaster.MENU_ID_SICKNOTE_CREATION: // Sicknotes
                         DetailNavigationPage.PushAsync(new SickNoteCreationPage());
 
                         MasterPage.ListView.SelectedItem = null;
                         IsPresented = false;
                         break;
 
-                    case 7: // Reimbursement
+                    case BoardMaster.MENU_ID_TRAVEL_EXPENSES: // Reimbursement
                         var nortafenVersionOk = MiddlewareRequest.CheckIfNORTAFENVersionIsAtLeast(new Version(2019, 6, 0));
                         var progressVersionOk = MiddlewareRequest.CheckIfProgressVersionIsAtLeast(new Version(11, 6, 0));
 
@@ -150,7 +150,7 @@ namespace StaffApp
                         IsPresented = false;
                         break;
 
-                    case 9: //whistleblower
+                    case BoardMaster.MENU_ID_WHISTLEBLOWING: //whistleblower
                         // A null user or null URI goes straight to Browser.OpenAsync, and the
                         // returned task is not awaited, so any exception it raises is not observed
                         // here.
@@ -159,32 +159,32 @@ namespace StaffApp
                         IsPresented = false;
                         break;
 
-                    case 8: // Change Password
+                    case BoardMaster.MENU_ID_CHANGE_PASSWORD: // Change Password
                         DetailNavigationPage.PushAsync(new ChangePasswordPage());
 
                         MasterPage.ListView.SelectedItem = null;
                         IsPresented = false;
                         break;
-                    case 10: // Calendar
+                    case BoardMaster.MENU_ID_CALENDAR: // Calendar
                         DetailNavigationPage.PushAsync(new CalendarPage());
 
                         MasterPage.ListView.SelectedItem = null;
                         IsPresented = false;
                         break;
-                    case 11: // Time Balances
+                    case BoardMaster.MENU_ID_BALANCES: // Time Balances
 
                         DetailNavigationPage.PushAsync(StandardListPageFactory.CreateBalanceListPage());
 
                         MasterPage.ListView.SelectedItem = null;
                         IsPresented = false;
                         break;
-                    case 12: // Time Attestations
+                    case BoardMaster.MENU_ID_TIME_ARCHIVE: // Time Attestations
                         DetailNavigationPage.PushAsync(new TimeAttestArchivePage());
 
                         MasterPage.ListView.SelectedItem = null;
                         IsPresented = false;
                         break;
-                    case 13: // Employee recruit
+                    case BoardMaster.MENU_ID_EMPLOYEE_RECRUIT: // Employee recruit
                         var nortafenVersion = MiddlewareRequest.CheckIfNORTAFENVersionIsAtLeast(new Version(2021, 6, 0));
                         var progressVersion = MiddlewareRequest.CheckIfProgressVersionIsAtLeast(new Version(11, 6, 0));
 
@@ -211,7 +211,7 @@ namespace StaffApp
                         }
 
                         break;
-                    case 14: // Rate company
+                    case BoardMaster.MENU_ID_RATE_COMPANY: // Rate company
                         var nortafenVersionRate = MiddlewareRequest.CheckIfNORTAFENVersionIsAtLeast(new Version(2021, 6, 2));
                         var progressVersionRate = MiddlewareRequest.CheckIfProgressVersionIsAtLeast(new Version(11, 6, 0));
                         // Rating is the only feature that also checks the middleware version, and
