@@ -32,85 +32,85 @@ namespace StaffApp.Core.Store
             {
 	            #region Dutch
 
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Network_Not_Connected, LocalizedText = "Geen verbinding met het netwerk" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.HttpRequest_Exception_UnknownError, LocalizedText = "Een onverwachte fout is opgetreden" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.HttpRequest_WebException_ConnectionFailed, LocalizedText = "Er kon geen verbinding gemaakt worden" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.HttpRequest_WebException_ConnectionInterupted, LocalizedText = "De verbinding werd verbroken" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.HttpRequest_WebException_UnknownError, LocalizedText = "De verbinding is onverwacht verbroken" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Network_Not_Connected, LocalizedText = "Geen verbinding met het netwerk" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.HttpRequest_Exception_UnknownError, LocalizedText = "Een onverwachte fout is opgetreden" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.HttpRequest_WebException_ConnectionFailed, LocalizedText = "Er kon geen verbinding gemaakt worden" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.HttpRequest_WebException_ConnectionInterupted, LocalizedText = "De verbinding werd verbroken" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.HttpRequest_WebException_UnknownError, LocalizedText = "De verbinding is onverwacht verbroken" },
 
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.SynchronizationState_Waiting, LocalizedText = "wachten" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.SynchronizationState_InProgress, LocalizedText = "bezig..." },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.SynchronizationState_Finished, LocalizedText = "klaar" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.SynchronizationState_Faulted, LocalizedText = "fout opgetreden" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.SynchronizationState_Waiting, LocalizedText = "wachten" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.SynchronizationState_InProgress, LocalizedText = "bezig..." },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.SynchronizationState_Finished, LocalizedText = "klaar" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.SynchronizationState_Faulted, LocalizedText = "fout opgetreden" },
 
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.JobState_Waiting, LocalizedText = "wachten" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.JobState_InProgress, LocalizedText = "bezig..." },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.JobState_Finished, LocalizedText = "klaar" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.JobState_Faulted, LocalizedText = "fout opgetreden" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.JobState_Waiting, LocalizedText = "wachten" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.JobState_InProgress, LocalizedText = "bezig..." },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.JobState_Finished, LocalizedText = "klaar" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.JobState_Faulted, LocalizedText = "fout opgetreden" },
 
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Downloading_Translations, LocalizedText = "Ophalen vertalingen" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Downloading_Configuration, LocalizedText = "Ophalen configuratie" },
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Downloading_Feedback_Items, LocalizedText = "Ophalen feedback items" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Downloading_Translations, LocalizedText = "Ophalen vertalingen" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Downloading_Configuration, LocalizedText = "Ophalen configuratie" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Downloading_Feedback_Items, LocalizedText = "Ophalen feedback items" },
 
-                new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Overslaan" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Raadpleeg je planning onderweg" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Registreer je tijd" },
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Raadpleeg je documenten & vraag vakantie aan" },
+                new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Overslaan" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Raadpleeg je planning onderweg" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Registreer je tijd" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Raadpleeg je documenten & vraag vakantie aan" },
 
 				#endregion
 
 				#region English
 
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Network_Not_Connected, LocalizedText = "No Network Available" },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.HttpRequest_Exception_UnknownError, LocalizedText = "An unknown error occurred" },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.HttpRequest_WebException_ConnectionFailed, LocalizedText = "Failed to establish a connection" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.HttpRequest_WebException_ConnectionInterupted, LocalizedText = "The connection was interrupted" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.HttpRequest_WebException_UnknownError, LocalizedText = "The connection failed unexpectedly" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Network_Not_Connected, LocalizedText = "No Network Available" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.HttpRequest_Exception_UnknownError, LocalizedText = "An unknown error occurred" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.HttpRequest_WebException_ConnectionFailed, LocalizedText = "Failed to establish a connection" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.HttpRequest_WebException_ConnectionInterupted, LocalizedText = "The connection was interrupted" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.HttpRequest_WebException_UnknownError, LocalizedText = "The connection failed unexpectedly" },
 
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.SynchronizationState_Waiting, LocalizedText = "faiting" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.SynchronizationState_InProgress, LocalizedText = "busy..." },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.SynchronizationState_Finished, LocalizedText = "finished" },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.SynchronizationState_Faulted, LocalizedText = "error occured" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.SynchronizationState_Waiting, LocalizedText = "faiting" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.SynchronizationState_InProgress, LocalizedText = "busy..." },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.SynchronizationState_Finished, LocalizedText = "finished" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.SynchronizationState_Faulted, LocalizedText = "error occured" },
 
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.JobState_Waiting, LocalizedText = "waiting" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.JobState_InProgress, LocalizedText = "busy..." },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.JobState_Finished, LocalizedText = "finished" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.JobState_Faulted, LocalizedText = "error occured" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.JobState_Waiting, LocalizedText = "waiting" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.JobState_InProgress, LocalizedText = "busy..." },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.JobState_Finished, LocalizedText = "finished" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.JobState_Faulted, LocalizedText = "error occured" },
 
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Downloading_Translations, LocalizedText = "Downloading translations" },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Downloading_Configuration, LocalizedText = "Downloading configuration" },
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Downloading_Feedback_Items, LocalizedText = "Downloading feedback items" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Downloading_Translations, LocalizedText = "Downloading translations" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Downloading_Configuration, LocalizedText = "Downloading configuration" },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Downloading_Feedback_Items, LocalizedText = "Downloading feedback items" },
 
-                new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Skip" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Consult your planning on the road" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Register your time" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Consult your documents and request vacation " },
+                new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Skip" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Consult your planning on the road" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Register your time" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Consult your documents and request vacation " },
 
 				#endregion
 
 				#region French
 
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Passer" },
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Consulter votre planning en route" },
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Enregistrer votre temps" },
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Consulter vos documents & demander des vacances" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Intro_Skip_Text, LocalizedText = "Passer" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Intro_Step1_Text, LocalizedText = "Consulter votre planning en route" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Intro_Step2_Text, LocalizedText = "Enregistrer votre temps" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Intro_Step3_Text, LocalizedText = "Consulter vos documents & demander des vacances" },
 
 				#endregion
 
 				#region Validation
 
 				// Dutch
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Foutieve inloggegevens" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Foutieve inloggegevens" },
 
 				// English
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Invalid login data" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Invalid login data" },
 
 				// French
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Données de connexion incorrectes" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Validation_FormError_NotAllValid, LocalizedText = "Données de connexion incorrectes" },
 
-				new Localization() { Id = 0, Language = 0, Key = LanguageKeys.Validation_Required, LocalizedText = "Verplicht" },
-				new Localization() { Id = 0, Language = 1, Key = LanguageKeys.Validation_Required, LocalizedText = "Required" },
-				new Localization() { Id = 0, Language = 2, Key = LanguageKeys.Validation_Required, LocalizedText = "Obligatoire" },
+				new Localization() { Id = 0, Language = Languages.nl, Key = LanguageKeys.Validation_Required, LocalizedText = "Verplicht" },
+				new Localization() { Id = 0, Language = Languages.en, Key = LanguageKeys.Validation_Required, LocalizedText = "Required" },
+				new Localization() { Id = 0, Language = Languages.fr, Key = LanguageKeys.Validation_Required, LocalizedText = "Obligatoire" },
 
 
 				#endregion
