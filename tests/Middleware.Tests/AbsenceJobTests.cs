@@ -10,7 +10,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 12's jobs: the absence list and detail, the absence request and the sick note, through
+    /// Jobs: the absence list and detail, the absence request and the sick note, through
     /// 002's pages against the middleware stand-in.
     /// </summary>
     public sealed class AbsenceJobTests : StaffAppTests

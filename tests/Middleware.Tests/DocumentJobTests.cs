@@ -10,7 +10,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 15's jobs: payslips, certificates, employee recruit, rate company and whistleblowing,
+    /// Jobs: payslips, certificates, employee recruit, rate company and whistleblowing,
     /// through 002's pages against the middleware stand-in.
     /// </summary>
     public sealed class DocumentJobTests : StaffAppTests

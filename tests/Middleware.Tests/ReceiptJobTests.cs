@@ -11,7 +11,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 14's jobs: the back office's receipts listed and shown read-only from the menu, and an
+    /// Jobs: the back office's receipts listed and shown read-only from the menu, and an
     /// open receipt checked out from the dashboard, edited and forwarded as its update, through 002's
     /// pages against the middleware stand-in.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 13's jobs: a new expense bill and a new travel from the dashboard's "+", saved as drafts
+    /// Jobs: a new expense bill and a new travel from the dashboard's "+", saved as drafts
     /// with their pictures and forwarded into receipts, through 002's pages against the middleware
     /// stand-in.
     /// </summary>

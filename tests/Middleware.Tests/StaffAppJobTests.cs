@@ -14,7 +14,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 6's jobs: 002 started the way the Host starts it, driven through its pages against the
+    /// Jobs: 002 started the way the Host starts it, driven through its pages against the
     /// middleware stand-in.
     /// </summary>
     public sealed class StaffAppJobTests : StaffAppTests

@@ -14,7 +14,7 @@ using Xunit;
 namespace Middleware.Tests
 {
     /// <summary>
-    /// Issue 11's jobs: 002's time jobs (arrive and leave, activity recording, calendar, time attests)
+    /// Jobs: 002's time jobs (arrive and leave, activity recording, calendar, time attests)
     /// through its pages against the middleware stand-in.
     /// </summary>
     public sealed class TimeJobTests : StaffAppTests
