@@ -113,7 +113,6 @@ namespace StaffApp
                         Name = "conversionRate"
                     });
 
-                // #40177
                 // the server isn't so smart this time (ironic) to be able to cope with a number that is being used even if it doesn't exist.
                 // ==> so the doknr will only be sent if the images haven't changed.
                 if (!HaveImagesChanged && DataArray != null)

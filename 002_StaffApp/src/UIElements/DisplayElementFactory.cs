@@ -47,7 +47,7 @@ namespace StaffApp.UIElements
 
                         if (!string.IsNullOrEmpty(value))
                         {
-                            //#534 Beschreibung für Überstundenabbau holen (alter ist eine ID)
+                            //Beschreibung für Überstundenabbau holen (alter ist eine ID)
                             var indexOf = userref.LastIndexOf("_");
 
                             // The description is looked up by a sibling property: a key with an
@@ -61,7 +61,6 @@ namespace StaffApp.UIElements
                     }
                     catch (System.ArgumentException)
                     {
-                        //#534
                         //Hier darf keine Exception geschmissen werden beim Abfragen vom Userobjekt, wenn nicht gesetzt 
                     }
                 }
@@ -248,8 +247,8 @@ namespace StaffApp.UIElements
                 element.Required = true;
             }
 
-            //#151: MWST-Option
-            //#518: Eingabe von negativen Werten erlauben (zB. -15%)
+            //MWST-Option
+            //Eingabe von negativen Werten erlauben (zB. -15%)
             if (!feld.Tax.IsNullOrEmpty() && double.TryParse(feld.Tax, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CreateSpecificCulture("de-DE"), out var tax))
             {
                 element.Tax = tax;
