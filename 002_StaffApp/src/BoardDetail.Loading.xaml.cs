@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using Com.Sage.AllaRix.Reusable.AppCommons;
 using Com.Sage.AllaRix.Reusable.Communication;
 using Com.Sage.AllaRix.Reusable.Display;
 using Com.Sage.AllaRix.Reusable.Exceptions;
@@ -194,7 +195,7 @@ namespace StaffApp
 			System.Action callback = null;
 			// Every XHRErrorException except ErrorCode 999 logs the user out once the message is
 			// confirmed; all other errors only show the message.
-			if (e is XHRErrorException xe && xe.ErrorCode != 999)
+			if (e is XHRErrorException xe && xe.ErrorCode != MiscConstants.xhrErrorJsonOrBackend)
 			{
 				callback = () => SessionHandling.Instance.LogOutAndReturnToLogin();
 			}
