@@ -373,13 +373,14 @@ namespace StaffApp.DataObjects
         }
 
         /// <summary>
-        /// A null travelSectionsData or retrenchmentData counts as 0 in the row titles.
+        /// FillData leaves travelSectionsData and retrenchmentData non-null, so their Count is read
+        /// without a check.
         /// </summary>
         private void RefreshDisplayListElements()
         {
             // Update count params
-            Language.UpdateParameterForTranslation(318, 1, (travelSectionsData?.Count ?? 0).ToString()); // Reiseabschnitte
-            Language.UpdateParameterForTranslation(319, 1, (retrenchmentData?.Count ?? 0).ToString()); // Kürzungen
+            Language.UpdateParameterForTranslation(318, 1, travelSectionsData.Count.ToString()); // Reiseabschnitte
+            Language.UpdateParameterForTranslation(319, 1, retrenchmentData.Count.ToString()); // Kürzungen
 
             // This local list shadows the field. The field is replaced only at the end, after
             // sorting, so the old rows stay in place until the new list is complete.
