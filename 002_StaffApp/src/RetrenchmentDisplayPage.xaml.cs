@@ -226,7 +226,6 @@ namespace StaffApp
                                 breakfastSubLayout.IsVisible = true;
                                 breakfastLabel.IsVisible = false;
 
-                                isCountryVisible = true;
                                 // This tightens the gap under the date from the XAML bottom margin
                                 // of 75 to 50 when country columns are present.
                                 dateLayout.Margin = new Thickness(10,0,0,50);
@@ -246,7 +245,6 @@ namespace StaffApp
                                 lunchSubLayout.IsVisible = true;
                                 lunchLabel.IsVisible = false;
 
-                                isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
                         }
@@ -264,7 +262,6 @@ namespace StaffApp
                                 dinnerSubLayout.IsVisible = true;
                                 dinnerLabel.IsVisible = false;
 
-                                isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
                         }

@@ -577,7 +577,6 @@ namespace StaffApp
                                 // meal name, and the inline label is hidden to make room for the
                                 // picker.
                                 breakfastLabel.IsVisible = false;
-                                isCountryVisible = true;
                                 // The date gets a smaller bottom margin here than the 75 set in
                                 // XAML, because the titles above each row take up vertical space.
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
@@ -596,7 +595,6 @@ namespace StaffApp
                                 lunchCountry.IsVisible = true;
                                 lunchSubLayout.IsVisible = true;
                                 lunchLabel.IsVisible = false;
-                                isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
                         }
@@ -613,7 +611,6 @@ namespace StaffApp
                                 dinnerCountry.IsVisible = true;
                                 dinnerSubLayout.IsVisible = true;
                                 dinnerLabel.IsVisible = false;
-                                isCountryVisible = true;
                                 dateLayout.Margin = new Thickness(10, 0, 0, 50);
                             });
                         }
