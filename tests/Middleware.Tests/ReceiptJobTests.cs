@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Com.Sage.AllaRix.Reusable.SessionManagement;
 using Headless;
-using StaffApp;
 using Xamarin.Forms;
 using Xunit;
 
