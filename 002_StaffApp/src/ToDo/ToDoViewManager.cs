@@ -116,12 +116,10 @@ namespace StaffApp.ToDo
 		/// </summary>
 		public void AddNoFunctionEntry()
 		{
-			// The flag is set even when the list is not empty; the next add then clears the whole
-			// list.
-			isNoFunctionEntryActive = true;
-
+			// The flag marks the placeholder only, so the next add clears nothing but it.
 			if (List.Count == 0)
 			{
+				isNoFunctionEntryActive = true;
 				var noFunctionEntry = new StandardListElement
 				{
 					Title = Language.GetTextById(247, "Es wurden keine Funktionen der Mitarbeiter App für Sie freigeschaltet.")
