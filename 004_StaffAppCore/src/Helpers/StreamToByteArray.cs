@@ -24,7 +24,7 @@ namespace StaffApp.Core.Helpers
 
 		public static byte[] FileToByteArray(this string fileName)
 		{
-			using (FileStream fs = File.Open(fileName, FileMode.Open))
+			using (FileStream fs = File.OpenRead(fileName))
 			{
 				fs.Seek(0, SeekOrigin.Begin);
 				return ReadStream(fs);
@@ -36,7 +36,7 @@ namespace StaffApp.Core.Helpers
 		/// </summary>
 		public static string FileToBase64String(this string fileName)
 		{
-			using (FileStream fs = File.Open(fileName, FileMode.Open))
+			using (FileStream fs = File.OpenRead(fileName))
 			{
 				fs.Seek(0, SeekOrigin.Begin);
 				return System.Convert.ToBase64String(ReadStream(fs));
