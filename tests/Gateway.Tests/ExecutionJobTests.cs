@@ -48,6 +48,9 @@ namespace Gateway.Tests
             app.Tap("Microfibre cloth");
             app.Tap("Floor cleaner");
             app.Type("Amount", "3");
+            // An emptied price is no number: the line keeps its price.
+            On(app, "type", "\"Prijs\"", "entry", "");
+            On(app, "type", "\"Prijs incl. btw\"", "entry", "");
             app.Tap("Wijzigen");
             app.Tap("(fab_next_o.png)");
             Assert.NotNull(app.FindText("Products used | Floor cleaner l x 3 - €4.5 (21.0%)\nMicrofibre cloth pc x 1 - €2.2 (21.0%)"));

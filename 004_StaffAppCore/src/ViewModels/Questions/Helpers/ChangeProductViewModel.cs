@@ -85,12 +85,15 @@ namespace StaffApp.Core.ViewModels.Questions.Helpers
                 if (!string.Equals(PriceExclVAT, value, StringComparison.Ordinal))
                 {
                     this._PriceExclVAT = value;
-                    // decimal.Parse uses the current culture and throws on text that is not a
-                    // number.
-                    InvoiceLineModel.PriceExclVAT = Math.Round(decimal.Parse(value), 6);
-                    // The incl text is set through the backing setter so it does not recompute
-                    // excl.
-                    _PriceInclVAT = (decimal.Parse(value) * (100 + SelectedVatCategory.Percentage) / 100).ToString();
+                    // The text is read in the current culture; text that is not a number (such as
+                    // an emptied field) leaves the stored price and the incl text as they were.
+                    if (decimal.TryParse(value, out decimal price))
+                    {
+                        InvoiceLineModel.PriceExclVAT = Math.Round(price, 6);
+                        // The incl text is set through the backing setter so it does not
+                        // recompute excl.
+                        _PriceInclVAT = (price * (100 + SelectedVatCategory.Percentage) / 100).ToString();
+                    }
                     OnPropertyChanged(nameof(PriceExclVAT));
                 }
             }
@@ -107,10 +110,13 @@ namespace StaffApp.Core.ViewModels.Questions.Helpers
                 if (!string.Equals(PriceInclVAT, value, StringComparison.Ordinal))
                 {
                     this._PriceInclVAT = value;
-                    InvoiceLineModel.PriceExclVAT = Math.Round(decimal.Parse(value) * 100 / (100 + SelectedVatCategory.Percentage), 6);
-                    // The excl text is taken from the rounded stored value, so both shown prices
-                    // match the model.
-                    _PriceExclVAT = InvoiceLineModel.PriceExclVAT.ToString();
+                    if (decimal.TryParse(value, out decimal price))
+                    {
+                        InvoiceLineModel.PriceExclVAT = Math.Round(price * 100 / (100 + SelectedVatCategory.Percentage), 6);
+                        // The excl text is taken from the rounded stored value, so both shown
+                        // prices match the model.
+                        _PriceExclVAT = InvoiceLineModel.PriceExclVAT.ToString();
+                    }
                     OnPropertyChanged(nameof(PriceInclVAT));
                 }
             }
