@@ -722,11 +722,12 @@ namespace StaffApp
                 if (!string.IsNullOrEmpty(args.QueryText)){
                     var sourceList = Substitutions.FindAll(emp => IsFound(emp, args.QueryText));
                     // A typed query is accepted only when it matches exactly one employee. With
-                    // zero or several matches no substitute is chosen.
+                    // zero or several matches no substitute is chosen. As in SuggestionChosen, the
+                    // choice is made after Text is set, whose TextChanged resets it.
                     if(sourceList.Count == 1) {
+                        sender.TextMemberPath = sourceList[0].ToString();
+                        sender.Text = sourceList[0].ToString();
                         chosenSubstitution = sourceList[0];
-                        sender.TextMemberPath = chosenSubstitution.ToString();
-                        sender.Text = chosenSubstitution.ToString();
                     }
                 }
             }

@@ -57,6 +57,24 @@ namespace Middleware.Tests
             Assert.Equal("Urlaub 5 Tage Status: beantragt", Absences(app).Last());
         }
 
+        [Fact]
+        public void A_substitute_typed_to_one_match_and_submitted_with_the_enter_key_is_held_with_the_request()
+        {
+            using var app = Start();
+            LogIn(app, Anna, AnnaPassword);
+            Create(app, "Abwesenheitsantrag");
+            On(app, "type {0} 2027-03-01", "date");
+            On(app, "type {0} 2027-03-05", "date", nth: 1);
+            app.Pick("AbsenceTypePicker", "Urlaub");
+            On(app, "type {0} hub", "entry");
+            app.OnUi(() => ((Xamarin.Forms.Entry)app.Screen.Items.First(i => i.Kind == "entry").Element).SendCompleted());
+            app.WaitIdle();
+            On(app, "tap {0}", "toolbar");
+
+            Assert.Equal(Created, app.WaitForDialog().Message);
+            Assert.Equal("1/1001", (string)server.State.User(Anna)["absences"].AsArray().Last()["substitute"]);
+        }
+
         [Theory]
         [InlineData(null, "2025-12-01", "Wählen Sie eine Abwesenheitsart aus")]
         [InlineData("Arztbesuch", "2025-12-01", "Bitte geben Sie ein Zeitfenster für ihre Abwesenheit ein.")]
