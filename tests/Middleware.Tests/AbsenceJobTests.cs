@@ -33,8 +33,10 @@ namespace Middleware.Tests
                 app.OnUi(() => app.Screen.Render() != null ? app.Screen.Items.Where(i => i.Kind == "item").Select(i => i.Text).ToArray() : null));
         }
 
-        [Fact]
-        public void An_absence_request_with_a_substitute_is_checked_held_and_listed()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void An_absence_request_with_a_substitute_is_checked_held_and_listed(bool submittedWithTheEnterKey)
         {
             using var app = Start();
             LogIn(app, Anna, AnnaPassword);
@@ -44,7 +46,15 @@ namespace Middleware.Tests
             app.Pick("AbsenceTypePicker", "Arztbesuch");
             app.Pick("AbsenceTypePicker", "Urlaub");
             On(app, "type {0} hub", "entry");
-            app.Tap("Karl Huber / 1 / 1001");
+            if (submittedWithTheEnterKey)
+            {
+                app.OnUi(() => ((Xamarin.Forms.Entry)app.Screen.Items.First(i => i.Kind == "entry").Element).SendCompleted());
+                app.WaitIdle();
+            }
+            else
+            {
+                app.Tap("Karl Huber / 1 / 1001");
+            }
             app.Type("Remark", "Skiurlaub");
             On(app, "tap {0}", "toolbar");
 
@@ -55,24 +65,6 @@ namespace Middleware.Tests
                 $"{held["code"]} {held["from"]} {held["to"]} {held["status"]} {held["substitute"]} {held["history"][0]["subtitle"]}");
             Menu(app, "Geplante Abwesenheiten");
             Assert.Equal("Urlaub 5 Tage Status: beantragt", Absences(app).Last());
-        }
-
-        [Fact]
-        public void A_substitute_typed_to_one_match_and_submitted_with_the_enter_key_is_held_with_the_request()
-        {
-            using var app = Start();
-            LogIn(app, Anna, AnnaPassword);
-            Create(app, "Abwesenheitsantrag");
-            On(app, "type {0} 2027-03-01", "date");
-            On(app, "type {0} 2027-03-05", "date", nth: 1);
-            app.Pick("AbsenceTypePicker", "Urlaub");
-            On(app, "type {0} hub", "entry");
-            app.OnUi(() => ((Xamarin.Forms.Entry)app.Screen.Items.First(i => i.Kind == "entry").Element).SendCompleted());
-            app.WaitIdle();
-            On(app, "tap {0}", "toolbar");
-
-            Assert.Equal(Created, app.WaitForDialog().Message);
-            Assert.Equal("1/1001", (string)server.State.User(Anna)["absences"].AsArray().Last()["substitute"]);
         }
 
         [Theory]
